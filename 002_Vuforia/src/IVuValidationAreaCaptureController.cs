@@ -1,0 +1,7 @@
+namespace Vuforia
+{
+    internal interface IVuValidationAreaCaptureController
+    {
+        IVuValidationAreaCapture CreateValidationAreaCapture(VuValidationAreaCaptureConfig config, out VuValidationAreaCaptureCreationError error);
+    }
+}

@@ -1,0 +1,23 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// Supported symbologies, numbered from 1.
+    /// </summary>
+    internal enum VuBarcodeType
+    {
+        UPCA = 1,
+        UPCE = 2,
+        EAN8 = 3,
+        EAN13 = 4,
+        CODE39 = 5,
+        CODE93 = 6,
+        CODE128 = 7,
+        CODABAR = 8,
+        ITF = 9,
+        QRCODE = 10,
+        DATAMATRIX = 11,
+        AZTEC = 12,
+        PDF417 = 13,
+        MICROQRCODE = 14
+    }
+}

@@ -1,0 +1,24 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// Starts at 512. LICENSE_CONFIG_UNKNOWN is 519.
+    /// </summary>
+    enum VuLicenseConfigError
+    {
+        LICENSE_CONFIG_MISSING_KEY = 512,
+
+        LICENSE_CONFIG_INVALID_KEY,
+
+        LICENSE_CONFIG_NO_NETWORK_PERMANENT,
+
+        LICENSE_CONFIG_NO_NETWORK_TRANSIENT,
+
+        LICENSE_CONFIG_BAD_REQUEST,
+
+        LICENSE_CONFIG_KEY_CANCELED,
+
+        LICENSE_CONFIG_PRODUCT_TYPE_MISMATCH,
+
+        LICENSE_CONFIG_UNKNOWN
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Vuforia.Internal.Rendering
+{
+    internal class VideoBackgroundBehaviourFactory : IVideoBackgroundBehaviourFactory
+    {
+        public IVideoBackgroundBehaviour CreateVideoBackgroundBehaviour(Material material)
+        {
+            var go = new GameObject("VideoBackground");
+            // AddComponent runs Awake at once, so the mesh is built before the material and parent
+            // are set.
+            var videoBackgroundBehaviour = go.AddComponent<VideoBackgroundBehaviour>();
+
+            go.GetComponent<MeshRenderer>().material = material;
+
+            // Parented under VuforiaBehaviour so the local pose set each update is relative to it.
+            go.transform.SetParent(VuforiaBehaviour.Instance.transform);
+            return videoBackgroundBehaviour;
+        }
+    }
+}

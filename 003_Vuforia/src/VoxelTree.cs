@@ -1,0 +1,479 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Xml;
+using System.Xml.Serialization;
+using Vuforia;
+using UnityEngine;
+using UnityEngine.UI;
+using Debug = UnityEngine.Debug;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// Owns the tile tree, picks the tiles near enough and in view, and keeps at most a set number
+    /// of tile voxels and build requests alive.
+    /// </summary>
+    [ExecuteInEditMode]
+    internal abstract class VoxelTree : MonoBehaviour
+    {
+        /// <summary>
+        /// Shared by every tree instance; it counts load calls that have not yet reported done.
+        /// </summary>
+        internal static int RunningCoroutines = 0;
+
+        internal static int CoroutineLimit = 100;
+
+        private const int MAXIMUM_REQUEST_COUNT = 600;
+
+        private const int MAX_VOXELS = 5000;
+
+        private const float VISIBILITY_RANGE = 1f;
+
+        private const float VISIBILITY_RANGE_LONG = 1.5f;
+
+        private const float DISTANCE_SIZE_RATIO = 1.5f;
+
+        internal Material ContentMaterial;
+
+        internal bool OcclusionIsOn;
+
+        internal IntPtr zipHandle { get; set; }
+
+
+        internal int MaxDepth { get; set; }
+
+        internal Voxel RootVoxel;
+
+        internal GameObject RootGameObject;
+
+        private bool mInitialized;
+
+        private Transform mRootTransform;
+
+        private Transform mAreaTargetTransform;
+
+        private Camera mActiveCamera;
+
+        private float mCurrentVirtualScale = 1f;
+
+        private Coroutine mRenderingCoroutine;
+
+        private readonly Dictionary<int, ContentTile> mContentTiles = new Dictionary<int, ContentTile>();
+
+        private readonly VoxelPool mVoxelPool = new VoxelPool();
+
+        private readonly List<MeshConstructionRequest> mMeshBuildingRequests = new List<MeshConstructionRequest>();
+
+        private readonly WaitForSeconds mVoxelCheckWait = new WaitForSeconds(0.2f);
+
+        /// <summary>
+        /// Tile ids are numbered depth-first from 0, so the root is always id 0 and is stored under
+        /// that key.
+        /// </summary>
+        internal void Initialize(Transform areaTargetTransform, Transform parent, PCTile rootTile, bool occlusion)
+        {
+            RootGameObject = parent.gameObject;
+            mAreaTargetTransform = areaTargetTransform;
+            mRootTransform = parent;
+            OcclusionIsOn = occlusion;
+            mInitialized = true;
+            int id = 0;
+            mVoxelPool.Get(out VoxelGameObject voxelGameObject);
+            RootVoxel = CreateVoxel(voxelGameObject.gameObject);
+            voxelGameObject.gameObject.name = "root";
+            voxelGameObject.gameObject.transform.SetParent(parent);
+            // Ids, depths and bounds are set on the tiles before the root voxel's Init reads them.
+            InitTiles(rootTile, 0, Vector3.zero, ref id);
+            RootVoxel.Init(this, parent, rootTile, voxelGameObject);
+            mContentTiles.Add(0, new ContentTile
+            {
+                tile = rootTile,
+                voxelGameObject = voxelGameObject,
+                voxel = RootVoxel
+            });
+            mCurrentVirtualScale = VuforiaConfiguration.Instance.Vuforia.VirtualSceneScaleFactor;
+            VuforiaConfiguration.GenericVuforiaConfiguration.VirtualSceneScaleFactorUpdated += OnVirtualSceneScaleUpdated;
+        }
+
+        private void OnVirtualSceneScaleUpdated(float currentValue, float newValue)
+        {
+            mCurrentVirtualScale = newValue;
+        }
+
+        /// <summary>
+        /// Positions add up down the tree; a child at local centre (1,0,0) under a parent at
+        /// (2,0,0) sits at (3,0,0) relative to the root.
+        /// </summary>
+        private void InitTiles(PCTile tile, int depth, Vector3 parentCenter, ref int id)
+        {
+            if (tile == null)
+            {
+                return;
+            }
+
+            PCTile pCTile = tile;
+            int num = id;
+            id = num + 1;
+            pCTile.id = num;
+            tile.depth = depth;
+            Vector3 localCenter = TileSetUtil.GetLocalCenter(tile);
+            Vector3 vector = parentCenter + localCenter;
+            tile.relativeToRootPosition = vector;
+            Bounds bounds = TileSetUtil.GetBounds(tile);
+            tile.visibilityBounds = new Bounds(vector + bounds.center, bounds.size);
+            if (tile.children == null)
+            {
+                return;
+            }
+
+            PCTile[] children = tile.children;
+            foreach (PCTile tile2 in children)
+            {
+                InitTiles(tile2, depth + 1, vector, ref id);
+            }
+        }
+
+        /// <summary>
+        /// Loops until the root tile is cleared, checking about every 0.2 s; with no camera or at
+        /// the 5000-voxel limit it waits one frame and adds nothing new.
+        /// </summary>
+        private IEnumerator UpdateVisibleTiles()
+        {
+            Plane[] frustumPlanes = new Plane[6];
+            while (RootVoxel.Tile != null)
+            {
+                if (mActiveCamera == null)
+                {
+                    yield return null;
+                    continue;
+                }
+
+                // Far tiles are removed before the search so the limit check sees the reduced
+                // count.
+                CalculateFrustumPlanes(frustumPlanes);
+                RemoveNonVisibleVoxels();
+                if (mContentTiles.Count >= 5000)
+                {
+                    yield return null;
+                    continue;
+                }
+
+                SearchForVisibleVoxelsAndCreateContentTiles(RootVoxel.Tile, frustumPlanes);
+                UpdateMeshConstructions();
+                yield return mVoxelCheckWait;
+            }
+        }
+
+        private void CalculateFrustumPlanes(Plane[] frustumPlanes)
+        {
+            Matrix4x4 projectionMatrix = mActiveCamera.projectionMatrix;
+            Matrix4x4 worldToCameraMatrix = mActiveCamera.worldToCameraMatrix;
+            // The planes are in this object's local space, matching the local tile bounds tested
+            // against them.
+            Matrix4x4 localToWorldMatrix = base.transform.localToWorldMatrix;
+            Matrix4x4 m = worldToCameraMatrix * localToWorldMatrix;
+            GeometryUtility.CalculateFrustumPlanes(projectionMatrix * m, frustumPlanes);
+        }
+
+        private void UpdateMeshConstructions()
+        {
+            foreach (ContentTile value in mContentTiles.Values)
+            {
+                // A load call counts as running until its callback fires; beyond the limit, tiles
+                // only update their visibility.
+                if (!value.voxel.IsLoaded && RunningCoroutines < CoroutineLimit)
+                {
+                    value.voxel.LoadVoxelMeshes(OnVoxelMeshesLoaded);
+                    Interlocked.Increment(ref RunningCoroutines);
+                }
+                else
+                {
+                    // A parent hides once every child is loaded, so children replace it without a
+                    // gap.
+                    bool show = !AllChildrenReady(value);
+                    value.voxel.ShowMesh(show);
+                }
+            }
+        }
+
+        private void OnVoxelMeshesLoaded()
+        {
+            if (RunningCoroutines > 0)
+            {
+                Interlocked.Decrement(ref RunningCoroutines);
+            }
+        }
+
+        private void SearchForVisibleVoxelsAndCreateContentTiles(PCTile tile, Plane[] frustumPlanes)
+        {
+            List<PCTile> list = new List<PCTile>();
+            list.Capacity = 500;
+            List<PCTile> tiles = list;
+            GetVisibleTiles(tile, frustumPlanes, 1f, tiles);
+            foreach (PCTile item in tiles)
+            {
+                AddTileVoxel(item);
+                if (item.children != null)
+                {
+                    PCTile[] children = item.children;
+                    foreach (PCTile tile2 in children)
+                    {
+                        AddTileVoxel(tile2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes the children of tiles at depth 2 or more that lie beyond 1.5 times the
+        /// visibility range; depths 0 and 1 always keep their children.
+        /// </summary>
+        private void RemoveNonVisibleVoxels()
+        {
+            List<int> list = new List<int>();
+            // Ids are gathered first because the dictionary cannot change while it is being
+            // iterated.
+            foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+            {
+                if (!mContentTiles.ContainsKey(mContentTile.Key) || mContentTile.Value.voxel.Depth < 2 || IsTileInDistanceRange(mContentTile.Value.tile, 1.5f * mCurrentVirtualScale) || mContentTile.Value.tile.children == null)
+                {
+                    continue;
+                }
+
+                PCTile[] children = mContentTile.Value.tile.children;
+                foreach (PCTile pCTile in children)
+                {
+                    list.Add(pCTile.id);
+                }
+            }
+
+            foreach (int item in list)
+            {
+                RemoveTileVoxel(item);
+            }
+        }
+
+        private bool IsTileVisible(PCTile tile, Plane[] frustumPlanes, float scaleFactor)
+        {
+            if (IsTileInDistanceRange(tile, scaleFactor * mCurrentVirtualScale))
+            {
+                return GeometryUtility.TestPlanesAABB(frustumPlanes, tile.visibilityBounds);
+            }
+
+            return false;
+        }
+
+        private void RemoveTileVoxel(int tileID)
+        {
+            if (mContentTiles.TryGetValue(tileID, out var value))
+            {
+                mContentTiles.Remove(tileID);
+                mVoxelPool.Return(value);
+            }
+        }
+
+        /// <summary>
+        /// Children of visible tiles are added too, so they can load before the parent hides.
+        /// </summary>
+        private void AddTileVoxel(PCTile tile)
+        {
+            if (tile != null && !mContentTiles.ContainsKey(tile.id))
+            {
+                mVoxelPool.Get(out VoxelGameObject voxelGameObject);
+                Voxel voxel = voxelGameObject.gameObject.GetComponent<Voxel>();
+                if (voxel == null)
+                {
+                    voxel = CreateVoxel(voxelGameObject.gameObject);
+                }
+
+                voxelGameObject.gameObject.name = "Voxel_" + tile.id;
+                voxel.Init(this, mRootTransform, tile, voxelGameObject);
+                mContentTiles[tile.id] = new ContentTile
+                {
+                    voxelGameObject = voxelGameObject,
+                    voxel = voxel,
+                    tile = tile
+                };
+            }
+        }
+
+        private bool AllChildrenReady(ContentTile contentTile)
+        {
+            if (contentTile == null || contentTile.tile.children == null || contentTile.tile.children.Length == 0)
+            {
+                return false;
+            }
+
+            int num = 0;
+            PCTile[] children = contentTile.tile.children;
+            foreach (PCTile pCTile in children)
+            {
+                if (mContentTiles.TryGetValue(pCTile.id, out var value) && value.voxel.IsLoaded)
+                {
+                    num++;
+                }
+            }
+
+            return num == contentTile.tile.children.Length;
+        }
+
+        /// <summary>
+        /// The range grows with tile size: with a ratio of 1.5, a bounds diagonal of 2 and a factor
+        /// of 1, tiles within 3 units of the camera count.
+        /// </summary>
+        private bool IsTileInDistanceRange(PCTile tile, float scaleFactor)
+        {
+            if (tile == null)
+            {
+                return false;
+            }
+
+            float distanceSizeRatio = GetDistanceSizeRatio();
+            float num = distanceSizeRatio * tile.visibilityBounds.size.magnitude;
+            // The centre is scaled by the virtual scene scale before it becomes world space.
+            Vector3 position = base.transform.TransformPoint(tile.visibilityBounds.center * mCurrentVirtualScale);
+            return Vector3.Distance(mActiveCamera.transform.position, position) < num * scaleFactor;
+        }
+
+        private void GetVisibleTiles(PCTile tile, Plane[] frustumPlanes, float scaleFactor, List<PCTile> tiles)
+        {
+            if (IsTileVisible(tile, frustumPlanes, scaleFactor))
+            {
+                tiles.Add(tile);
+                if (tile.children != null)
+                {
+                    PCTile[] children = tile.children;
+                    foreach (PCTile pCTile in children)
+                    {
+                        GetVisibleTiles(pCTile, frustumPlanes, scaleFactor, tiles);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Refuses once 600 requests are held, which caps mesh builds in progress.
+        /// </summary>
+        internal bool TryRequestLoading(out MeshConstructionRequest request)
+        {
+            request = null;
+            if (mMeshBuildingRequests.Count >= 600)
+            {
+                return false;
+            }
+
+            request = new MeshConstructionRequest();
+            mMeshBuildingRequests.Add(request);
+            return true;
+        }
+
+        internal void DeQueueRequest(MeshConstructionRequest request)
+        {
+            for (int i = 0; i < mMeshBuildingRequests.Count; i++)
+            {
+                if (mMeshBuildingRequests[i].UniqueId == request.UniqueId)
+                {
+                    mMeshBuildingRequests.RemoveAt(i);
+                    break;
+                }
+            }
+        }
+
+        protected abstract Voxel CreateVoxel(GameObject body);
+
+        protected virtual float GetDistanceSizeRatio()
+        {
+            return 1.5f;
+        }
+
+        internal virtual Material GetMaterial(int level)
+        {
+            return ContentMaterial;
+        }
+
+        protected virtual void OnDestroy()
+        {
+            VuforiaConfiguration.GenericVuforiaConfiguration.VirtualSceneScaleFactorUpdated -= OnVirtualSceneScaleUpdated;
+        }
+
+        protected virtual void Update()
+        {
+            if (!mInitialized)
+            {
+                return;
+            }
+
+            // When the area target is gone the whole tree is destroyed; otherwise the root follows
+            // the target's pose each frame.
+            if (mAreaTargetTransform)
+            {
+                if (mRootTransform == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(this);
+                    return;
+                }
+
+                mRootTransform.position = mAreaTargetTransform.position;
+                mRootTransform.rotation = mAreaTargetTransform.rotation;
+            }
+            else
+            {
+                UnityEngine.Object.DestroyImmediate(base.gameObject);
+            }
+        }
+
+        protected virtual void OnRenderObject()
+        {
+            // In the editor outside play mode, the scene view camera drives selection.
+            if (Application.isEditor && !Application.isPlaying)
+            {
+                Camera currentSceneCamera = PlayModeEditorUtility.Instance.GetCurrentSceneCamera();
+                mActiveCamera = ((currentSceneCamera != null) ? currentSceneCamera : mActiveCamera);
+            }
+            else if (VuforiaBehaviour.Instance != null)
+            {
+                mActiveCamera = VuforiaBehaviour.Instance.GetComponent<Camera>();
+            }
+        }
+
+        internal void StartRendering()
+        {
+            if (mRenderingCoroutine == null)
+            {
+                foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+                {
+                    ContentTile value = mContentTile.Value;
+                    if (value != null && value.voxelGameObject != null)
+                    {
+                        value.voxelGameObject.gameObject.SetActive(true);
+                    }
+                }
+
+                mRenderingCoroutine = StartCoroutine(UpdateVisibleTiles());
+            }
+        }
+
+        internal void StopRendering()
+        {
+            if (mRenderingCoroutine != null)
+            {
+                StopCoroutine(mRenderingCoroutine);
+                mRenderingCoroutine = null;
+                foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+                {
+                    ContentTile value = mContentTile.Value;
+                    if (value != null && value.voxelGameObject != null)
+                    {
+                        value.voxelGameObject.gameObject.SetActive(false);
+                    }
+                }
+            }
+        }
+    }
+}
