@@ -53,6 +53,14 @@ namespace Vuforia
         }
 
         /// <summary>
+        /// An anchor has no serialized target: it is configured at run time.
+        /// </summary>
+        protected override void CreateFromSerializedTarget()
+        {
+            throw new System.NotSupportedException("Anchors are created at run time through ConfigureAnchor.");
+        }
+
+        /// <summary>
         /// Unconfigures and unregisters Anchor from world.
         /// </summary>
         public void UnconfigureAnchor()

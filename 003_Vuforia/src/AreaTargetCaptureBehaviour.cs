@@ -142,6 +142,14 @@ namespace Vuforia
 
         public string FileName => mFinalTargetName;
 
+        private IRuntimeMeshBehaviour mRuntimeMeshBehaviour;
+
+        /// <summary>
+        /// The mesh of the running capture, created on first access.
+        /// </summary>
+        internal IRuntimeMeshBehaviour RuntimeMeshBehaviour =>
+            mRuntimeMeshBehaviour ?? (mRuntimeMeshBehaviour = RuntimeMeshBehaviourFactory.CreateRuntimeMeshBehaviour(this));
+
         /// <summary>
         /// Throws if read before Vuforia has initialized without error, because the capture is only
         /// assigned in OnVuforiaInitialized.

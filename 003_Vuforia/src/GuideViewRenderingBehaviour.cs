@@ -5,9 +5,7 @@ using System.Linq;
 using Vuforia.Internal;
 using Vuforia.Internal.ARFoundation;
 using Vuforia.Internal.Core;
-using Vuforia.Internal.Eyewear;
 using Vuforia.Internal.NativeBridge;
-using Vuforia.Internal.ReconstructionFromTarget;
 using Vuforia.Utility.ExtensionMethods;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Exception = System.Exception;
 using Vuforia.Internal.Core;
@@ -334,6 +335,18 @@ namespace Vuforia
             var behaviour = CreateBehaviour<VuMarkBehaviour>(observer, databasePath);
             behaviour.RegisterObserver(observer);
             return behaviour;
+        }
+
+        /// <summary>
+        /// Registers the mesh observer of a cloud area target with the given behaviour. The mesh is
+        /// streamed from the cloud, so no occlusion model path is given. The observer is created
+        /// here, on the main thread, because creating an observer registers it with the engine.
+        /// </summary>
+        internal void CreateRuntimeMeshObserverAsync(AreaTargetObserver areaTargetObserver,
+            RuntimeMeshBehaviour runtimeMeshBehaviour)
+        {
+            var meshObserver = mFactory.CreateMeshObserver((IVuAreaTargetObserver)areaTargetObserver.VuObserver, null);
+            runtimeMeshBehaviour.RegisterObserverAsync(Task.FromResult<IObserver>(meshObserver));
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Vuforia.Internal;
 using Vuforia.Internal.Core;
-using Vuforia.Internal.Input;
 using Vuforia.Internal.Observers;
 using Vuforia.Utility.ExtensionMethods;
 

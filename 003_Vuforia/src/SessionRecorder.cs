@@ -39,7 +39,7 @@ namespace Vuforia
 
             // Any previous recording is destroyed first; if that fails, no new recording is
             // created and the old reference is kept.
-            if (mCurrentRecording?.Destroy() == false)
+            if (mCurrentRecording?.Destroy(false) == false)
             {
                 return RecordingStartError.INTERNAL;
             }
@@ -80,7 +80,7 @@ namespace Vuforia
                 return RecordingStartError.INTERNAL;
             }
 
-            VuRecordingError startResult = (mCurrentRecording.Start());
+            mCurrentRecording.Start(out VuRecordingStartError startResult);
 
             return startResult.ToRecordingStartError();
         }
@@ -105,7 +105,7 @@ namespace Vuforia
                 return RecordingStartError.UNITY_PLAYMODE_NOT_SUPPORTED;
             }
 
-            if (mCurrentRecording?.Destroy() == false)
+            if (mCurrentRecording?.Destroy(false) == false)
             {
                 return RecordingStartError.INTERNAL;
             }
@@ -132,7 +132,7 @@ namespace Vuforia
                 return RecordingStartError.INTERNAL;
             }
 
-            var startStatus = mCurrentRecording.Start();
+            mCurrentRecording.Start(out var startStatus);
             return startStatus.ToRecordingStartError();
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Vuforia.Newtonsoft.Json;
+using Newtonsoft.Json;
 using Vuforia.Internal.Utility;
 
 namespace Vuforia

@@ -1,11 +1,11 @@
 using System;
 using UnityEngine;
 using Debug = Vuforia.Internal.Utility.Log;
-using VuforiaNative = VuEngine;
+using VuforiaNative = Vuforia.VuEngine;
 using Vuforia.Internal.Core;
 using Vuforia.Internal.Utility;
 using Vuforia.Utility.ExtensionMethods;
-using VuforiaConfigurationPlayMode = VuforiaConfiguration.PlayModeConfiguration;
+using VuforiaConfigurationPlayMode = Vuforia.VuforiaConfiguration.PlayModeConfiguration;
 
 namespace Vuforia
 {

@@ -341,6 +341,12 @@ namespace Vuforia
 
         void SetEditorPrefsString(string uniqueName, string value);
 
+        bool IsEditorPrefSet(string uniqueName);
+
+        void SetEditorPrefAsKeyCode(string uniqueName, UnityEngine.KeyCode keyCode);
+
+        void SetEditorPrefsFloat(string uniqueName, float value);
+
         void CopyAndPasteComponentToTarget(UnityEngine.Component component, UnityEngine.GameObject gameObject);
 
         Vuforia.Internal.Simulator.LayerAccessError InsertNewLayerAt(int index, string layerName);

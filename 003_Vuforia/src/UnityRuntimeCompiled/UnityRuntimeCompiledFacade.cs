@@ -62,5 +62,15 @@ namespace Vuforia.UnityRuntimeCompiled
         private readonly IUnityRenderPipeline mUnityRenderPipeline = new NullUnityRenderPipeline();
 
         public IUnityXRBridge UnityXRBridge { get; } = new NullUnityXRBridge();
+
+        /// <summary>
+        /// Without the input system package compiled in, only the legacy input is available.
+        /// </summary>
+        private class NullUnityInputBridge : IUnityInputBridge
+        {
+            public bool IsNewInputSystemEnabled() => false;
+        }
+
+        public IUnityInputBridge UnityInputBridge { get; } = new NullUnityInputBridge();
     }
 }

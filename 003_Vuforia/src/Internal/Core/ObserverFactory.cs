@@ -115,6 +115,37 @@ namespace Vuforia.Internal.Core
         }
 
         /// <summary>
+        /// Generates a new area target observer whose data the cloud service streams, from the
+        /// client credentials and the target id.
+        /// </summary>
+        public AreaTargetObserver CreateAreaTargetObserver(
+            DeviceObserver deviceObserver,
+            string clientId,
+            string clientSecret,
+            string targetId,
+            bool requiresExternalPositions)
+        {
+            var config = new VuAreaTargetCloudConfig
+            {
+                devicePoseObserver = deviceObserver?.DevicePoseObserver,
+                userAuth = clientId,
+                secretAuth = clientSecret,
+                targetId = targetId,
+                requiresExternalPositions = requiresExternalPositions.ToVuBool(),
+                activate = VuBool.False
+            };
+
+            var areaTargetObserver = mVuEngine.CreateAreaTargetObserver(config, out VuAreaTargetCloudCreationError error);
+
+            if (areaTargetObserver == null)
+            {
+                throw new ObserverNotCreatedException<VuAreaTargetCloudCreationError>(error, "AreaTargetObserver");
+            }
+
+            return new AreaTargetObserver(mEngine, areaTargetObserver);
+        }
+
+        /// <summary>
         /// Generates a new cylinder target observer.
         /// </summary>
         /// <param name="dataSetPath"></param>
@@ -695,6 +726,53 @@ namespace Vuforia.Internal.Core
             }
 
             return new ValidationAreaObserver(mEngine, observer);
+        }
+
+        /// <summary>
+        /// Generates a new validation area observer from a template image. The image is copied into
+        /// an RGB24 pixel buffer that is freed once the observer is created.
+        /// </summary>
+        public ValidationAreaObserver CreateValidationAreaObserver(DeviceObserver deviceObserver, Texture2D image,
+            string label, string name)
+        {
+            var convertedTexture = new Texture2D(image.width, image.height, TextureFormat.RGB24, false);
+            convertedTexture.SetPixels(image.GetPixels());
+            convertedTexture.Apply();
+
+            var ptr = IntPtr.Zero;
+            try
+            {
+                var pixelBuffer = NativeToUnityConversionUtil.ConvertTextureToNativePixelBuffer(convertedTexture);
+                ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(pixelBuffer.Length);
+                System.Runtime.InteropServices.Marshal.Copy(pixelBuffer, 0, ptr, pixelBuffer.Length);
+
+                var config = new VuValidationAreaBufferConfig
+                {
+                    devicePoseObserver = deviceObserver?.DevicePoseObserver,
+                    pixelBuffer = ptr,
+                    bufferSize = new VuVector2I(convertedTexture.width, convertedTexture.height),
+                    label = label,
+                    validationAreaName = name,
+                    activate = VuBool.False
+                };
+
+                var observer = mVuEngine.CreateValidationAreaObserver(config, out VuValidationAreaBufferCreationError error);
+                if (observer == null)
+                {
+                    throw new ObserverNotCreatedException<VuValidationAreaBufferCreationError>(error, "ValidationAreaObserver");
+                }
+
+                return new ValidationAreaObserver(mEngine, observer);
+            }
+            finally
+            {
+                if (ptr != IntPtr.Zero)
+                {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+                }
+
+                UnityEngine.Object.DestroyImmediate(convertedTexture);
+            }
         }
 
         /// <summary>

@@ -27,10 +27,16 @@ namespace Vuforia.Internal.Core
         public event Action<ScreenOrientation> OnOrientationChanged;
 
         /// <summary>
+        /// The context of the thread Unity runs the messages on, taken in Awake.
+        /// </summary>
+        public System.Threading.SynchronizationContext UnitySynchronizationContext { get; private set; }
+
+        /// <summary>
         /// Every event is raised through InvokeWithExceptionHandling.
         /// </summary>
         protected virtual void Awake()
         {
+            UnitySynchronizationContext = System.Threading.SynchronizationContext.Current;
             AwakeEvent?.InvokeWithExceptionHandling();
 
             // Editor pause changes go through the same path as application pause; the handler is

@@ -17,8 +17,9 @@ namespace Vuforia.Internal.Core
                 case 2: return VuforiaInitError.PERMISSION_ERROR;
                 case 3: return VuforiaInitError.LICENSE_ERROR;
                 case 4: return VuforiaInitError.INITIALIZATION;
-                case 256: return VuforiaInitError.DRIVER_CONFIG_LOAD_ERROR;
-                case 257: return VuforiaInitError.DRIVER_CONFIG_FEATURE_NOT_SUPPORTED;
+                case 256: return VuforiaInitError.DRIVER_CONFIG_LIBRARY_NOT_FOUND;
+                case 257: return VuforiaInitError.DRIVER_CONFIG_LOAD_ERROR;
+                case 258: return VuforiaInitError.DRIVER_CONFIG_FEATURE_NOT_SUPPORTED;
                 case 512: return VuforiaInitError.LICENSE_CONFIG_MISSING_KEY;
                 case 513: return VuforiaInitError.LICENSE_CONFIG_INVALID_KEY;
                 case 514: return VuforiaInitError.LICENSE_CONFIG_NO_NETWORK_PERMANENT;

@@ -14,7 +14,7 @@ namespace Vuforia.Internal.NativeBridge
         /// Each observation type carries its own status info, so the observation is cast to its
         /// concrete interface before reading it.
         /// </summary>
-        public static StatusInfo ConvertNativeStatusInfoToUnity(IVuObservation observation)
+        public static StatusInfo ConvertNativeStatusInfoToUnity(this IVuObservation observation)
         {
             switch (observation.ObservationType)
             {
@@ -50,7 +50,7 @@ namespace Vuforia.Internal.NativeBridge
         /// Rotation and scale are both read from the same upper 3x3 columns, so the three
         /// extractions must all use the unflipped matrix.
         /// </summary>
-        public static Core.Pose ConvertNativePoseMatrixToUnityPose(VuMatrix44F vuMatrix44F)
+        public static Core.Pose ConvertNativePoseMatrixToUnityPose(this VuMatrix44F vuMatrix44F)
         {
             Matrix4x4 poseMatrix = VuMatrix44FToMatrix4x4(vuMatrix44F);
 
@@ -61,7 +61,7 @@ namespace Vuforia.Internal.NativeBridge
             return new Core.Pose(position, rotation, scale);
         }
 
-        public static VuMatrix44F ConvertUnityPoseToNativePoseMatrix(Core.Pose pose)
+        public static VuMatrix44F ConvertUnityPoseToNativePoseMatrix(this Core.Pose pose)
         {
             Vector3 position = pose.Position;
             // Negating z moves from the native handedness to Unity's; GetTargetPosition applies
@@ -203,7 +203,7 @@ namespace Vuforia.Internal.NativeBridge
         /// LandscapeLeft and applies it on the right of the projection. LandscapeLeft itself gives
         /// the identity.
         /// </summary>
-        public static Matrix4x4 RemoveDeviceOrientationRotation(Matrix4x4 projectionMatrix, ScreenOrientation orientation)
+        public static Matrix4x4 RemoveDeviceOrientationRotation(this Matrix4x4 projectionMatrix, ScreenOrientation orientation)
         {
             float angle = orientation.RotateToOrientation(ScreenOrientation.LandscapeLeft) * Mathf.Deg2Rad;
             Matrix4x4 matrix = Matrix4x4.identity;
@@ -241,7 +241,7 @@ namespace Vuforia.Internal.NativeBridge
         /// Only the center is rotated; the size is kept unchanged, which is exact for the 180
         /// degree turn but swaps the meaning of y and z extents for the 90 degree tilt.
         /// </summary>
-        public static Bounds ConvertNativeAABBToObserverBounds(VuAABB aabb, VuObserverType observerType)
+        public static Bounds ConvertNativeAABBToObserverBounds(this VuAABB aabb, VuObserverType observerType)
         {
             var bounds = ConvertNativeAABBToUnityBounds(aabb);
             var centerPosition = bounds.center;

@@ -1,5 +1,4 @@
 using System;
-using Vuforia.Internal.Core.Utility;
 using Vuforia.Internal.NativeBridge;
 using Vuforia.Utility.ExtensionMethods;
 

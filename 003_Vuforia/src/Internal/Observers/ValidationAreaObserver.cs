@@ -4,7 +4,6 @@ namespace Vuforia.Internal.Observers
     using System;
     using System.Linq;
     using UnityEngine;
-    using Vuforia.NativeBridge;
     using Vuforia.Utility.ExtensionMethods;
     using NativeBridge;
     using Internal.Utility.ExtensionMethods;

@@ -42,7 +42,15 @@ namespace Vuforia.Internal.Rendering
             mIsDirty = true;
         }
 
+        public bool Enabled => isActiveAndEnabled;
+
         public void UpdateVideoBackgroundMesh(Matrix4x4 projectionMatrix, Matrix4x4 vbProjectionMatrix, Vector2 fovRads)
+        {
+            UpdateVideoBackgroundMesh(projectionMatrix, vbProjectionMatrix, fovRads, true);
+        }
+
+        public void UpdateVideoBackgroundMesh(Matrix4x4 projectionMatrix, Matrix4x4 vbProjectionMatrix, Vector2 fovRads,
+            bool rotateToScreenOrientation)
         {
             // Must run first, because PositionVideoMesh reads the data derived here.
             UpdateChangedProjectionMatrix(projectionMatrix);
@@ -55,7 +63,7 @@ namespace Vuforia.Internal.Rendering
                 GetComponent<MeshRenderer>().enabled = true;
             }
 
-            PositionVideoMesh(fovRads);
+            PositionVideoMesh(fovRads, rotateToScreenOrientation);
         }
 
         public Material Material
@@ -148,7 +156,7 @@ namespace Vuforia.Internal.Rendering
             mesh.RecalculateNormals();
         }
 
-        private void PositionVideoMesh(Vector2 fovRads)
+        private void PositionVideoMesh(Vector2 fovRads, bool rotateToScreenOrientation)
         {
             float verticalFoV = mLastUsedProjectionMatrix.VerticalFoV;
             float horizontalFoV = mLastUsedProjectionMatrix.HorizontalFoV;
@@ -162,7 +170,7 @@ namespace Vuforia.Internal.Rendering
             // Reset on every call before the orientation turn, so turns never accumulate.
             // LandscapeLeft keeps the default rotation.
             gameObject.transform.localRotation = DefaultRotationTowardsCamera;
-            ScreenOrientation orientation = VuforiaRuntimeUtilities.ScreenOrientation;
+            ScreenOrientation orientation = rotateToScreenOrientation ? VuforiaRuntimeUtilities.ScreenOrientation : ScreenOrientation.LandscapeLeft;
             if (orientation == ScreenOrientation.Portrait)
             {
                 gameObject.transform.localRotation *= Quaternion.AngleAxis(90f, Vector3.up);

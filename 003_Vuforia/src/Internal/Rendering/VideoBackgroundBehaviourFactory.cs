@@ -6,7 +6,12 @@ namespace Vuforia.Internal.Rendering
     {
         public IVideoBackgroundBehaviour CreateVideoBackgroundBehaviour(Material material)
         {
-            var go = new GameObject("VideoBackground");
+            return CreateVideoBackgroundBehaviour(material, false);
+        }
+
+        public IVideoBackgroundBehaviour CreateVideoBackgroundBehaviour(Material material, bool isOverlay)
+        {
+            var go = new GameObject(isOverlay ? "VideoBackgroundOverlay" : "VideoBackground");
             // AddComponent runs Awake at once, so the mesh is built before the material and parent
             // are set.
             var videoBackgroundBehaviour = go.AddComponent<VideoBackgroundBehaviour>();

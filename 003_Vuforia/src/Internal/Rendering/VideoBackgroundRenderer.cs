@@ -129,6 +129,13 @@ namespace Vuforia.Internal.Rendering
         /// </summary>
         class NullBackgroundBehaviour : IVideoBackgroundBehaviour
         {
+            public bool Enabled => false;
+
+            public void UpdateVideoBackgroundMesh(Matrix4x4 projectionMatrix, Matrix4x4 vbProjectionMatrix,
+                                                  Vector2 fovRads, bool rotateToScreenOrientation)
+            {
+            }
+
             public void SetDirty()
             {
             }

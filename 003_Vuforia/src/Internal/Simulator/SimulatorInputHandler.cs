@@ -7,7 +7,7 @@ namespace Vuforia.Internal.Simulator
 	/// Reads the key bindings once from editor preferences and reports movement, turning and sprint
 	/// input.
 	/// </summary>
-	internal class SimulatorInputHandler
+	internal class SimulatorInputHandler : ISimulatorInputHandler
 	{
 		/// <summary>
 		/// Unity mouse button 1, the right button.

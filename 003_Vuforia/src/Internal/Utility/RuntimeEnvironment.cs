@@ -37,5 +37,13 @@ namespace Vuforia.Internal.Utility
         {
             return mPlatformEvaluator.GetRuntimePlatform();
         }
+
+        /// <summary>
+        /// True when no scriptable render pipeline asset is set in the graphics settings.
+        /// </summary>
+        public bool IsUsingBuiltInRenderPipeline()
+        {
+            return UnityEngine.Rendering.GraphicsSettings.currentRenderPipeline == null;
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace Vuforia.Internal.VuforiaDriver
 
         public UnityDriverUserData CreateDriverData()
         {
-            return null;
+            return UnityDriverUserData.Create(new DriverData());
         }
 
         public void ConfigureDriver(UnityDriverConfig configData, string version = null) { }

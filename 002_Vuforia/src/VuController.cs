@@ -1,0 +1,31 @@
+using System;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// Base of the engine's controllers. A controller is fetched once per engine, cached by
+    /// VuEngine.GetController, and belongs to the engine: it is never destroyed on its own.
+    /// </summary>
+    internal abstract class VuController
+    {
+        #region Fields
+
+        // Engine the controller belongs to
+        protected readonly VuEngine mEngine;
+
+        // Native controller handle, valid as long as the engine
+        protected readonly IntPtr mNativeHandle;
+
+        #endregion
+
+        #region Constructor
+
+        protected VuController(VuEngine engine, IntPtr nativeHandle)
+        {
+            mEngine = engine;
+            mNativeHandle = nativeHandle;
+        }
+
+        #endregion
+    }
+}

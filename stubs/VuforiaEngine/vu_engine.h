@@ -1,0 +1,208 @@
+/*
+ * Stand-in for the native engine library: the types shared by its vu* functions.
+ *
+ * The engine sees nothing: there is no camera, no tracker and no licence server. It keeps what it is
+ * given (configs, observers, controller settings), hands it back, and reports every observer's
+ * target without a pose. Structs marked "as the wrapper" have the layout of the C# Internal structs
+ * of 002_Vuforia/src (x64, Sequential). Every VuResult/VuBool returned is exactly 0 or 1.
+ */
+#ifndef VU_ENGINE_H
+#define VU_ENGINE_H
+
+#include <stdint.h>
+#include <stddef.h>
+#include "cs_gltf.h" /* VuImage, shared with the glTF reader */
+
+#define VU_API __attribute__((visibility("default")))
+
+typedef int32_t VuResult;
+typedef int32_t VuBool;
+#define VU_FAILED 0
+#define VU_SUCCESS 1
+#define VU_FALSE 0
+#define VU_TRUE 1
+
+/* ---- Plain math types, as the wrapper ---- */
+typedef struct { float x, y; } VuVector2F;
+typedef struct { float x, y, z; } VuVector3F;
+typedef struct { float x, y, z, w; } VuVector4F;
+typedef struct { int32_t x, y; } VuVector2I;
+typedef struct { int32_t x, y, z, w; } VuVector4I;
+typedef struct { float m[16]; } VuMatrix44F;
+typedef struct { VuVector3F center, extent; } VuAABB;
+typedef struct { VuVector2F topLeftCorner, bottomRightCorner; } VuRectangle;
+typedef struct { int32_t poseStatus; VuMatrix44F pose; } VuPoseInfo;
+
+extern const VuMatrix44F vuIdentity;
+
+/* VuObserverType (mirrored one for one by VuObservationType). */
+enum
+{
+    VU_IMAGE_TARGET = 1, VU_CYLINDER_TARGET, VU_MULTI_TARGET, VU_VUMARK, VU_MODEL_TARGET = 6, VU_AREA_TARGET,
+    VU_DEVICE_POSE, VU_ANCHOR, VU_CLOUD_IMAGE_TARGET, VU_ILLUMINATION, VU_VALIDATION_AREA = 14, VU_MESH, VU_BARCODE,
+    VU_VIRTUAL_BUTTON
+};
+#define VU_NO_POSE 1
+
+/* ---- Generic list: every vu*List* family is one of these ---- */
+typedef struct VuList
+{
+    int32_t size, cap, elemSize;
+    char* data;
+    char** strings; /* strings owned by the list (names its elements point at) */
+    int32_t nStrings;
+} VuList;
+
+VuList* vuListNew(int32_t elemSize);
+void vuListAdd(VuList* list, const void* elem);
+void vuListRemoveAt(VuList* list, int32_t index);
+void vuListClear(VuList* list);
+void vuListFree(VuList* list);
+const char* vuListKeep(VuList* list, const char* text);
+void* vuListAt(const VuList* list, int32_t index);
+
+/* Create/GetSize/GetElement/Destroy of a list family whose elements are T. */
+#define VU_LIST_FUNCTIONS(Name, T)                                                                          \
+    VU_API VuResult vu##Name##Create(VuList** list)                                                         \
+    {                                                                                                       \
+        if (!list) return VU_FAILED;                                                                        \
+        *list = vuListNew((int32_t)sizeof(T));                                                              \
+        return VU_SUCCESS;                                                                                  \
+    }                                                                                                       \
+    VU_API VuResult vu##Name##GetSize(const VuList* list, int32_t* size)                                    \
+    {                                                                                                       \
+        if (!list || !size) return VU_FAILED;                                                               \
+        *size = list->size;                                                                                 \
+        return VU_SUCCESS;                                                                                  \
+    }                                                                                                       \
+    VU_API VuResult vu##Name##GetElement(const VuList* list, int32_t element, T* value)                     \
+    {                                                                                                       \
+        if (!list || !value || element < 0 || element >= list->size) return VU_FAILED;                     \
+        *value = *(T*)vuListAt(list, element);                                                              \
+        return VU_SUCCESS;                                                                                  \
+    }                                                                                                       \
+    VU_API VuResult vu##Name##Destroy(VuList* list)                                                         \
+    {                                                                                                       \
+        if (!list) return VU_FAILED;                                                                        \
+        vuListFree(list);                                                                                   \
+        return VU_SUCCESS;                                                                                  \
+    }
+
+/* ---- Device databases (vu_database.c) ---- */
+#define VU_NAME_MAX 256
+#define VU_DB_MAX_VALUES 4
+#define VU_DB_MAX_WORDS 8
+
+typedef struct VuDatabaseTarget
+{
+    int32_t type;                  /* VuObserverType of the Kind column */
+    char name[VU_NAME_MAX];
+    float values[VU_DB_MAX_VALUES];
+    int32_t nValues;
+    char words[VU_DB_MAX_WORDS][VU_NAME_MAX]; /* trailing words after the sizes */
+    int32_t nWords;
+} VuDatabaseTarget;
+
+enum { VU_DB_FOUND = 0, VU_DB_LOAD_ERROR = -1, VU_DB_NOT_FOUND = -2, VU_DB_NO_NAME = -3 };
+
+/* Looks up the target `name` of kind `type` in the database file at `path`. */
+int vuDatabaseFind(const char* path, int32_t type, const char* name, VuDatabaseTarget* target);
+/* Reads every target of the file; returns the count, or VU_DB_LOAD_ERROR. visit may be NULL. */
+int vuDatabaseRead(const char* path, void (*visit)(const VuDatabaseTarget*, void*), void* context);
+/* A stable id for a target: a hash of its kind and name, as hex text (32 chars). */
+void vuMakeUniqueId(int32_t type, const char* name, char* out);
+
+/* ---- Observers ---- */
+struct VuEngine;
+
+typedef struct VuAnchor { int32_t id; VuMatrix44F pose; } VuAnchor;
+
+typedef struct VuObserver
+{
+    struct VuEngine* engine;
+    int32_t id, type;
+    VuBool activated;
+    char name[VU_NAME_MAX];     /* target, template or area name */
+    char uniqueId[40];
+    char userData[VU_NAME_MAX]; /* VuMark template user data */
+    char path[VU_NAME_MAX];     /* database, file or mesh path the observer came from */
+    VuVector3F size;            /* image/VuMark: x,y; cylinder: side length, top, bottom; others: x,y,z */
+    VuAABB bbox;
+    VuMatrix44F poseOffset;
+    VuVector2F origin;
+    VuRectangle area;           /* virtual button area */
+    int32_t trackingOptimization, motionHint, trackingMode, sensitivity, detectionMode;
+    VuBool staticMode, requiresExternalPositions, runtimeAppearance;
+    VuVector3F externalPosition;
+    int32_t associatedId;       /* associated/source observer id, 0 when none */
+    void* capture;              /* area target capture behind a capture mesh observer */
+    VuList* guideViews;         /* VuGuideView* (model target) */
+    VuList* states;             /* VuModelTargetState* (model target) */
+    char activeGuideView[VU_NAME_MAX], activeState[VU_NAME_MAX];
+    VuList* anchors;            /* VuAnchor (anchor observer) */
+    VuList* barcodeTypes;       /* int32_t (barcode observer) */
+    VuList* labels;             /* VuValidationAreaLabel* (validation area) */
+    char userAuth[VU_NAME_MAX], secretAuth[VU_NAME_MAX];
+    void (*observationsHandler)(const VuList*, void*);
+    void (*queryErrorHandler)(int32_t, void*);
+    void* clientData;
+} VuObserver;
+
+/* Creates an observer of `type`, registered with the engine, activated as asked. */
+VuObserver* vuObserverNew(struct VuEngine* engine, int32_t type, VuBool activate);
+/* Copies a database entry's name, size and box into the observer. */
+void vuObserverSetTarget(VuObserver* observer, const VuDatabaseTarget* target);
+VuObserver* vuEngineFindObserver(struct VuEngine* engine, int32_t id);
+void vuObserverFree(VuObserver* observer);
+
+/* ---- Observations and states ---- */
+typedef struct VuObservation
+{
+    int32_t type, observerId, anchorId;
+    VuPoseInfo poseInfo;
+    VuObserver target; /* the observer's values when the state was taken (lists not owned) */
+} VuObservation;
+
+typedef struct VuState
+{
+    struct VuEngine* engine;
+    int32_t count;
+    VuObservation* observations;
+} VuState;
+
+/* ---- Config set ---- */
+typedef struct VuEngineConfigSet
+{
+    VuBool hasLicense;
+    char licenseKey[VU_NAME_MAX];
+    char driverName[VU_NAME_MAX];
+    void* driverUserData;
+    VuBool hasFusionProvider;
+    int32_t fusionProvider;
+    VuBool noObservationsWhileNotTracking;
+    int32_t softwareContext;
+    char softwareVersion[64];
+    void (*errorHandler)(int32_t, void*);
+    void* errorClientData;
+} VuEngineConfigSet;
+
+/* ---- Controllers (vu_controllers.c) ---- */
+typedef struct VuControllers VuControllers;
+VuControllers* vuControllersNew(struct VuEngine* engine);
+void vuControllersFree(VuControllers* controllers);
+
+/* ---- Engine ---- */
+typedef struct VuEngine
+{
+    VuEngineConfigSet config;
+    VuBool running;
+    int32_t nextObserverId, nextAnchorId, maxTrackedImages;
+    VuBool modelTargetRecoWhileExtendedTracked;
+    VuList* observers; /* VuObserver* */
+    VuControllers* controllers;
+} VuEngine;
+
+char* vuCopyText(char* out, size_t size, const char* text);
+#define VU_COPY(field, text) vuCopyText((field), sizeof(field), (text))
+
+#endif

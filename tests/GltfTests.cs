@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace Vuforia.Tests
+{
+    /// <summary>
+    /// Reads tests/Data/triangle.gltf through the wrapper's VuCesiumTiles calls, in the order the
+    /// glTF extractor and its primitives use them.
+    /// </summary>
+    public class GltfTests
+    {
+        [Fact]
+        public void LoadsTriangleNodeMatrixAndMaterial()
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf");
+            IntPtr pathString = Marshal.StringToHGlobalAnsi(path);
+            CsResult result = VuCesiumTiles.csScenesLoadFromRawFile(out IntPtr scenes, pathString, CsStorageType.STORAGE_TYPE_ABSOLUTE, out CsErrorCode error);
+            Marshal.FreeHGlobal(pathString);
+            Assert.Equal(CsResult.OK, result);
+            Assert.Equal(CsErrorCode.ERROR_CODE_NONE, error);
+            try
+            {
+                Assert.Equal(CsResult.CS_RESULT_SUCCESS, VuCesiumTiles.csSceneListGetSize(scenes, out int sceneCount));
+                Assert.Equal(1, sceneCount);
+                VuCesiumTiles.csSceneListGetElement(scenes, 0, out IntPtr scene);
+                VuCesiumTiles.csSceneGetName(scene, out IntPtr sceneName);
+                Assert.Equal("Scene", Marshal.PtrToStringAnsi(sceneName));
+
+                VuCesiumTiles.csSceneGetNodeList(scene, out IntPtr nodes);
+                Assert.Equal(CsResult.OK, VuCesiumTiles.csNodeListGetSize(nodes, out int nodeCount));
+                Assert.Equal(1, nodeCount);
+                VuCesiumTiles.csNodeListGetElement(nodes, 0, out IntPtr node);
+                VuCesiumTiles.csNodeGetName(node, out IntPtr nodeName);
+                Assert.Equal("Triangle", Marshal.PtrToStringAnsi(nodeName));
+                Assert.Equal(CsResult.OK, VuCesiumTiles.csNodeGetMatrix(node, out IntPtr matrix));
+                Assert.Equal(CsResult.OK, VuCesiumTiles.csMatrixGetValues(matrix, out IntPtr matrixValues));
+                float[] values = new float[16];
+                Marshal.Copy(matrixValues, values, 0, 16);
+                Assert.Equal(new float[] { 2, 0, 0, 0, 0, 2, 0, 0, 0, 0, 2, 0, 1, 2, 3, 1 }, values);
+
+                VuCesiumTiles.csNodeGetMeshList(node, out IntPtr meshes);
+                VuCesiumTiles.csMeshListGetSize(meshes, out int meshCount);
+                Assert.Equal(1, meshCount);
+                VuCesiumTiles.csMeshListGetElement(meshes, 0, out IntPtr mesh);
+                VuCesiumTiles.csMeshGetVertexCount(mesh, out int vertexCount);
+                Assert.Equal(3, vertexCount);
+
+                // Positions: a VEC3 float attribute, copied into a caller buffer.
+                VuCesiumTiles.csMeshGetAttributeList(mesh, out IntPtr attributes);
+                Assert.Equal(CsResult.OK, VuCesiumTiles.csAttributeListGetElementByName(attributes, CsAttributeName.POSITION, out IntPtr position));
+                Assert.NotEqual(CsResult.OK, VuCesiumTiles.csAttributeListGetElementByName(attributes, CsAttributeName.NORMAL, out _));
+                VuCesiumTiles.csAttributeGetDataType(position, out CsAttributeDataType dataType);
+                VuCesiumTiles.csAttributeGetComponentType(position, out CsAttributeComponentType componentType);
+                Assert.Equal(3, (int)dataType);
+                Assert.Equal(CsAttributeComponentType.FLOAT, componentType);
+                VuCesiumTiles.csAttributeGetAttributeData(position, out IntPtr positionData);
+                float[] positions = new float[vertexCount * (int)dataType];
+                GCHandle pinned = GCHandle.Alloc(positions, GCHandleType.Pinned);
+                result = VuCesiumTiles.csAttributeDataCopyData(positionData, pinned.AddrOfPinnedObject(), positions.Length * sizeof(float));
+                pinned.Free();
+                Assert.Equal(CsResult.OK, result);
+                Assert.Equal(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, positions);
+
+                // Indices: three unsigned shorts.
+                VuCesiumTiles.csMeshGetIndexCount(mesh, out int indexCount);
+                VuCesiumTiles.csMeshGetIndexType(mesh, out CsAttributeComponentType indexType);
+                Assert.Equal(3, indexCount);
+                Assert.Equal(CsAttributeComponentType.UNSIGNED_SHORT, indexType);
+                ushort[] indices = new ushort[indexCount];
+                pinned = GCHandle.Alloc(indices, GCHandleType.Pinned);
+                result = VuCesiumTiles.csMeshCopyIndexData(mesh, pinned.AddrOfPinnedObject(), indices.Length * sizeof(ushort));
+                pinned.Free();
+                Assert.Equal(CsResult.OK, result);
+                Assert.Equal(new ushort[] { 0, 1, 2 }, indices);
+
+                // Material: name and base colour, no texture.
+                Assert.Equal(CsBool.CS_TRUE, VuCesiumTiles.csMeshHasMaterial(mesh));
+                VuCesiumTiles.csMeshGetMaterial(mesh, out IntPtr material);
+                VuCesiumTiles.csMaterialGetName(material, out IntPtr materialName);
+                Assert.Equal("Red", Marshal.PtrToStringAnsi(materialName));
+                VuCesiumTiles.csMaterialGetBaseColorFactor(material, out IntPtr colorValues);
+                float[] color = new float[4];
+                Marshal.Copy(colorValues, color, 0, 4);
+                Assert.Equal(new float[] { 1, 0, 0, 1 }, color);
+                Assert.NotEqual(CsBool.TRUE, VuCesiumTiles.csMaterialHasBaseColorTexture(material));
+            }
+            finally
+            {
+                VuCesiumTiles.csScenesDestroy(scenes);
+            }
+        }
+    }
+}
