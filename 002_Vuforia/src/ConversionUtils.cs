@@ -3,10 +3,10 @@ using System.Text;
 
 namespace Vuforia
 {
-    class ConversionUtils
+    static class ConversionUtils
     {
         // Utility to make sure that the VuBool struct values zero and non-zero are translated to the C# bool values true and false
-        public static bool ToBool(VuBool vuBool)
+        public static bool ToBool(this VuBool vuBool)
         {
             // Compares against False rather than True, so any non-zero native value reads as true,
             // not only the exact True value.
@@ -14,7 +14,7 @@ namespace Vuforia
         }
 
         // Utility to translate a native call result into a C# bool that is true on success
-        public static bool ToBool(VuResult result)
+        public static bool ToBool(this VuResult result)
         {
             return result == VuResult.SUCCESS;
         }

@@ -18,6 +18,7 @@ namespace Vuforia
         float TargetBottomDiameter { get; }
         VuAABB BoundingBox { get; }
         VuTrackingOptimization TrackingOptimization { get; }
+        VuMotionHint MotionHint { get; }
 
         /// <summary>
         /// Each setter returns false on failure and the getters then keep their old value.
@@ -26,5 +27,6 @@ namespace Vuforia
         bool SetTargetTopDiameter(float topDiameter);
         bool SetTargetBottomDiameter(float bottomDiameter);
         bool SetTrackingOptimization(VuTrackingOptimization optimization);
+        bool SetMotionHint(VuMotionHint motionHint);
     }
 }

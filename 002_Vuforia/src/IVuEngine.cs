@@ -84,6 +84,8 @@ namespace Vuforia
 
         IVuMarkObserver CreateVuMarkObserver(VuVuMarkConfig config, out VuVuMarkCreationError error);
 
+        IVuVirtualButtonObserver CreateVirtualButtonObserver(VuVirtualButtonConfig config, out VuVirtualButtonCreationError error);
+
         /// <summary>
         /// Looks up an observer by the Id exposed on IVuObserver.
         /// </summary>

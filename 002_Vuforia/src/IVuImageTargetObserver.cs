@@ -12,11 +12,13 @@ namespace Vuforia
         VuVector2F TargetSize { get; }
         VuAABB BoundingBox { get; }
         VuTrackingOptimization TrackingOptimization { get; }
+        VuMotionHint MotionHint { get; }
 
         /// <summary>
         /// Scales the target size; the result shows in TargetSize and BoundingBox.
         /// </summary>
         bool SetTargetScale(float scale);
         bool SetTrackingOptimization(VuTrackingOptimization optimization);
+        bool SetMotionHint(VuMotionHint motionHint);
     }
 }

@@ -18,6 +18,7 @@ namespace Vuforia
         VuVector2F Origin { get; }
         bool TrackingFromRuntimeAppearance { get; }
         VuTrackingOptimization TrackingOptimization { get; }
+        VuMotionHint MotionHint { get; }
 
         /// <summary>
         /// Scales the template; the result shows in TemplateSize and BoundingBox.
@@ -25,5 +26,6 @@ namespace Vuforia
         bool SetTemplateScale(float scale);
         bool SetTrackingFromRuntimeAppearance(bool enable);
         bool SetTrackingOptimization(VuTrackingOptimization optimization);
+        bool SetMotionHint(VuMotionHint motionHint);
     }
 }

@@ -13,6 +13,7 @@ namespace Vuforia
         VuVector3F TargetSize { get; }
         VuAABB BoundingBox { get; }
         VuTrackingOptimization TrackingOptimization { get; }
+        VuMotionHint MotionHint { get; }
 
         /// <summary>
         /// The guide view names and state names listed here are the valid arguments to the matching
@@ -21,7 +22,7 @@ namespace Vuforia
         IList<IVuGuideView> GuideViews { get; }
         string ActiveGuideViewName { get; }
 
-        IList<VuModelTargetStateInfo> AvailableStates { get; }
+        IList<VuModelTargetStateInfo> States { get; }
         string ActiveStateName { get; }
 
         bool IsAdvanced { get; }
@@ -37,5 +38,8 @@ namespace Vuforia
         /// Returns false on failure.
         /// </summary>
         bool Reset();
+        bool SetMotionHint(VuMotionHint motionHint);
+        VuModelTargetTrackingMode TrackingMode { get; }
+        bool SetTrackingMode(VuModelTargetTrackingMode trackingMode);
     }
 }

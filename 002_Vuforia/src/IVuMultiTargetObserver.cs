@@ -12,7 +12,9 @@ namespace Vuforia
         VuVector3F TargetSize { get; }
         VuAABB BoundingBox { get; }
         VuTrackingOptimization TrackingOptimization { get; }
+        VuMotionHint MotionHint { get; }
 
         bool SetTrackingOptimization(VuTrackingOptimization optimization);
+        bool SetMotionHint(VuMotionHint motionHint);
     }
 }

@@ -12,5 +12,11 @@ namespace Vuforia
         Nullable<VuFusionProviderPlatformType> FusionProviderPlatformType { get; }
 
         bool SetViewOrientation(VuViewOrientation orientation);
+
+        /// <summary>
+        /// Holographic devices only: the app's coordinate system, given directly or as an IUnknown.
+        /// </summary>
+        bool SetHolographicAppCoordinateSystem(IntPtr appSpecifiedCS);
+        bool SetHolographicAppCoordinateSystemFromIUnknown(IntPtr appSpecifiedCSIUnknown);
     }
 }

@@ -14,8 +14,9 @@ namespace Vuforia
         /// <summary>
         /// Offset from the associated observer's frame to this area.
         /// </summary>
-        VuMatrix44F OffsetToAssociatedObserver { get; }
+        VuMatrix44F PoseOffset { get; }
         bool IsClassifierTrained { get; }
+        VuValidationAreaTrainingStatus TrainingStatus { get; }
         IList<IVuValidationAreaLabel> AvailableLabels { get; }
 
         /// <summary>

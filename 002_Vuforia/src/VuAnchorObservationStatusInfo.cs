@@ -7,6 +7,7 @@ namespace Vuforia
     {
         NORMAL = 1,
         NOT_OBSERVED = 2,
-        RELOCALIZING = 3
+        RELOCALIZING = 3,
+        Normal = NORMAL
     }
 }

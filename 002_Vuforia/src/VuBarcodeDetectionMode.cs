@@ -6,6 +6,7 @@ namespace Vuforia
     internal enum VuBarcodeDetectionMode
     {
         SINGLE = 1,
-        MULTIPLE = 2
+        MULTIPLE = 2,
+        MULTI = MULTIPLE
     }
 }

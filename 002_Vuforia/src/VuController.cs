@@ -10,9 +10,6 @@ namespace Vuforia
     {
         #region Fields
 
-        // Engine the controller belongs to
-        protected readonly VuEngine mEngine;
-
         // Native controller handle, valid as long as the engine
         protected readonly IntPtr mNativeHandle;
 
@@ -20,9 +17,11 @@ namespace Vuforia
 
         #region Constructor
 
+        /// <summary>
+        /// The handle is valid as long as the given engine; the controller keeps no other state.
+        /// </summary>
         protected VuController(VuEngine engine, IntPtr nativeHandle)
         {
-            mEngine = engine;
             mNativeHandle = nativeHandle;
         }
 

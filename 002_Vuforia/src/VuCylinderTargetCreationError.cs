@@ -20,6 +20,8 @@ namespace Vuforia
 
         INVALID_SCALE,
 
-        DATABASE_XML_REQUIRED
+        DATABASE_XML_REQUIRED,
+
+        MEMORY_ALLOCATION_ERROR = 8
     }
 }

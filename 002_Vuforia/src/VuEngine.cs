@@ -635,6 +635,17 @@ namespace Vuforia
         }
 
         /// <summary>
+        /// Create virtual button observer on an area of an image target
+        /// </summary>
+        /// <param name="config">Configuration for virtual button observer</param>
+        /// <param name="error">Out parameter to get error code when virtual button observer is failed to create.</param>
+        /// <returns>Virtual button observer object that reports whether the button area is covered.</returns>
+        public IVuVirtualButtonObserver CreateVirtualButtonObserver(VuVirtualButtonConfig config, out VuVirtualButtonCreationError error)
+        {
+            return VuVirtualButtonObserver.Create(this, config, out error);
+        }
+
+        /// <summary>
         /// Access observer instance using ID of the observer
         /// </summary>
         /// <param name="id">Observer identification</param>

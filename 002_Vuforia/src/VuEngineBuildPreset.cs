@@ -7,6 +7,8 @@ namespace Vuforia
     {
         PRIVATE = 1,
 
-        PUBLIC
+        PUBLIC,
+
+        VU_ENGINE_BUILD_PRESET_PUBLIC = PUBLIC
     }
 }

@@ -7,7 +7,7 @@ namespace Vuforia
     /// List of hit-test results; each native element is a pointer that gets wrapped as a managed
     /// VuHitTest.
     /// </summary>
-    internal class VuHitTestList : VuGenericTypedList<VuHitTest, IntPtr>
+    internal class VuHitTestList : VuGenericTypedList<VuHitTest, IntPtr>, IVuHitTestResults
     {
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
         private static extern VuResult vuHitTestListCreate(out IntPtr listHandle);
@@ -41,5 +41,7 @@ namespace Vuforia
         {
             return new VuHitTest(nativeElement);
         }
+
+        IVuHitTest IVuHitTestResults.this[int index] => this[index];
     }
 }

@@ -55,7 +55,9 @@ namespace Vuforia
 
         INVALID_SCALE,
 
-        DATABASE_XML_REQUIRED
+        DATABASE_XML_REQUIRED,
+
+        MEMORY_ALLOCATION_ERROR = 8
     }
 
     /// <summary>

@@ -8,10 +8,9 @@ namespace Vuforia
     /// </summary>
     internal struct VuLibraryVersionInfo
     {
-        public int major;
-        public int minor;
-        public int patch;
-        public int build;
+        /// <summary>
+        /// Full version text as the library reports it, "major.minor.patch" first.
+        /// </summary>
         public string versionString;
 
         /// <summary>
@@ -29,16 +28,12 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Copies the native values; the string is copied into managed memory.
+        /// The string is copied into managed memory.
         /// </summary>
         internal static VuLibraryVersionInfo Create(Internal nativeInfo)
         {
             return new VuLibraryVersionInfo
             {
-                major = nativeInfo.major,
-                minor = nativeInfo.minor,
-                patch = nativeInfo.patch,
-                build = nativeInfo.build,
                 versionString = Marshal.PtrToStringAnsi(nativeInfo.versionString)
             };
         }

@@ -20,5 +20,7 @@ namespace Vuforia
         INVALID_SCALE,
 
         INVALID_GUIDE_VIEW_NAME,
+
+        MEMORY_ALLOCATION_ERROR = 8
     }
 }

@@ -17,6 +17,8 @@ namespace Vuforia
 
         TARGET_NOT_FOUND,
 
-        ASSEMBLY_ERROR
+        ASSEMBLY_ERROR,
+
+        MEMORY_ALLOCATION_ERROR = 7
     }
 }

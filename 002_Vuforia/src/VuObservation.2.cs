@@ -11,12 +11,22 @@ namespace Vuforia
 
         TRACKED,
 
-        EXTENDED_TRACKED
+        EXTENDED_TRACKED,
+
+        NoPose = NO_POSE,
+        Tracked = TRACKED,
+        VU_OBSERVATION_POSE_NO_POSE = NO_POSE,
+        VU_OBSERVATION_POSE_LIMITED = LIMITED,
+        VU_OBSERVATION_POSE_TRACKED = TRACKED,
+        VU_OBSERVATION_POSE_EXTENDED_TRACKED = EXTENDED_TRACKED,
+
+        UNKNOWN = NO_POSE
     }
 
     /// <summary>
     /// There are gaps in the values. 5 is skipped before MODEL_TARGET, and 12 and 13 are skipped
-    /// before VALIDATION_AREA, so BARCODE is 16.
+    /// before VALIDATION_AREA, so BARCODE is 16; MARKER_GROUP (12) and VIRTUAL_BUTTON (13) are
+    /// declared last.
     /// </summary>
     enum VuObservationType
     {
@@ -44,7 +54,30 @@ namespace Vuforia
 
         MESH,
 
-        BARCODE
+        BARCODE,
+
+        Anchor = ANCHOR,
+        AnchorType = ANCHOR,
+        AreaTarget = AREA_TARGET,
+        CloudImageTarget = CLOUD_IMAGE_TARGET,
+        CylinderTarget = CYLINDER_TARGET,
+        DevicePose = DEVICE_POSE,
+        ImageTarget = IMAGE_TARGET,
+        ModelTarget = MODEL_TARGET,
+        MultiTarget = MULTI_TARGET,
+        VuMark = VUMARK,
+        VU_OBSERVATION_TYPE_ANCHOR = ANCHOR,
+        VU_OBSERVATION_TYPE_AREA_TARGET = AREA_TARGET,
+        VU_OBSERVATION_TYPE_CYLINDER_TARGET = CYLINDER_TARGET,
+        VU_OBSERVATION_TYPE_DEVICE_POSE = DEVICE_POSE,
+        VU_OBSERVATION_TYPE_IMAGE_TARGET = IMAGE_TARGET,
+        VU_OBSERVATION_TYPE_MARK = VUMARK,
+        VU_OBSERVATION_TYPE_MODEL_TARGET = MODEL_TARGET,
+        VU_OBSERVATION_TYPE_MULTI_TARGET = MULTI_TARGET,
+
+        MARKER_GROUP = 12,
+        VIRTUAL_BUTTON = 13,
+        VU_OBSERVATION_TYPE_MARKER_GROUP = MARKER_GROUP
     }
 
     /// <summary>
@@ -77,7 +110,15 @@ namespace Vuforia
 
         MESH,
 
-        BARCODE
+        BARCODE,
+
+        AnchorObserver = ANCHOR,
+        VU_OBSERVER_TYPE_ANCHOR = ANCHOR,
+        VU_OBSERVER_TYPE_AREA_TARGET = AREA_TARGET,
+        VU_OBSERVER_TYPE_DEVICE_POSE = DEVICE_POSE,
+        VU_OBSERVER_TYPE_MODEL_TARGET = MODEL_TARGET,
+
+        VIRTUAL_BUTTON = 13
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Vuforia
 {
@@ -13,7 +14,10 @@ namespace Vuforia
 
         AUTOSTART_FAILED,
 
-        FORMAT_NOT_SUPPORTED
+        FORMAT_NOT_SUPPORTED,
+
+        NO_ERROR = NONE,
+        UNSUPPORTED_DATA_FLAGS = DATA_FLAGS_NOT_SUPPORTED
     }
 
     /// <summary>
@@ -35,7 +39,13 @@ namespace Vuforia
 
         DEPTH = 0x20,
 
-        MESH = 0x40
+        MESH = 0x40,
+
+        VU_RECORDING_DATA_FLAGS_VIDEO = VIDEO,
+        VU_RECORDING_DATA_FLAGS_CAMERA_METADATA = CAMERA_METADATA,
+        VU_RECORDING_DATA_FLAGS_SENSORS = SENSORS,
+        VU_RECORDING_DATA_FLAGS_DEVICE_POSE = DEVICE_POSE,
+        VU_RECORDING_DATA_FLAGS_AUDIO = AUDIO
     }
 
     /// <summary>
@@ -93,7 +103,17 @@ namespace Vuforia
 
         DATA_SOURCE,
 
-        INSUFFICIENT_FREE_SPACE
+        INSUFFICIENT_FREE_SPACE,
+
+        VU_RECORDING_START_ERROR_NONE = NONE,
+        VU_RECORDING_START_ERROR_INTERNAL = INTERNAL,
+        VU_RECORDING_START_ERROR_ANOTHER_RECORDING_RUNNING = ANOTHER_RECORDING_RUNNING,
+        VU_RECORDING_START_ERROR_ENGINE_NOT_RUNNING = ENGINE_NOT_RUNNING,
+        VU_RECORDING_START_ERROR_INVALID_STATUS = INVALID_STATUS,
+        VU_RECORDING_START_ERROR_FILE_CREATION = FILE_CREATION,
+        VU_RECORDING_START_ERROR_UNKNOWN_ORIENTATION = UNKNOWN_ORIENTATION,
+        VU_RECORDING_START_ERROR_DATA_SOURCE = DATA_SOURCE,
+        VU_RECORDING_START_ERROR_INSUFFICIENT_FREE_SPACE = INSUFFICIENT_FREE_SPACE
     }
 
     /// <summary>
@@ -105,7 +125,9 @@ namespace Vuforia
 
         RUNNING,
 
-        STOPPED
+        STOPPED,
+
+        CLOSED = STOPPED
     }
 
     /// <summary>
@@ -124,7 +146,14 @@ namespace Vuforia
 
         ERROR_DATA_SOURCE,
 
-        ERROR_INSUFFICIENT_FREE_SPACE
+        ERROR_INSUFFICIENT_FREE_SPACE,
+
+        VU_RECORDING_STATUS_INFO_NORMAL = NORMAL,
+        VU_RECORDING_STATUS_INFO_SUCCESS = SUCCESS,
+        VU_RECORDING_STATUS_INFO_ERROR_INTERNAL = ERROR_INTERNAL,
+        VU_RECORDING_STATUS_INFO_ERROR_ORIENTATION_CHANGED = ERROR_ORIENTATION_CHANGED,
+        VU_RECORDING_STATUS_INFO_ERROR_DATA_SOURCE = ERROR_DATA_SOURCE,
+        VU_RECORDING_STATUS_INFO_ERROR_INSUFFICIENT_FREE_SPACE = ERROR_INSUFFICIENT_FREE_SPACE
     }
 
     /// <summary>
@@ -135,5 +164,95 @@ namespace Vuforia
         HIGH = 1,
 
         MEDIUM
+    }
+
+    /// <summary>
+    /// A session recording created by the session recorder controller. The native recording
+    /// lives until Destroy.
+    /// </summary>
+    internal class VuRecording : IVuRecording
+    {
+        #region Fields
+
+        private IntPtr mNativeHandle;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Folder or file the recording writes to.
+        /// </summary>
+        public string Path => ValueAccessUtils.GetStringValue(mNativeHandle, vuRecordingGetPath);
+
+        public VuRecordingStatus Status => ValueAccessUtils.GetEnumValue<VuRecordingStatus>(mNativeHandle, vuRecordingGetStatus);
+
+        public VuRecordingStatusInfo StatusInfo =>
+            ValueAccessUtils.GetEnumValue<VuRecordingStatusInfo>(mNativeHandle, vuRecordingGetStatusInfo);
+
+        #endregion
+
+        #region Constructor
+
+        internal VuRecording(IntPtr nativeHandle)
+        {
+            mNativeHandle = nativeHandle;
+        }
+
+        #endregion
+
+        #region Public methods
+
+        public bool Start(out VuRecordingStartError error)
+        {
+            if (vuRecordingStart(mNativeHandle, out error) == VuResult.SUCCESS)
+            {
+                error = VuRecordingStartError.NONE;
+                return true;
+            }
+
+            return false;
+        }
+
+        public bool Stop()
+        {
+            return ConversionUtils.ToBool(vuRecordingStop(mNativeHandle));
+        }
+
+        /// <summary>
+        /// No other member may be used once this succeeds.
+        /// </summary>
+        public bool Destroy(bool deleteData)
+        {
+            if (vuRecordingDestroy(mNativeHandle, ConversionUtils.ToVuBool(deleteData)) != VuResult.SUCCESS)
+                return false;
+
+            mNativeHandle = IntPtr.Zero;
+            return true;
+        }
+
+        #endregion
+
+        #region Native functions
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingStart(IntPtr recordingHandle, out VuRecordingStartError error);
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingStop(IntPtr recordingHandle);
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingDestroy(IntPtr recordingHandle, VuBool deleteData);
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingGetPath(IntPtr recordingHandle, out IntPtr path);
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingGetStatus(IntPtr recordingHandle, out VuRecordingStatus status);
+
+        [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
+        private static extern VuResult vuRecordingGetStatusInfo(IntPtr recordingHandle, out VuRecordingStatusInfo statusInfo);
+
+        #endregion
     }
 }

@@ -6,6 +6,8 @@ namespace Vuforia
         /// <summary>
         /// FAILED is zero, so a default-initialized VuResult reads as failure, never success.
         /// </summary>
-        SUCCESS
+        SUCCESS,
+        Failed = FAILED,
+        FAIL_GENERAL = FAILED
     }
 }

@@ -12,6 +12,7 @@ namespace Vuforia
         INVALID_TARGET_NAME,
         TARGET_NOT_FOUND,
         INVALID_SCALE,
-        DATABASE_XML_REQUIRED
+        DATABASE_XML_REQUIRED,
+        MEMORY_ALLOCATION_ERROR = 8
     }
 }

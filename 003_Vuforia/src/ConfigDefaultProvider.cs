@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Vuforia
@@ -20,6 +21,39 @@ namespace Vuforia
         const int DEFAULT_NUM_DIVISIONS = 2;
 
         public int DefaultNumDivisions => DEFAULT_NUM_DIVISIONS;
+
+        /// <summary>
+        /// The simulator's default key bindings, by the name of their editor preference.
+        /// </summary>
+        public Dictionary<string, KeyCode> KeyBindingEditorPrefs { get; } = new Dictionary<string, KeyCode>
+        {
+            ["Vuforia Move Forward Button"] = KeyCode.W,
+            ["Vuforia Move Backwards Button"] = KeyCode.S,
+            ["Vuforia Move Right Button"] = KeyCode.D,
+            ["Vuforia Move Left Button"] = KeyCode.A,
+            ["Vuforia Move Upwards Button"] = KeyCode.E,
+            ["Vuforia Move Downwards Button"] = KeyCode.Q,
+            ["Vuforia Accelerated Moving Button"] = KeyCode.LeftShift
+        };
+
+        /// <summary>
+        /// The simulator's default detection distance (meters), movement speed (meters per second)
+        /// and turn speed (degrees per unit of mouse movement).
+        /// </summary>
+        public Dictionary<string, float> FloatEditorPrefs { get; } = new Dictionary<string, float>
+        {
+            ["Vuforia Detection Distance"] = 5f,
+            ["Vuforia Simulation Movement Speed"] = 2f,
+            ["Vuforia Simulation Turn Speed"] = 3f
+        };
+
+        /// <summary>
+        /// The register of the render pipeline in use, from Resources.
+        /// </summary>
+        public VuforiaRuntimeResourcesRegister GetDefaultRuntimeResourcesRegister()
+        {
+            return VuforiaRuntimeResourcesRegister.SourceRegister;
+        }
 
         public Shader GetDefaultVideoBackgroundShader()
         {

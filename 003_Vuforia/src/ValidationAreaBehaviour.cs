@@ -86,7 +86,7 @@ namespace Vuforia
             RegisterObserver(observer);
         }
 
-        private void OnValidationInfoUpdate(VuValidationAreaObservationValidationInfo info)
+        private void OnValidationInfoUpdate(VuValidationAreaObservationStatusInfo statusInfo, VuValidationAreaObservationValidationInfo info)
         {
             OnValidationInfoUpdateReceived?.Invoke(this, info.ToValidationInfo());
         }

@@ -43,15 +43,15 @@ namespace Vuforia
             UpdatePreview();
         }
 
-        internal override GameObject CreateTargetRepresentation()
+        internal override void CreateTargetRepresentation()
         {
-            // When the register has no outline prefab, the method logs a warning and returns null
-            // so that callers can skip the representation.
+            // When the register has no outline prefab, the method logs a warning and creates no
+            // representation.
             GameObject prefab = VuforiaConfiguration.Instance.RuntimeResources.Register.ValidationAreaOutlineMarkerPrefab;
             if (prefab == null)
             {
                 Debug.LogWarning("Couldn't create a target representation for the target [" + mCastedBehaviour.TargetName + "] in dataset [" + mCastedBehaviour.DataSetName + "].");
-                return null;
+                return;
             }
 
             GameObject targetRepresentation = Instantiate(prefab, gameObject.transform);
@@ -61,8 +61,6 @@ namespace Vuforia
             // Position and rotation are reset so the marker sits on the target origin, and then it
             // is scaled to the default area size.
             targetRepresentation.transform.localScale = sDefaultAreaSize;
-
-            return targetRepresentation;
         }
 
         protected override void CreatePreview()

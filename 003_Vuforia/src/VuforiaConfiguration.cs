@@ -288,7 +288,8 @@ namespace Vuforia
 
         /// <summary>
         /// Loads the configuration asset from Resources, or makes one with the default settings
-        /// when the application has none, and fills the shaders and values left empty.
+        /// when the application has none, and fills the shaders, values and, in play mode, the
+        /// simulator's editor preferences left empty.
         /// </summary>
         public static VuforiaConfiguration Load()
         {
@@ -298,7 +299,15 @@ namespace Vuforia
                 configuration = CreateInstance<VuforiaConfiguration>();
             }
 
-            new DefaultConfigValidator(configuration, new ConfigDefaultProvider()).ValidateAll();
+            var defaultProvider = new ConfigDefaultProvider();
+            new DefaultConfigValidator(configuration, defaultProvider).ValidateAll();
+            // The simulator reads its key bindings and speeds from editor preferences; those not
+            // set get their defaults.
+            if (VuforiaRuntimeUtilities.IsPlayMode())
+            {
+                new SimulatorEditorPrefsProperty(configuration, defaultProvider).Validate();
+            }
+
             return configuration;
         }
 

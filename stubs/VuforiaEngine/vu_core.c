@@ -271,11 +271,11 @@ VU_API VuResult vuEngineGetBuildPreset(int32_t* preset)
     return VU_SUCCESS;
 }
 
-typedef struct { int32_t major, minor, patch, build; const char* versionString; char padding[8]; } VuLibraryVersionInfo;
+typedef struct { int32_t major, minor, patch, build; const char* versionString; } VuLibraryVersionInfo;
 
 VU_API VuLibraryVersionInfo vuEngineGetLibraryVersionInfo(void)
 {
-    VuLibraryVersionInfo info = { 0, 1, 0, 0, "0.1.0 (stand-in)", { 0 } };
+    VuLibraryVersionInfo info = { 0, 1, 0, 0, "0.1.0 (stand-in)" };
     return info;
 }
 

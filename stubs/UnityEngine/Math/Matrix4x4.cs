@@ -167,16 +167,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Transforms a direction: rotation and scale, no translation.
-        /// </summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                               m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                               m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        /// <summary>
         /// Translation * rotation * scale: scales first, then rotates, then moves to pos.
         /// </summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)

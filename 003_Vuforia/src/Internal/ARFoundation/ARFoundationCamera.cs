@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using Vuforia.ARFoundation;
 using Vuforia.Internal.Core;
@@ -16,7 +17,7 @@ namespace Vuforia.Internal.ARFoundation
     internal class ARFoundationCamera : IExternalCamera
     {
         /// <summary>
-        /// Seconds the session has to deliver its camera.
+        /// Seconds the session has to become available and deliver its camera.
         /// </summary>
         const float CAMERA_READY_TIMEOUT = 10f;
 
@@ -43,14 +44,19 @@ namespace Vuforia.Internal.ARFoundation
         /// </summary>
         public bool Init(Func<bool> initOnCameraReady)
         {
-            mFacade.Init();
-
             var runnerObject = new GameObject("ARFoundationCamera") { hideFlags = HideFlags.HideAndDontSave };
             UnityEngine.Object.DontDestroyOnLoad(runnerObject);
             mCoroutineRunner = runnerObject.AddComponent<VuforiaCoroutineUtility>();
-            mCoroutineRunner.StartCoroutineWithTimeout(mFacade.WaitForCameraReady(), CAMERA_READY_TIMEOUT,
+            mCoroutineRunner.StartCoroutineWithTimeout(StartSession(), CAMERA_READY_TIMEOUT,
                 timedOut => OnCameraReady(timedOut, initOnCameraReady));
             return true;
+        }
+
+        IEnumerator StartSession()
+        {
+            yield return mFacade.CheckAvailability();
+            mFacade.Init();
+            yield return mFacade.WaitForCameraReady();
         }
 
         void OnCameraReady(bool timedOut, Func<bool> initOnCameraReady)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Vuforia.Internal.Utility;
+using Vuforia.Internal.Utility.ExtensionMethods;
 using Vuforia.Utility.ExtensionMethods;
 
 namespace Vuforia.Internal.Core
@@ -42,15 +43,18 @@ namespace Vuforia.Internal.Core
         public ICameraConfiguration CameraConfiguration => mCameraConfiguration;
 
         /// <summary>
-        /// The camera of the VuforiaBehaviour, looked up again when it has been destroyed.
+        /// The camera of the VuforiaBehaviour, or the main camera in a scene without one; looked
+        /// up again when it has been destroyed.
         /// </summary>
         public Camera ARCamera
         {
             get
             {
-                if (mARCamera == null && VuforiaBehaviour.Instance != null)
+                if (mARCamera == null)
                 {
-                    mARCamera = VuforiaBehaviour.Instance.GetComponent<Camera>();
+                    mARCamera = VuforiaBehaviour.Instance != null
+                        ? VuforiaBehaviour.Instance.GetComponent<Camera>()
+                        : Camera.main;
                 }
 
                 return mARCamera;

@@ -18,7 +18,7 @@ namespace Vuforia.Internal.Observers
         private ASingleTargetObserver mAssociatedObserver;
         public string Name => ((IVuValidationAreaObserver)VuObserver).AreaName;
 
-        public Vector2 Size => mValidationAreaObserver.AreaSize.ToVector2();
+        public Vector3 Size => mValidationAreaObserver.AreaSize.ToVector3();
 
         public VuValidationAreaTrainingStatus TrainingStatus => mValidationAreaObserver.TrainingStatus;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Vuforia.Internal.Core;
+using Pose = Vuforia.Internal.Core.Pose;
 
 namespace Vuforia.Internal.Utility.ExtensionMethods
 {
