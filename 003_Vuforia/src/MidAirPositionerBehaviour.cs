@@ -73,7 +73,7 @@ namespace Vuforia
                 MidAirIndicator = new GameObject("InvisibleIndicator");
             }
             else if (MidAirIndicator != null
-                     && MidAirIndicator.IsPrefab())
+                     && VuforiaRuntimeUtilities.IsPrefab(MidAirIndicator))
             {
                 // A prefab asset cannot be parented into the scene, so a copy is used.
                 MidAirIndicator = Instantiate(MidAirIndicator);

@@ -79,7 +79,7 @@ namespace Vuforia
                 occlusionModelPath : 
                 GetFullPathToOcclusionMeshFromAppResource(datasetName, occlusionModelPath);
 
-            return observerFactory.CreateMeshObserver(areaTargetObserver, fullPath);
+            return observerFactory.CreateMeshObserver((IVuAreaTargetObserver)areaTargetObserver.VuObserver, fullPath);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@
  * the wrapper's VuCesiumTiles imports and the code calls).
  * It reads a .gltf (JSON, with data-URI or external buffers) or a .glb file with json-c, and hands
  * out its scenes, nodes (with their 16-float column-major matrix), meshes (one per glTF primitive),
- * vertex attributes, indices, materials, textures, samplers and images (PNG, decoded in cs_png.c).
+ * vertex attributes, indices, materials, textures, samplers and images (PNG, decoded in cs_png.c with libpng).
  * A tiles handle is a dataset folder; scenes load from it by a path inside it.
  * Everything a scenes handle hands out lives until csScenesDestroy.
  */
@@ -781,7 +781,7 @@ int32_t csAttributeDataCopyData(void* data, void* buffer, int32_t bufferSize)
     return data ? copyBytes(((CsAttributeData*)data)->bytes, ((CsAttributeData*)data)->size, buffer, bufferSize) : CS_FAILURE;
 }
 
-/* Decodes the image on first request; it fails for images other than the PNGs cs_png.c reads. */
+/* Decodes the image on first request; it fails for images other than PNGs. */
 int32_t csTextureSourceGetImage(void* textureSource, VuImage** image)
 {
     CsTextureSource* source = textureSource;
