@@ -55,7 +55,7 @@ namespace Vuforia
         internal Intrinsics(IVuCameraIntrinsics vuCameraIntrinsics)
         {
             Size = Internal.Utility.ExtensionMethods.MathExtensions.ToVector2(vuCameraIntrinsics.Size);
-            DistortionMode = vuCameraIntrinsics.DistortionMode;
+            DistortionMode = (DistortionMode)vuCameraIntrinsics.DistortionMode;
             FocalLength = Internal.Utility.ExtensionMethods.MathExtensions.ToVector2(vuCameraIntrinsics.FocalLength);
             PrincipalPoint = Internal.Utility.ExtensionMethods.MathExtensions.ToVector2(vuCameraIntrinsics.PrincipalPoint);
             FieldOfViewInDeg = Internal.Utility.ExtensionMethods.MathExtensions.ToVector2(vuCameraIntrinsics.GetCameraIntrinsicsGetFov());

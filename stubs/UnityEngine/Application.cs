@@ -65,6 +65,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => Player.DeviceModel;
+
+        public static bool supportsGeometryShaders => Player.SupportsGeometryShaders;
     }
 
     public static class SleepTimeout

@@ -14,6 +14,8 @@ namespace UnityEngine
     {
         readonly Dictionary<CameraEvent, List<CommandBuffer>> mCommandBuffers =
             new Dictionary<CameraEvent, List<CommandBuffer>>();
+        Matrix4x4 mProjectionMatrix;
+        bool mHasCustomProjection;
 
         #region PROPERTIES
 
@@ -55,10 +57,23 @@ namespace UnityEngine
         public int pixelHeight => Player.ScreenHeight;
 
         /// <summary>
-        /// The perspective projection of fieldOfView, the screen's aspect and the clip planes.
+        /// The perspective projection of fieldOfView, the screen's aspect and the clip planes, until
+        /// a matrix is set: that one is kept instead.
         /// </summary>
-        public Matrix4x4 projectionMatrix =>
-            Matrix4x4.Perspective(fieldOfView, pixelWidth / (float)pixelHeight, nearClipPlane, farClipPlane);
+        public Matrix4x4 projectionMatrix
+        {
+            get
+            {
+                return mHasCustomProjection
+                    ? mProjectionMatrix
+                    : Matrix4x4.Perspective(fieldOfView, pixelWidth / (float)pixelHeight, nearClipPlane, farClipPlane);
+            }
+            set
+            {
+                mProjectionMatrix = value;
+                mHasCustomProjection = true;
+            }
+        }
 
         /// <summary>
         /// World to camera space, where the camera looks down -z (the Transform's scale is left out).

@@ -6,10 +6,12 @@
  * empty key gives LICENSE_CONFIG_MISSING_KEY (512), any other LICENSE_CONFIG_INVALID_KEY (513).
  * A set that holds no licence config creates an engine. Each state taken from a running engine
  * holds one observation per activated observer that follows a declared target (image, cylinder,
- * multi, model, area targets, validation areas, device pose, illumination, meshes) and one per
- * anchor, all with NO_POSE and an identity pose; VuMark, barcode and cloud observers report only
- * what they find, and the stand-in finds nothing. No driver posts camera frames, so no state holds one.
+ * multi, model, area targets, validation areas, virtual buttons, device pose, meshes) and one per
+ * anchor, all with NO_POSE and an identity pose; VuMark, barcode, cloud and illumination observers
+ * report only what the camera shows, and the stand-in sees nothing. No driver posts camera frames
+ * into the stand-in, so no state holds a frame, images, intrinsics or a render state.
  */
+#include <math.h>
 #include <stdlib.h>
 #include <string.h>
 #include "vu_engine.h"
@@ -111,34 +113,32 @@ typedef struct
 typedef struct { int32_t softwareContextType; const char* softwareVersion; } VuSoftwareContextConfig;
 typedef struct { void (*errorHandler)(int32_t, void*); void* clientData; } VuErrorHandlerConfig;
 
-/* A repeated add of the same kind replaces the earlier config. */
+/* A repeated add of the same kind replaces the earlier config. The stand-in loads no driver (the
+ * driver library and its data are not used), needs no calibration or software context, and meets
+ * none of the errors an error handler would hear of: those configs are checked and accepted. */
 VU_API VuResult vuEngineConfigSetAddLicenseConfig(VuEngineConfigSet* set, const VuLicenseConfig* config)
 {
     if (!set || !config) return VU_FAILED;
     set->hasLicense = VU_TRUE;
-    VU_COPY(set->licenseKey, config->key);
+    set->hasLicenseKey = config->key && *config->key ? VU_TRUE : VU_FALSE;
     return VU_SUCCESS;
 }
 
 VU_API VuResult vuEngineConfigSetAddDriverConfig(VuEngineConfigSet* set, const VuDriverConfig* config)
 {
-    if (!set || !config || !config->driverName || !*config->driverName) return VU_FAILED;
-    VU_COPY(set->driverName, config->driverName);
-    set->driverUserData = config->userData;
-    return VU_SUCCESS;
+    return set && config && config->driverName && *config->driverName ? VU_SUCCESS : VU_FAILED;
 }
 
 VU_API VuResult vuEngineConfigSetAddFusionProviderConfig(VuEngineConfigSet* set, const VuFusionProviderConfig* config)
 {
     if (!set || !config) return VU_FAILED;
-    set->hasFusionProvider = VU_TRUE;
-    set->fusionProvider = config->usePlatformFusionProvider;
+    set->usePlatformFusionProvider = config->usePlatformFusionProvider ? VU_TRUE : VU_FALSE;
     return VU_SUCCESS;
 }
 
 VU_API VuResult vuEngineConfigSetAddDeviceCalibrationConfig(VuEngineConfigSet* set, const VuDeviceCalibrationConfig* config)
 {
-    return set && config ? VU_SUCCESS : VU_FAILED; /* no calibration to fetch: nothing to keep */
+    return set && config ? VU_SUCCESS : VU_FAILED;
 }
 
 VU_API VuResult vuEngineConfigSetAddInternalConfig(VuEngineConfigSet* set, const VuInternalConfig* config)
@@ -150,18 +150,12 @@ VU_API VuResult vuEngineConfigSetAddInternalConfig(VuEngineConfigSet* set, const
 
 VU_API VuResult vuEngineConfigSetAddSoftwareContextConfig(VuEngineConfigSet* set, const VuSoftwareContextConfig* config)
 {
-    if (!set || !config) return VU_FAILED;
-    set->softwareContext = config->softwareContextType;
-    VU_COPY(set->softwareVersion, config->softwareVersion);
-    return VU_SUCCESS;
+    return set && config ? VU_SUCCESS : VU_FAILED;
 }
 
 VU_API VuResult vuEngineConfigSetAddErrorHandlerConfig(VuEngineConfigSet* set, const VuErrorHandlerConfig* config)
 {
-    if (!set || !config) return VU_FAILED;
-    set->errorHandler = config->errorHandler;
-    set->errorClientData = config->clientData;
-    return VU_SUCCESS;
+    return set && config ? VU_SUCCESS : VU_FAILED;
 }
 
 /* ---- Engine ---- */
@@ -174,7 +168,7 @@ VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* confi
     if (!engine || !configSet)
         error = VU_ENGINE_CREATION_ERROR_INITIALIZATION;
     else if (configSet->hasLicense)
-        error = configSet->licenseKey[0] ? VU_LICENSE_CONFIG_INVALID_KEY : VU_LICENSE_CONFIG_MISSING_KEY;
+        error = configSet->hasLicenseKey ? VU_LICENSE_CONFIG_INVALID_KEY : VU_LICENSE_CONFIG_MISSING_KEY;
     if (errorCode) *errorCode = error;
     if (error)
     {
@@ -307,9 +301,12 @@ VU_API VuResult vuEngineGetDatabaseTargetInfo(VuEngine* engine, const char* data
 
 /* ---- States ---- */
 
+/* VuMark instances, barcodes, cloud results and light are only reported when seen; anchors are
+ * reported one by one. */
 static int reportsTarget(int32_t type)
 {
-    return type != VU_VUMARK && type != VU_BARCODE && type != VU_CLOUD_IMAGE_TARGET && type != VU_ANCHOR;
+    return type != VU_VUMARK && type != VU_BARCODE && type != VU_CLOUD_IMAGE_TARGET && type != VU_ILLUMINATION &&
+           type != VU_ANCHOR;
 }
 
 static void addObservation(VuState* state, int* cap, const VuObserver* observer, int32_t anchorId)
@@ -332,7 +329,6 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
 {
     if (!engine || !state) return VU_FAILED;
     VuState* taken = (VuState*)calloc(1, sizeof(VuState));
-    taken->engine = engine;
     int cap = 0;
     /* Nothing is ever tracked: with noObservationsWhileNotTracking no observation is reported. */
     if (engine->running && !engine->config.noObservationsWhileNotTracking)
@@ -343,7 +339,7 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
             if (!observer->activated) continue;
             if (reportsTarget(observer->type)) addObservation(taken, &cap, observer, 0);
             for (int32_t a = 0; observer->anchors && a < observer->anchors->size; ++a)
-                addObservation(taken, &cap, observer, ((VuAnchor*)vuListAt(observer->anchors, a))->id);
+                addObservation(taken, &cap, observer, *(int32_t*)vuListAt(observer->anchors, a));
         }
     }
     *state = taken;
@@ -398,6 +394,58 @@ VU_API VuResult vuStateGetCameraIntrinsics(const VuState* state, void* cameraInt
     return VU_FAILED;
 }
 
+VU_API VuResult vuStateGetRenderState(const VuState* state, void* renderState)
+{
+    (void)state; (void)renderState;
+    return VU_FAILED;
+}
+
+/* A camera frame's images; frames only come from a driver. */
+VU_API VuResult vuCameraFrameGetImages(const void* cameraFrame, VuList* images)
+{
+    (void)cameraFrame; (void)images;
+    return VU_FAILED;
+}
+
+typedef VuImage* VuImageHandle;
+VU_LIST_FUNCTIONS(ImageList, VuImageHandle)
+
+VU_API VuResult vuImageGetImageInfo(const VuImage* image, void* imageInfo)
+{
+    if (!image || !imageInfo) return VU_FAILED;
+    memcpy(imageInfo, &image->info, sizeof(image->info));
+    return VU_SUCCESS;
+}
+
+/* For images handed out as owned: frees the pixels and the image. */
+VU_API VuResult vuImageDestroy(VuImage* image)
+{
+    if (!image) return VU_FAILED;
+    free(image->info.buffer);
+    free(image);
+    return VU_SUCCESS;
+}
+
+typedef struct
+{
+    VuVector2F size, focalLength, principalPoint;
+    int32_t distortionMode;
+    float distortionParameters[8];
+} VuCameraIntrinsics;
+
+/* Horizontal and vertical field of view of a pinhole camera, in degrees. */
+VU_API VuVector2F vuCameraIntrinsicsGetFov(const VuCameraIntrinsics* intrinsics)
+{
+    VuVector2F fov = { 0, 0 };
+    const double toDegrees = 57.29577951308232;
+    if (intrinsics && intrinsics->focalLength.x > 0 && intrinsics->focalLength.y > 0)
+    {
+        fov.x = (float)(2 * atan(intrinsics->size.x / (2.0 * intrinsics->focalLength.x)) * toDegrees);
+        fov.y = (float)(2 * atan(intrinsics->size.y / (2.0 * intrinsics->focalLength.y)) * toDegrees);
+    }
+    return fov;
+}
+
 /* ---- Observations ---- */
 
 typedef const VuObservation* VuObservationHandle;
@@ -415,14 +463,12 @@ VU_API int32_t vuObservationGetObserverId(const VuObservation* observation)
     return observation ? observation->observerId : -1;
 }
 
-VU_API VuBool vuObservationHasPoseInfo(const VuObservation* observation)
-{
-    return observation && observation->type != VU_ILLUMINATION ? VU_TRUE : VU_FALSE;
-}
-
+/* Every kind has a pose but illumination, virtual buttons, barcodes and cloud results. */
 VU_API VuResult vuObservationGetPoseInfo(const VuObservation* observation, VuPoseInfo* poseInfo)
 {
-    if (!poseInfo || !vuObservationHasPoseInfo(observation)) return VU_FAILED;
+    if (!observation || !poseInfo || observation->type == VU_ILLUMINATION || observation->type == VU_VIRTUAL_BUTTON ||
+        observation->type == VU_BARCODE || observation->type == VU_CLOUD_IMAGE_TARGET)
+        return VU_FAILED;
     *poseInfo = observation->poseInfo;
     return VU_SUCCESS;
 }

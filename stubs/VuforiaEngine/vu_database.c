@@ -11,14 +11,14 @@
  *   CylinderTarget  sideLength topDiameter bottomDiameter    -
  *   MultiTarget     x y z                                    -
  *   ModelTarget     x y z                                    names of its guide views
- *   VuMark          width height                             user data of the template
+ *   VuMark          width height [originX originY]           user data of the template
  *   AreaTarget      x y z                                    -
- *   ValidationArea  x y z                                    -
+ *   ValidationArea  x y z                                    labels it was trained with
  *
  * Sizes are in metres; names hold no blanks. `#` starts a comment that runs to the end of the
  * line; blank lines are skipped. A target's bounding box is centred on its origin and reaches
  * half its size to each side (an image lies in the x-y plane); its unique id is a hash of kind and
- * name.
+ * name. A model target buffer holds the same text.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -57,26 +57,43 @@ static int parseLine(char* line, VuDatabaseTarget* target)
     return 1;
 }
 
-int vuDatabaseRead(const char* path, void (*visit)(const VuDatabaseTarget*, void*), void* context)
+int vuDatabaseParse(const char* text, size_t length, void (*visit)(const VuDatabaseTarget*, void*), void* context)
 {
-    FILE* file = path && *path ? fopen(path, "r") : NULL;
-    if (!file) return VU_DB_LOAD_ERROR;
     char line[1024];
     VuDatabaseTarget target;
     int count = 0;
-    while (fgets(line, sizeof(line), file))
+    for (size_t at = 0; text && at < length;)
     {
+        size_t end = at;
+        while (end < length && text[end] != '\n') ++end;
+        size_t n = end - at < sizeof(line) - 1 ? end - at : sizeof(line) - 1;
+        memcpy(line, text + at, n);
+        line[n] = '\0';
+        at = end + 1;
         int parsed = parseLine(line, &target);
-        if (parsed < 0)
-        {
-            fclose(file);
-            return VU_DB_LOAD_ERROR;
-        }
+        if (parsed < 0) return VU_DB_LOAD_ERROR;
         if (parsed == 0) continue;
         ++count;
         if (visit) visit(&target, context);
     }
+    return count;
+}
+
+int vuDatabaseRead(const char* path, void (*visit)(const VuDatabaseTarget*, void*), void* context)
+{
+    FILE* file = path && *path ? fopen(path, "rb") : NULL;
+    if (!file) return VU_DB_LOAD_ERROR;
+    char* text = NULL;
+    size_t length = 0, cap = 0, got;
+    do
+    {
+        if (length + 4096 > cap) text = (char*)realloc(text, cap = cap * 2 + 4096);
+        got = fread(text + length, 1, cap - length, file);
+        length += got;
+    } while (got > 0);
     fclose(file);
+    int count = vuDatabaseParse(text, length, visit, context);
+    free(text);
     return count;
 }
 
@@ -92,10 +109,12 @@ static void findVisit(const VuDatabaseTarget* target, void* context)
     }
 }
 
-int vuDatabaseFind(const char* path, int32_t type, const char* name, VuDatabaseTarget* target)
+int vuDatabaseFind(const char* path, const char* text, size_t length, int32_t type, const char* name,
+                   VuDatabaseTarget* target)
 {
     FindContext find = { type, name, target, 0 };
-    if (vuDatabaseRead(path, findVisit, &find) < 0) return VU_DB_LOAD_ERROR;
+    if ((path ? vuDatabaseRead(path, findVisit, &find) : vuDatabaseParse(text, length, findVisit, &find)) < 0)
+        return VU_DB_LOAD_ERROR;
     if (!name || !*name) return VU_DB_NO_NAME;
     return find.hit ? VU_DB_FOUND : VU_DB_NOT_FOUND;
 }

@@ -14,6 +14,7 @@
 #include "cs_gltf.h" /* VuImage, shared with the glTF reader */
 
 #define VU_API __attribute__((visibility("default")))
+#define VU_HIDDEN __attribute__((visibility("hidden"))) /* shared between the stand-in's files only */
 
 typedef int32_t VuResult;
 typedef int32_t VuBool;
@@ -33,14 +34,13 @@ typedef struct { VuVector3F center, extent; } VuAABB;
 typedef struct { VuVector2F topLeftCorner, bottomRightCorner; } VuRectangle;
 typedef struct { int32_t poseStatus; VuMatrix44F pose; } VuPoseInfo;
 
-extern const VuMatrix44F vuIdentity;
+VU_HIDDEN extern const VuMatrix44F vuIdentity;
 
 /* VuObserverType (mirrored one for one by VuObservationType). */
 enum
 {
     VU_IMAGE_TARGET = 1, VU_CYLINDER_TARGET, VU_MULTI_TARGET, VU_VUMARK, VU_MODEL_TARGET = 6, VU_AREA_TARGET,
-    VU_DEVICE_POSE, VU_ANCHOR, VU_CLOUD_IMAGE_TARGET, VU_ILLUMINATION, VU_VALIDATION_AREA = 14, VU_MESH, VU_BARCODE,
-    VU_VIRTUAL_BUTTON
+    VU_DEVICE_POSE, VU_ANCHOR, VU_CLOUD_IMAGE_TARGET, VU_ILLUMINATION, VU_VIRTUAL_BUTTON = 13, VU_VALIDATION_AREA, VU_MESH, VU_BARCODE
 };
 #define VU_NO_POSE 1
 
@@ -53,13 +53,13 @@ typedef struct VuList
     int32_t nStrings;
 } VuList;
 
-VuList* vuListNew(int32_t elemSize);
-void vuListAdd(VuList* list, const void* elem);
-void vuListRemoveAt(VuList* list, int32_t index);
-void vuListClear(VuList* list);
-void vuListFree(VuList* list);
-const char* vuListKeep(VuList* list, const char* text);
-void* vuListAt(const VuList* list, int32_t index);
+VU_HIDDEN VuList* vuListNew(int32_t elemSize);
+VU_HIDDEN void vuListAdd(VuList* list, const void* elem);
+VU_HIDDEN void vuListRemoveAt(VuList* list, int32_t index);
+VU_HIDDEN void vuListClear(VuList* list);
+VU_HIDDEN void vuListFree(VuList* list);
+VU_HIDDEN const char* vuListKeep(VuList* list, const char* text);
+VU_HIDDEN void* vuListAt(const VuList* list, int32_t index);
 
 /* Create/GetSize/GetElement/Destroy of a list family whose elements are T. */
 #define VU_LIST_FUNCTIONS(Name, T)                                                                          \
@@ -105,17 +105,17 @@ typedef struct VuDatabaseTarget
 
 enum { VU_DB_FOUND = 0, VU_DB_LOAD_ERROR = -1, VU_DB_NOT_FOUND = -2, VU_DB_NO_NAME = -3 };
 
-/* Looks up the target `name` of kind `type` in the database file at `path`. */
-int vuDatabaseFind(const char* path, int32_t type, const char* name, VuDatabaseTarget* target);
-/* Reads every target of the file; returns the count, or VU_DB_LOAD_ERROR. visit may be NULL. */
-int vuDatabaseRead(const char* path, void (*visit)(const VuDatabaseTarget*, void*), void* context);
+/* Looks up the target `name` of kind `type` in the database file at `path`, or (path NULL) in text. */
+VU_HIDDEN int vuDatabaseFind(const char* path, const char* text, size_t length, int32_t type, const char* name,
+                   VuDatabaseTarget* target);
+/* Reads every target of the file (or of the text); returns the count, or VU_DB_LOAD_ERROR. */
+VU_HIDDEN int vuDatabaseRead(const char* path, void (*visit)(const VuDatabaseTarget*, void*), void* context);
+VU_HIDDEN int vuDatabaseParse(const char* text, size_t length, void (*visit)(const VuDatabaseTarget*, void*), void* context);
 /* A stable id for a target: a hash of its kind and name, as hex text (32 chars). */
-void vuMakeUniqueId(int32_t type, const char* name, char* out);
+VU_HIDDEN void vuMakeUniqueId(int32_t type, const char* name, char* out);
 
 /* ---- Observers ---- */
 struct VuEngine;
-
-typedef struct VuAnchor { int32_t id; VuMatrix44F pose; } VuAnchor;
 
 typedef struct VuObserver
 {
@@ -125,35 +125,31 @@ typedef struct VuObserver
     char name[VU_NAME_MAX];     /* target, template or area name */
     char uniqueId[40];
     char userData[VU_NAME_MAX]; /* VuMark template user data */
-    char path[VU_NAME_MAX];     /* database, file or mesh path the observer came from */
     VuVector3F size;            /* image/VuMark: x,y; cylinder: side length, top, bottom; others: x,y,z */
     VuAABB bbox;
+    VuVector3F baseSize;        /* size and box in the database: scales are relative to them */
+    VuAABB baseBox;
     VuMatrix44F poseOffset;
     VuVector2F origin;
     VuRectangle area;           /* virtual button area */
     int32_t trackingOptimization, motionHint, trackingMode, sensitivity, detectionMode;
     VuBool staticMode, requiresExternalPositions, runtimeAppearance;
-    VuVector3F externalPosition;
     int32_t associatedId;       /* associated/source observer id, 0 when none */
     void* capture;              /* area target capture behind a capture mesh observer */
     VuList* guideViews;         /* VuGuideView* (model target) */
     VuList* states;             /* VuModelTargetState* (model target) */
     char activeGuideView[VU_NAME_MAX], activeState[VU_NAME_MAX];
-    VuList* anchors;            /* VuAnchor (anchor observer) */
+    VuList* anchors;            /* int32_t anchor ids (anchor observer) */
     VuList* barcodeTypes;       /* int32_t (barcode observer) */
     VuList* labels;             /* VuValidationAreaLabel* (validation area) */
-    char userAuth[VU_NAME_MAX], secretAuth[VU_NAME_MAX];
-    void (*observationsHandler)(const VuList*, void*);
-    void (*queryErrorHandler)(int32_t, void*);
-    void* clientData;
 } VuObserver;
 
 /* Creates an observer of `type`, registered with the engine, activated as asked. */
-VuObserver* vuObserverNew(struct VuEngine* engine, int32_t type, VuBool activate);
+VU_HIDDEN VuObserver* vuObserverNew(struct VuEngine* engine, int32_t type, VuBool activate);
 /* Copies a database entry's name, size and box into the observer. */
-void vuObserverSetTarget(VuObserver* observer, const VuDatabaseTarget* target);
-VuObserver* vuEngineFindObserver(struct VuEngine* engine, int32_t id);
-void vuObserverFree(VuObserver* observer);
+VU_HIDDEN void vuObserverSetTarget(VuObserver* observer, const VuDatabaseTarget* target);
+VU_HIDDEN VuObserver* vuEngineFindObserver(struct VuEngine* engine, int32_t id);
+VU_HIDDEN void vuObserverFree(VuObserver* observer);
 
 /* ---- Observations and states ---- */
 typedef struct VuObservation
@@ -165,31 +161,23 @@ typedef struct VuObservation
 
 typedef struct VuState
 {
-    struct VuEngine* engine;
     int32_t count;
     VuObservation* observations;
 } VuState;
 
 /* ---- Config set ---- */
+/* What the stand-in uses of the configs it collects. */
 typedef struct VuEngineConfigSet
 {
-    VuBool hasLicense;
-    char licenseKey[VU_NAME_MAX];
-    char driverName[VU_NAME_MAX];
-    void* driverUserData;
-    VuBool hasFusionProvider;
-    int32_t fusionProvider;
+    VuBool hasLicense, hasLicenseKey; /* a licence config, with a key that is not empty */
+    VuBool usePlatformFusionProvider;
     VuBool noObservationsWhileNotTracking;
-    int32_t softwareContext;
-    char softwareVersion[64];
-    void (*errorHandler)(int32_t, void*);
-    void* errorClientData;
 } VuEngineConfigSet;
 
 /* ---- Controllers (vu_controllers.c) ---- */
 typedef struct VuControllers VuControllers;
-VuControllers* vuControllersNew(struct VuEngine* engine);
-void vuControllersFree(VuControllers* controllers);
+VU_HIDDEN VuControllers* vuControllersNew(struct VuEngine* engine);
+VU_HIDDEN void vuControllersFree(VuControllers* controllers);
 
 /* ---- Engine ---- */
 typedef struct VuEngine
@@ -202,7 +190,7 @@ typedef struct VuEngine
     VuControllers* controllers;
 } VuEngine;
 
-char* vuCopyText(char* out, size_t size, const char* text);
+VU_HIDDEN char* vuCopyText(char* out, size_t size, const char* text);
 #define VU_COPY(field, text) vuCopyText((field), sizeof(field), (text))
 
 #endif

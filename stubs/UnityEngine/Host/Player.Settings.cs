@@ -9,7 +9,7 @@ namespace UnityEngine.Host
     /// The values the host sets, which Application, Screen, QualitySettings, Input, Resources and
     /// the permission APIs report. Reset puts back the plain defaults: a Linux player (not the
     /// editor) with a 1920x1080 landscape screen, gamma colour space, every permission granted,
-    /// no input and no resources.
+    /// no input, no resources and no webcam.
     /// </summary>
     public static partial class Player
     {
@@ -52,6 +52,9 @@ namespace UnityEngine.Host
 
         /// <summary>SystemInfo.deviceModel.</summary>
         public static string DeviceModel { get; set; }
+
+        /// <summary>SystemInfo.supportsGeometryShaders.</summary>
+        public static bool SupportsGeometryShaders { get; set; }
 
         /// <summary>Application.persistentDataPath; by default a folder under the temp folder.</summary>
         public static string PersistentDataPath { get; set; }
@@ -187,6 +190,7 @@ namespace UnityEngine.Host
             DataPath = Path.Combine(AppContext.BaseDirectory, "Data");
             StreamingAssetsPath = Path.Combine(DataPath, "StreamingAssets");
             DeviceModel = "PC";
+            SupportsGeometryShaders = true;
             PersistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer", "PersistentData");
             MousePosition = Vector3.zero;
             Touches = new Touch[0];
@@ -199,6 +203,7 @@ namespace UnityEngine.Host
             sAxes.Clear();
             sPermissions.Clear();
             sResources.Clear();
+            sWebCams.Clear();
         }
 
         #endregion // PRIVATE_METHODS

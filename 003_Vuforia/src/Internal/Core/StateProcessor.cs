@@ -7,6 +7,7 @@ using Vuforia.Internal.NativeBridge;
 using Vuforia.Internal.Observers;
 using Vuforia.Internal.Rendering;
 using Vuforia.Internal.Utility.ExtensionMethods;
+using Vuforia.Utility.ExtensionMethods;
 
 namespace Vuforia.Internal.Core
 {
@@ -116,7 +117,7 @@ namespace Vuforia.Internal.Core
                         imageInfo.stride,
                         imageInfo.bufferWidth,
                         imageInfo.bufferHeight,
-                        imageInfo.format,
+                        imageInfo.format.ToPixelFormat(),
                         imageInfo.bufferSize);
                     images.Add(new Image(imageDescription, imageInfo.buffer));
                 }

@@ -214,7 +214,7 @@ namespace Vuforia.Internal.NativeBridge
             return projectionMatrix * matrix;
         }
 
-        public static Bounds ConvertNativeAABBToUnityBounds(VuAABB aabb)
+        public static Bounds ConvertNativeAABBToUnityBounds(this VuAABB aabb)
         {
             Vector3 center = aabb.center.ToVector3();
             center.z = -center.z;
