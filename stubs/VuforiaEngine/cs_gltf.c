@@ -4,14 +4,13 @@
  * It reads a .gltf (JSON, with data-URI or external buffers) or a .glb file with json-c, and hands
  * out its scenes, nodes (with their 16-float column-major matrix), meshes (one per glTF primitive),
  * vertex attributes, indices, materials, textures, samplers and images (PNG, decoded in cs_png.c with libpng).
- * A tiles handle is a dataset folder; scenes load from it by a path inside it.
- * Everything a scenes handle hands out lives until csScenesDestroy.
+ * Scenes and meshes load from a raw file, or from a tile set (cs_tiles.c) by a path inside it.
+ * Everything a scenes handle hands out lives until csScenesDestroy, a mesh's until csMeshDestroy.
  */
 #define _POSIX_C_SOURCE 200809L
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <sys/stat.h>
 #include <json-c/json.h>
 
 #include "cs_gltf.h"
@@ -29,24 +28,6 @@ typedef struct
     void** items;
     int32_t count;
 } CsList;
-
-typedef struct
-{
-    uint8_t* bytes;
-    int32_t size;
-} CsAttributeData;
-
-typedef struct
-{
-    int present;
-    int32_t componentType, dataType;
-    CsAttributeData data;
-} CsAttribute;
-
-typedef struct
-{
-    CsAttribute items[CS_ATTRIBUTE_COUNT];
-} CsAttributeList;
 
 typedef struct
 {
@@ -109,18 +90,22 @@ typedef struct
     CsTextureSource* sources;
     int sourceCount;
     Block* blocks;
+    CsMesh* firstMesh;
 } CsScenes;
 
+/* A mesh of its own (csMeshCreate): a copy of its file's first mesh, and the scenes that hold its data. */
 typedef struct
 {
-    char* root;
-} CsTiles;
+    CsMesh mesh;
+    CsScenes* scenes;
+} CsOwnedMesh;
 
 /* ---- loading ---- */
 
 typedef struct
 {
     CsScenes* scenes;
+    void* tiles;
     json_object* json;
     char* dir;
     const uint8_t** buffers;
@@ -173,6 +158,18 @@ static uint8_t* readFile(CsScenes* s, const char* path, size_t* size)
         *size = (size_t)length;
     }
     fclose(f);
+    return data;
+}
+
+/* Reads a file, or an entry of a tile set when tiles is given, into memory the scenes own. */
+static uint8_t* readAt(CsScenes* s, void* tiles, const char* path, size_t* size)
+{
+    if (!tiles)
+        return readFile(s, path, size);
+    int32_t error;
+    uint8_t* bytes = csTilesRead(tiles, path, size, &error);
+    uint8_t* data = bytes ? memcpy(own(s, *size + 1), bytes, *size) : NULL;
+    free(bytes);
     return data;
 }
 
@@ -258,7 +255,7 @@ static const uint8_t* readUri(Loader* L, const char* uri, size_t* size)
             L->error = CS_ERROR_INVALID_FORMAT;
         return data;
     }
-    data = readFile(L->scenes, joinPath(L->scenes, L->dir, uri), size);
+    data = readAt(L->scenes, L->tiles, joinPath(L->scenes, L->dir, uri), size);
     if (!data)
         L->error = CS_ERROR_FILE_LOAD_FAILED;
     return data;
@@ -469,6 +466,7 @@ static void loadMeshes(Loader* L)
         for (int p = 0; p < list->count && !L->error; p++)
             list->items[p] = loadPrimitive(L, json_object_array_get_idx(primitives, p));
     }
+    L->scenes->firstMesh = n > 0 && L->meshLists[0].count > 0 ? L->meshLists[0].items[0] : NULL;
 }
 
 /* Column-major T * R * S of a node that gives no matrix. */
@@ -554,18 +552,15 @@ static void loadScenes(Loader* L)
     }
 }
 
-static uint32_t le32(const uint8_t* p)
-{
-    return p[0] | ((uint32_t)p[1] << 8) | ((uint32_t)p[2] << 16) | ((uint32_t)p[3] << 24);
-}
-
-static int32_t load(void** out, const char* path, int withMaterials, int32_t* error)
+/* Loads the glTF file at path, or the entry at path of a tile set when tiles is given. */
+static int32_t load(void** out, void* tiles, const char* path, int withMaterials, int32_t* error)
 {
     Loader L = { 0 };
     size_t size = 0, jsonSize, binSize = 0;
     L.scenes = calloc(1, sizeof(CsScenes));
+    L.tiles = tiles;
     *out = NULL;
-    const uint8_t* data = path ? readFile(L.scenes, path, &size) : NULL;
+    const uint8_t* data = path ? readAt(L.scenes, tiles, path, &size) : NULL;
     const uint8_t *text = data, *bin = NULL;
     jsonSize = size;
     if (!data)
@@ -618,34 +613,7 @@ static int32_t load(void** out, const char* path, int withMaterials, int32_t* er
     return CS_SUCCESS;
 }
 
-/* ---- exports: tiles and scenes ---- */
-
-int32_t cs3DTilesCreate(void** tiles, const char* path, int32_t storageType, int32_t* error)
-{
-    /* The caller passes a path already resolved for its storage type. */
-    (void)storageType;
-    struct stat info;
-    *tiles = NULL;
-    if (!path || stat(path, &info) != 0 || !S_ISDIR(info.st_mode))
-    {
-        *error = CS_ERROR_FILE_LOAD_FAILED;
-        return CS_FAILURE;
-    }
-    CsTiles* t = malloc(sizeof(CsTiles));
-    t->root = strdup(path);
-    *tiles = t;
-    *error = CS_ERROR_NONE;
-    return CS_SUCCESS;
-}
-
-int32_t cs3DTilesDestroy(void* tiles)
-{
-    if (!tiles)
-        return CS_FAILURE;
-    free(((CsTiles*)tiles)->root);
-    free(tiles);
-    return CS_SUCCESS;
-}
+/* ---- exports: scenes and meshes (tile sets are in cs_tiles.c) ---- */
 
 static int32_t loadFromTiles(void** scenes, void* tiles, const char* entryPath, int withMaterials, int32_t* error)
 {
@@ -655,12 +623,7 @@ static int32_t loadFromTiles(void** scenes, void* tiles, const char* entryPath, 
         *error = CS_ERROR_FILE_LOAD_FAILED;
         return CS_FAILURE;
     }
-    const char* root = ((CsTiles*)tiles)->root;
-    char* path = malloc(strlen(root) + strlen(entryPath) + 2);
-    sprintf(path, entryPath[0] == '/' ? "%.0s%s" : "%s/%s", root, entryPath);
-    int32_t result = load(scenes, path, withMaterials, error);
-    free(path);
-    return result;
+    return load(scenes, tiles, entryPath, withMaterials, error);
 }
 
 int32_t csScenesLoad(void** scenes, void* tiles, const char* entryPath, int32_t* error)
@@ -676,13 +639,13 @@ int32_t csScenesLoadWithoutMaterials(void** scenes, void* tiles, const char* ent
 int32_t csScenesLoadFromRawFile(void** scenes, const char* path, int32_t storageType, int32_t* error)
 {
     (void)storageType;
-    return load(scenes, path, 1, error);
+    return load(scenes, NULL, path, 1, error);
 }
 
 int32_t csScenesLoadWithoutMaterialsFromRawFile(void** scenes, const char* path, int32_t storageType, int32_t* error)
 {
     (void)storageType;
-    return load(scenes, path, 0, error);
+    return load(scenes, NULL, path, 0, error);
 }
 
 int32_t csScenesDestroy(void* scenes)
@@ -690,6 +653,35 @@ int32_t csScenesDestroy(void* scenes)
     if (!scenes)
         return CS_FAILURE;
     destroyScenes(scenes);
+    return CS_SUCCESS;
+}
+
+/* A mesh entry of a tile set (a .glb or .gltf): its first mesh, read without materials. */
+int32_t csMeshCreate(void** mesh, void* tiles, const char* entryPath, int32_t* error)
+{
+    CsScenes* scenes;
+    *mesh = NULL;
+    if (loadFromTiles((void**)&scenes, tiles, entryPath, 0, error) != CS_SUCCESS)
+        return CS_FAILURE;
+    if (!scenes->firstMesh)
+    {
+        destroyScenes(scenes);
+        *error = CS_ERROR_INVALID_FORMAT;
+        return CS_FAILURE;
+    }
+    CsOwnedMesh* owned = malloc(sizeof(CsOwnedMesh));
+    owned->mesh = *scenes->firstMesh;
+    owned->scenes = scenes;
+    *mesh = owned;
+    return CS_SUCCESS;
+}
+
+int32_t csMeshDestroy(void* mesh)
+{
+    if (!mesh)
+        return CS_FAILURE;
+    destroyScenes(((CsOwnedMesh*)mesh)->scenes);
+    free(mesh);
     return CS_SUCCESS;
 }
 
@@ -750,6 +742,7 @@ GETTER(csSamplerGetMinFilter, CsSampler, int32_t, 1, h->minFilter)
 GETTER(csSamplerGetWrapS, CsSampler, int32_t, 1, h->wrapS)
 GETTER(csSamplerGetWrapT, CsSampler, int32_t, 1, h->wrapT)
 
+int32_t csMeshHasIndices(void* mesh) { return mesh && ((CsMesh*)mesh)->indices ? CS_TRUE : CS_FALSE; }
 int32_t csMeshHasMaterial(void* mesh) { return mesh && ((CsMesh*)mesh)->material ? CS_TRUE : CS_FALSE; }
 int32_t csMaterialHasBaseColorTexture(void* material) { return material && ((CsMaterial*)material)->baseColorTexture ? CS_TRUE : CS_FALSE; }
 

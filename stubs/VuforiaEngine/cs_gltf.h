@@ -1,8 +1,9 @@
 /*
  * Stand-in for the native engine library: its glTF 2.0 / 3D tiles reader (the cs* functions).
- * Types shared by the reader (cs_gltf.c) and its PNG decoder (cs_png.c).
+ * Types shared by the reader (cs_gltf.c), its PNG decoder (cs_png.c) and the tile sets and point
+ * clouds (cs_tiles.c).
  * Every value handed out (lists, names, matrices, colours, images) is owned by its CsScenes and
- * freed by csScenesDestroy.
+ * freed by csScenesDestroy (a point cloud's by csPointCloudDestroy).
  */
 #ifndef CS_GLTF_H
 #define CS_GLTF_H
@@ -21,6 +22,26 @@
 
 /* CsAttributeName: the attributes a mesh can be asked for. */
 enum { CS_POSITION, CS_NORMAL, CS_COLOR, CS_TEXCOORD0, CS_ATTRIBUTE_COUNT };
+
+/* A vertex attribute of a mesh or point cloud: its data is `size` tightly packed bytes. */
+typedef struct
+{
+    uint8_t* bytes;
+    int32_t size;
+} CsAttributeData;
+
+typedef struct
+{
+    int present;
+    int32_t componentType, dataType;
+    CsAttributeData data;
+} CsAttribute;
+
+/* The attributes, indexed by CsAttributeName. */
+typedef struct
+{
+    CsAttribute items[CS_ATTRIBUTE_COUNT];
+} CsAttributeList;
 
 /* Pixel formats of the wrapper's VuImagePixelFormat. */
 #define CS_PIXEL_RGB888 3
@@ -41,5 +62,14 @@ typedef struct VuImage
 /* Decodes an 8-bit, non-interlaced grey, RGB or RGBA PNG into img (buffer from malloc).
  * Returns 0 on success, -1 for anything else. */
 int csDecodePng(const uint8_t* data, size_t size, VuImage* img);
+
+/* Reads the entry at entryPath (a path inside the tile set) of a cs3DTilesCreate handle into memory
+ * from malloc, with a NUL byte past its end. Returns NULL with *error set when it can't be read. */
+uint8_t* csTilesRead(void* tiles, const char* entryPath, size_t* size, int32_t* error);
+
+static inline uint32_t le32(const uint8_t* p)
+{
+    return p[0] | ((uint32_t)p[1] << 8) | ((uint32_t)p[2] << 16) | ((uint32_t)p[3] << 24);
+}
 
 #endif
