@@ -46,7 +46,8 @@ static uint8_t* readFolderEntry(CsTiles* t, const char* entryPath, size_t* size)
     if (f && fseek(f, 0, SEEK_END) == 0 && (length = ftell(f)) >= 0 && fseek(f, 0, SEEK_SET) == 0)
     {
         data = malloc((size_t)length + 1);
-        *size = fread(data, 1, (size_t)length, f);
+        if (data)
+            *size = fread(data, 1, (size_t)length, f);
     }
     if (f)
         fclose(f);
