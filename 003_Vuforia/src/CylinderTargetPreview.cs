@@ -66,7 +66,7 @@ namespace Vuforia
             var cylinderPreview = new GameObject("CylinderTargetPreview");
 
             ConfigData.CylinderTargetData cylinderData
-                = PreviewResourceLoader.LoadConfigData(mCastedBehaviour.DataSetName, mCastedBehaviour.TargetName)
+                = (PreviewResourceLoader.LoadConfigData(mCastedBehaviour.DataSetName, mCastedBehaviour.TargetName) ?? new ConfigData())
                     .GetCylinderTarget(mCastedBehaviour.TargetName);
 
             meshRenderer = cylinderPreview.AddComponent<MeshRenderer>();

@@ -133,7 +133,8 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Only formats that store a whole number of bytes per pixel in one plane have a size.
+        /// Only formats that store a whole number of bytes per pixel in one plane have a size; planar
+        /// YUV formats count their full-size luma plane, as ToTextureFormat does.
         /// </summary>
         public static int GetBytesPerPixel(this VuImagePixelFormat format)
         {
@@ -141,6 +142,10 @@ namespace Vuforia
             {
                 case VuImagePixelFormat.GRAYSCALE:
                 case VuImagePixelFormat.DEPTH_CONFIDENCE_LMH_UINT8:
+                case VuImagePixelFormat.NV21:
+                case VuImagePixelFormat.NV12:
+                case VuImagePixelFormat.YV12:
+                case VuImagePixelFormat.YUV420P:
                     return 1;
                 case VuImagePixelFormat.RGB565:
                 case VuImagePixelFormat.YUYV:

@@ -256,8 +256,14 @@ namespace Vuforia
 
             // A copy of the reference material, so setting the texture does not change the shared
             // asset.
-            var material = new Material(PreviewResourceLoader.LoadResourceAtPath<Material>(
-                PreviewResourceLoader.GetGlobalUtilityResource("REFERENCE_MATERIAL_PATH")));
+            var referenceMaterial = PreviewResourceLoader.LoadResourceAtPath<Material>(
+                PreviewResourceLoader.GetGlobalUtilityResource("REFERENCE_MATERIAL_PATH"));
+            if (referenceMaterial == null)
+            {
+                return null;
+            }
+
+            var material = new Material(referenceMaterial);
 
             if (mCastedBehaviour.ImageTargetType == ImageTargetType.PREDEFINED)
             {

@@ -178,7 +178,6 @@ VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* confi
     VuEngine* created = (VuEngine*)calloc(1, sizeof(VuEngine));
     created->config = *configSet;
     created->nextObserverId = 1;
-    created->nextAnchorId = 1;
     created->maxTrackedImages = 1;
     created->observers = vuListNew(sizeof(VuObserver*));
     created->controllers = vuControllersNew(created);

@@ -184,7 +184,7 @@ typedef struct VuEngine
 {
     VuEngineConfigSet config;
     VuBool running;
-    int32_t nextObserverId, nextAnchorId, maxTrackedImages;
+    int32_t nextObserverId, maxTrackedImages;
     VuBool modelTargetRecoWhileExtendedTracked;
     VuList* observers; /* VuObserver* */
     VuControllers* controllers;

@@ -884,7 +884,7 @@ VU_API VuResult vuEngineCreateAnchorObserver(VuEngine* engine, VuObserver** obse
 static VuResult addAnchor(VuObserver* o, const VuMatrix44F* pose, int32_t* anchorId)
 {
     if (!o || o->type != VU_ANCHOR || !pose || !anchorId) return VU_FAILED;
-    *anchorId = o->engine->nextAnchorId++;
+    *anchorId = o->engine->nextObserverId++; /* one id space for observers and anchors */
     vuListAdd(o->anchors, anchorId);
     return VU_SUCCESS;
 }
