@@ -59,6 +59,29 @@ namespace Vuforia.Tests
         }
 
         /// <summary>
+        /// Initializes the engine behind the checks with a scene holding an AR camera (Camera and
+        /// VuforiaBehaviour) and what buildScene adds, and runs the first frame, in which the engine
+        /// starts; returns the camera's VuforiaBehaviour. The
+        /// dependencies are made in play mode, where the configuration fills the editor preferences.
+        /// </summary>
+        public static VuforiaBehaviour StartArScene(Action buildScene = null)
+        {
+            IEngine engine = null;
+            VuforiaBehaviour behaviour = null;
+            Player.Start("Main", () =>
+            {
+                engine = CreateDependencies();
+                var arCamera = new GameObject("ARCamera");
+                arCamera.AddComponent<Camera>();
+                behaviour = arCamera.AddComponent<VuforiaBehaviour>();
+                buildScene?.Invoke();
+            });
+            engine.Init();
+            Player.RunFrame();
+            return behaviour;
+        }
+
+        /// <summary>
         /// The program's NativeEngineFactory, with the licence config left out of its config sets.
         /// </summary>
         class EngineFactoryWithoutLicence : IEngineFactory

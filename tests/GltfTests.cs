@@ -1,16 +1,50 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using UnityEngine;
+using UnityEngine.Host;
+using Vuforia.Internal.Utility.GLTFLoading;
 using Xunit;
 
 namespace Vuforia.Tests
 {
     /// <summary>
-    /// Reads tests/Data/triangle.gltf through the wrapper's VuCesiumTiles calls, in the order the
-    /// glTF extractor and its primitives use them.
+    /// Job 31: reads tests/Data/triangle.gltf through the wrapper's VuCesiumTiles calls, in the
+    /// order the glTF extractor and its primitives use them, and through the extractor into GameObjects.
     /// </summary>
     public class GltfTests
     {
+        [Fact]
+        public void ExtractorBuildsTheModelAsGameObjects()
+        {
+            BehindTheChecks.StartPlayer();
+            Player.Start("Main", null);
+            string path = Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf");
+
+            GameObject model = new GLTFExtractorUtility().Extract(path, new Material(Shader.Find("Unlit/Texture")));
+
+            // A .gltf model is named after its folder; the node's matrix (scale 2, translation
+            // (1, 2, 3)) and the positions are mirrored in x into Unity's left-handed space.
+            Assert.Equal("Data", model.name);
+            Transform node = model.transform.GetChild(0).GetChild(0);
+            Assert.Equal(new[] { "Scene", "Triangle" }, new[] { node.parent.name, node.name });
+            Assert.Equal(new Vector3(-1f, 2f, 3f), node.localPosition);
+            Assert.Equal(new Vector3(2f, 2f, 2f), node.localScale);
+            Transform primitive = node.GetChild(0);
+            Assert.Equal("Triangle_primitive_0", primitive.name);
+            Mesh mesh = primitive.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(new[] { new Vector3(0f, 0f, 0f), new Vector3(-1f, 0f, 0f), new Vector3(0f, 1f, 0f) }, mesh.vertices);
+            Assert.Equal(new[] { 2, 1, 0 }, mesh.triangles);
+            Material material = primitive.GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.Equal("Red0", material.name);
+            Assert.Equal(new Color(1f, 0f, 0f, 1f), material.color);
+
+            // Without materials, and a file that isn't there.
+            model = new GLTFExtractorUtility().Extract(path, new Material(Shader.Find("Unlit/Texture")), true);
+            Assert.Equal(3, model.GetComponentInChildren<MeshFilter>(false).sharedMesh.vertices.Length);
+            Assert.Null(new GLTFExtractorUtility().Extract(Path.Combine(AppContext.BaseDirectory, "Data", "missing.glb"), null));
+        }
+
         [Fact]
         public void LoadsTriangleNodeMatrixAndMaterial()
         {

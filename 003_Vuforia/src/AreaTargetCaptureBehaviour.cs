@@ -279,7 +279,8 @@ namespace Vuforia
             // created on demand before Generate writes into it.
             var targetDirectory = Path.Combine(Application.persistentDataPath, StorageDirectory, targetName);
 
-            if (!Directory.Exists(targetDirectory))
+            bool createdDirectory = !Directory.Exists(targetDirectory);
+            if (createdDirectory)
             {
                 Directory.CreateDirectory(targetDirectory);
             }
@@ -293,6 +294,11 @@ namespace Vuforia
             }
             else
             {
+                // A refused generation leaves no empty folder behind.
+                if (createdDirectory)
+                {
+                    Directory.Delete(targetDirectory);
+                }
                 OnGenerationError?.Invoke(result);
             }
         }
@@ -407,8 +413,9 @@ namespace Vuforia
             if (mAreaTargetCapture == null)
                 return;
 
-            // if the behaviour is destroyed prematurely -> destroy the capture
-            if (mShouldDestroyCapture)
+            // if the behaviour is destroyed prematurely -> destroy the capture, unless Vuforia's
+            // deinitialization has released it already
+            if (mShouldDestroyCapture && mAreaTargetCapture.VuAreaTargetCapture != null)
             {
                 // Before the native capture is destroyed, wait for any pending cancellation that
                 // was started through CancelTargetGeneration.

@@ -226,6 +226,8 @@ namespace Vuforia
 
             for (int row = 0; row < height; ++row)
             {
+                // Each row starts a stride (in bytes) after the last, past any padding.
+                pixelIndex = row * Description.Stride;
                 for (int col = 0; col < width; ++col)
                 {
                     var writeIndex = offset + col;
@@ -234,8 +236,6 @@ namespace Vuforia
                     // Copy channels for which we have data
                     for (int pixelChannel = 0; pixelChannel < numChannelsExpected; ++pixelChannel)
                     {
-                        // The read index steps through the pixels densely with no stride skip, so
-                        // it assumes there is no padding between rows.
                         colors[writeIndex][pixelChannel] = Pixels[pixelIndex++] / 255f;
                     }
 

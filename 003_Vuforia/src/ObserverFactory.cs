@@ -373,7 +373,8 @@ namespace Vuforia
         {
             // Every observer in the database is created here; behaviours are then built for each
             // one by its exact runtime type.
-            IEnumerable<IObserverWithName> observers = mFactory.CreateObserversFromDatabase(databasePath);
+            IEnumerable<IObserverWithName> observers =
+                mFactory.CreateObserversFromDatabase(VuforiaRuntimeUtilities.GetStoragePath(databasePath));
 
             // The lookup is by exact type, so an observer whose type is a subclass or is not
             // listed makes the indexer throw a KeyNotFoundException partway through the loop.

@@ -53,6 +53,10 @@ namespace Vuforia
                     TryExecuteTask(t);
                 }
             }
+            catch (OperationCanceledException)
+            {
+                // Cancelling is how the thread is stopped; the exception must not escape the thread.
+            }
             finally
             {
                 mIsExecuting = false;

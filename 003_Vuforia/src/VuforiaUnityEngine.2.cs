@@ -368,29 +368,42 @@ namespace Vuforia.Internal.Core
 
             var syncObject = new object();
             T res = default;
+            var done = false;
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
             // The callback is posted to the Unity context and this thread then blocks until it
             // signals, so a caller that is not on the main thread waits for the result instead of
             // getting the default value.
             mUnityLifeCycleListener.UnitySynchronizationContext.Post((state) =>
             {
-                // An exception thrown by func escapes inside the posted callback before the pulse
-                // is sent, so the waiting thread is never woken.
-                res = func();
+                // An exception thrown by func is handed to the waiting thread, which is woken
+                // either way.
+                try
+                {
+                    res = func();
+                }
+                catch (Exception e)
+                {
+                    error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
+                }
 
                 lock (syncObject)
                 {
+                    done = true;
                     Monitor.Pulse(syncObject);
                 }
             }, null);
 
-            // The wait starts only after Post returns, so a callback that pulses before this
-            // thread reaches Wait leaves the pulse unobserved; a correct handshake needs a flag
-            // checked under the same lock.
+            // The flag is checked under the same lock, so a callback that pulses before this
+            // thread reaches Wait is not missed.
             lock (syncObject)
             {
-                Monitor.Wait(syncObject);
+                while (!done)
+                {
+                    Monitor.Wait(syncObject);
+                }
             }
 
+            error?.Throw();
             return res;
         }
     }

@@ -44,7 +44,8 @@ namespace UnityEngine
 
         /// <summary>
         /// The renderer's own material: reading it first replaces the shared material with a copy
-        /// ("name (Instance)"); assigning a material assigns a copy of it. Null without a material.
+        /// ("name (Instance)"); assigning a material assigns it, as sharedMaterial does. Null
+        /// without a material.
         /// </summary>
         public Material material
         {
@@ -62,11 +63,7 @@ namespace UnityEngine
                 }
                 return mMaterials[0];
             }
-            set
-            {
-                sharedMaterial = value == null ? null : CopyOf(value);
-                mOwnsMaterial = value != null;
-            }
+            set { sharedMaterial = value; }
         }
 
         /// <summary>

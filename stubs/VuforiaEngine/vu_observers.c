@@ -414,18 +414,19 @@ VU_OBSERVER_GET(vuAreaTargetObserverGetTargetSize, VU_AREA_TARGET, VuVector3F, o
 VU_OBSERVER_GET(vuAreaTargetObserverGetAABB, VU_AREA_TARGET, VuAABB, o->bbox)
 VU_OBSERVER_GET(vuAreaTargetObserverRequiresExternalPositions, VU_AREA_TARGET, VuBool, o->requiresExternalPositions)
 
-/* Position priors help a tracker that the stand-in doesn't have: they are checked, then let go. */
+/* Position priors help a tracker that the stand-in doesn't have: they are checked (an active target,
+ * positive accuracies), then let go. */
 VU_API VuResult vuAreaTargetObserverSetExternalPositionFrom2D(VuObserver* o, VuVector2F position, float horizontalAccuracy)
 {
     (void)position;
-    return o && o->type == VU_AREA_TARGET && horizontalAccuracy >= 0 ? VU_SUCCESS : VU_FAILED;
+    return o && o->type == VU_AREA_TARGET && o->activated && horizontalAccuracy > 0 ? VU_SUCCESS : VU_FAILED;
 }
 
 VU_API VuResult vuAreaTargetObserverSetExternalPositionFrom3D(VuObserver* o, VuVector3F position, float horizontalAccuracy,
                                                               float verticalAccuracy)
 {
     (void)position;
-    return o && o->type == VU_AREA_TARGET && horizontalAccuracy >= 0 && verticalAccuracy >= 0 ? VU_SUCCESS : VU_FAILED;
+    return o && o->type == VU_AREA_TARGET && o->activated && horizontalAccuracy > 0 && verticalAccuracy > 0 ? VU_SUCCESS : VU_FAILED;
 }
 
 /* ---- Getters and setters of the target observers ---- */

@@ -83,15 +83,11 @@ namespace Vuforia.Internal
 
         public void OnTargetNameChanged(string input)
         {
-            // An empty name disables the start button, while the pattern below also accepts an
-            // empty string, so both checks are needed.
-            StartFromTargetNameWindow.interactable = !string.IsNullOrEmpty(input);
-
             // Check whether the target name matches the following patter:
             // valid characters: lowercase and uppercase letters, numbers, underscore and minus sign
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^[a-zA-Z0-9_-]*$");
-            // The error is shown but the start button stays enabled, so an invalid name can still
-            // be submitted.
+            // (at most 64); the pattern also accepts an empty string, so both checks are needed.
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^[a-zA-Z0-9_-]{0,64}$");
+            StartFromTargetNameWindow.interactable = !string.IsNullOrEmpty(input) && regex.IsMatch(input);
             TargetNameValidationError.SetActive(!regex.IsMatch(input));
         }
 

@@ -106,8 +106,9 @@ namespace UnityEngine.Host
 
         /// <summary>
         /// Runs one frame of deltaTime seconds: Start for the components enabled since, Update,
-        /// the coroutines, LateUpdate, OnRenderObject, the coroutines waiting for the end of the
-        /// frame, then the objects given to Destroy are destroyed.
+        /// the coroutines, the callbacks posted to the main thread, LateUpdate, OnRenderObject,
+        /// the coroutines waiting for the end of the frame, then the objects given to Destroy
+        /// are destroyed.
         /// </summary>
         public static void RunFrame(float deltaTime = 1f / 60f)
         {
@@ -129,6 +130,7 @@ namespace UnityEngine.Host
             }
             SendToStarted("Update");
             RunCoroutines(false);
+            RunPostedCallbacks();
             SendToStarted("LateUpdate");
             SendToStarted("OnRenderObject");
             RunCoroutines(true);
@@ -180,6 +182,7 @@ namespace UnityEngine.Host
             sBehaviours.Clear();
             sPendingDestroy.Clear();
             sCoroutines.Clear();
+            sMainThreadContext.Clear();
             IsRunning = false;
             FrameCount = 0;
             Time = 0f;
@@ -288,7 +291,7 @@ namespace UnityEngine.Host
             }
             try
             {
-                method.Invoke(component, boolArgument == null ? null : new[] { boolArgument });
+                InvokeOnMainThread(() => method.Invoke(component, boolArgument == null ? null : new[] { boolArgument }));
             }
             catch (TargetInvocationException e)
             {

@@ -814,6 +814,11 @@ namespace Vuforia.Internal.Core
 
                 VideoBackgroundRenderer.Dispose();
                 ExternalCamera?.Dispose();
+                // A capture lives in the native engine, so it is released before the engine.
+                if (AreaTargetCapture?.VuAreaTargetCapture != null)
+                {
+                    AreaTargetCapture.Destroy();
+                }
 
                 ((IDisposable)mEngine).Dispose();
             }

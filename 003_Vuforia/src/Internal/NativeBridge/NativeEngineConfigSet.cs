@@ -27,6 +27,9 @@ namespace Vuforia.Internal.NativeBridge
                 throw new PosixPath.InvalidPathException("Recording playback is selected but no recording path is specified.");
             }
 
+            // The file driver takes an absolute path; a path set in the editor may be relative.
+            recordingPath = Path.GetFullPath(recordingPath);
+
             if (Directory.Exists(recordingPath))
             {
                 if (!File.Exists(Path.Combine(recordingPath, FILE_DRIVER_XML_FILENAME)))

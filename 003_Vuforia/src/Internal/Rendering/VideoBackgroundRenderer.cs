@@ -29,6 +29,11 @@ namespace Vuforia.Internal.Rendering
 
         IVideoBackgroundBehaviour mCurrentVbBehaviour = new NullBackgroundBehaviour();
 
+        /// <summary>
+        /// Set when the camera configuration changed while only the null objects were current.
+        /// </summary>
+        bool mConfigurationChangedWhilePaused;
+
         internal VideoBackgroundRenderer(IVideoBackgroundTextureUpdater textureUpdater,
                                          IVideoBackgroundBehaviourFactory vbFactory,
                                          Material material,
@@ -70,6 +75,7 @@ namespace Vuforia.Internal.Rendering
         {
             // Marks the mesh dirty and rebuilds the textures for the new camera configuration,
             // then notifies listeners after the textures exist.
+            mConfigurationChangedWhilePaused = mCurrentVbBehaviour is NullBackgroundBehaviour;
             mCurrentVbBehaviour.SetDirty();
             mCurrentTextureUpdater.Deinit();
             // Uses the behaviour's material rather than mMaterial; while paused this is the null
@@ -88,13 +94,14 @@ namespace Vuforia.Internal.Rendering
 
             mTextureUpdater.Init(mMaterial, mCameraProvider.Invoke());
             mCurrentTextureUpdater = mTextureUpdater;
+            mConfigurationChangedWhilePaused = false;
 
             OnVideoBackgroundChanged?.InvokeWithExceptionHandling();
         }
 
         /// <summary>
         /// Pause keeps the real updater and behaviour alive and only routes calls to null objects;
-        /// Resume swaps them back without re-initialising.
+        /// Resume swaps them back, re-initialising only for a configuration change made meanwhile.
         /// </summary>
         public void Pause()
         {
@@ -106,6 +113,10 @@ namespace Vuforia.Internal.Rendering
         {
             mCurrentTextureUpdater = mTextureUpdater;
             mCurrentVbBehaviour = mVideoBackgroundBehaviour;
+            if (mConfigurationChangedWhilePaused)
+            {
+                OnConfigurationChanged();
+            }
         }
 
         public void Stop()

@@ -342,10 +342,11 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 string meshId = node.Name + "_primitive_" + mPrimitiveCount++.ToString();
 
                 GLTFMaterial gltfMaterial = mesh.Material;
-                Material material;
+                Material material = null;
                 // Materials are cached by their native handle, so primitives that share a glTF
-                // material share one Unity material.
-                if (!mGlTFToUnityMaterials.TryGetValue(gltfMaterial, out material))
+                // material share one Unity material. A primitive without one (or loaded without
+                // materials) gets a copy of the source material in CreateMeshObject.
+                if (gltfMaterial != null && !mGlTFToUnityMaterials.TryGetValue(gltfMaterial, out material))
                 {
                     material = new Material(mSourceMaterial);
                     // The count suffix separates materials whose sanitized names are the same.
