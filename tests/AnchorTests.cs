@@ -19,7 +19,9 @@ namespace Vuforia.Tests
         {
             BehindTheChecks.StartPlayer();
             Player.IsEditor = true;
-            PlayModeTests.SetPlayMode(PlayModeType.SIMULATOR);
+            var configuration = PlayModeTests.SetPlayMode(PlayModeType.SIMULATOR);
+            // Two scene units per metre: the indicator stands 0.5 m, so 1 unit, before the camera.
+            AreaTargetTests.SetSerialized(configuration.Vuforia, "mVirtualSceneScaleFactor", 2f);
             AnchorInputListenerBehaviour input = null;
             MidAirPositionerBehaviour positioner = null;
             ContentPositioningBehaviour positioning = null;
@@ -51,7 +53,8 @@ namespace Vuforia.Tests
             var anchor = Assert.Single(placed);
             Assert.Equal("Stage", anchor.name);
             Assert.NotSame(positioning.AnchorStage.gameObject, anchor);
-            Assert.True(anchor.transform.position == new Vector3(0f, 0f, 0.5f));
+            Assert.True(anchor.transform.position == new Vector3(0f, 0f, 1f));
+            // Anchors and observers share one id space, as the registry keys both by id.
             Assert.NotEqual(target.ID, anchor.GetComponent<AnchorBehaviour>().ID);
         }
 

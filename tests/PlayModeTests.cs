@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Host;
-using Vuforia.Internal.Core;
 using Vuforia.Internal.NativeBridge;
 using Xunit;
 
@@ -98,16 +97,7 @@ namespace Vuforia.Tests
             BehindTheChecks.StartPlayer();
             Player.IsEditor = true;
             SetPlayMode(PlayModeType.SIMULATOR);
-            IEngine engine = null;
-            // The configuration loads in play mode, so the simulator's editor preferences get their defaults.
-            Player.Start("Main", () =>
-            {
-                engine = BehindTheChecks.CreateDependencies();
-                BuildARCamera();
-            });
-            engine.Init();
-            Player.RunFrame();
-            var arCamera = VuforiaBehaviour.Instance.transform;
+            var arCamera = BehindTheChecks.StartArScene().transform;
             Assert.Equal(Vector3.zero, arCamera.position);
 
             // W with left shift: 2 units/s (the default speed), doubled, for half a second.

@@ -17,12 +17,7 @@ namespace Vuforia.Tests
             BehindTheChecks.StartPlayer();
             Player.IsEditor = true;
             PlayModeTests.SetPlayMode(PlayModeType.SIMULATOR);
-            var engine = BehindTheChecks.CreateDependencies();
-            Player.Start("Main", PlayModeTests.BuildARCamera);
-            engine.Init();
-            Player.RunFrame();
-
-            var target = VuforiaBehaviour.Instance.ObserverFactory.CreateImageTarget(
+            var target = BehindTheChecks.StartArScene().ObserverFactory.CreateImageTarget(
                 Path.Combine(System.AppContext.BaseDirectory, "Data", "Tracking.txt"), "Poster");
             Player.RunFrame();
 

@@ -11,7 +11,7 @@ namespace Vuforia.Tests
     public class VuMarkTests
     {
         [Fact]
-        public void TemplateShowsTheDetectedInstance()
+        public void TemplateShowsTheDetectedInstanceUntilItIsLost()
         {
             BehindTheChecks.StartPlayer();
             Player.IsEditor = true;
@@ -30,6 +30,13 @@ namespace Vuforia.Tests
             Assert.Equal(0UL, template.InstanceId.NumericValue);
             Assert.NotNull(template.InstanceImage);
             Assert.Single(Object.FindObjectsOfType<VuMarkBehaviour>());
+
+            // Without device tracking, a mark out of sight is lost: the template shows no instance.
+            vuforia.DevicePoseBehaviour.enabled = false;
+            vuforia.transform.position = new Vector3(0f, 0.8f, -20f);
+            Player.RunFrame();
+            Assert.Equal(Status.NO_POSE, template.TargetStatus.Status);
+            Assert.Null(template.InstanceId);
         }
     }
 }

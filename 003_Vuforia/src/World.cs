@@ -5,7 +5,7 @@ namespace Vuforia
 {
     /// <summary>
     /// The tracked world of the scene: keeps the registry of observer behaviours and provides
-    /// anchors while Vuforia is initialized.
+    /// anchors and the illumination estimate while Vuforia is initialized.
     /// </summary>
     public class World
     {
@@ -16,6 +16,12 @@ namespace Vuforia
         /// Creates anchors; null while Vuforia is not initialized or anchors are not supported.
         /// </summary>
         internal IAnchorProvider AnchorProvider { get; private set; }
+
+        /// <summary>
+        /// The scene's lighting as the engine estimates it, updated with every illumination
+        /// observation; its defaults hold until the first one.
+        /// </summary>
+        public IlluminationData IlluminationData { get; } = new IlluminationData();
 
         internal World(IEngine engine)
         {
@@ -29,6 +35,10 @@ namespace Vuforia
         {
             mObserverRegistry = observerRegistry;
             AnchorProvider = mEngine.AnchorObserver != null ? new AnchorProvider(mEngine.AnchorObserver) : null;
+            if (mEngine.IlluminationObserver != null)
+            {
+                mEngine.IlluminationObserver.OnIlluminationUpdated += IlluminationData.UpdateIlluminationData;
+            }
         }
 
         internal void Deinit()

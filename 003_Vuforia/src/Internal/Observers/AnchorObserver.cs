@@ -120,8 +120,8 @@ namespace Vuforia.Internal.Observers
                 throw new Exception("Failed to create mid-air anchor");
             }
 
-            // The instance keeps the Unity-space pose passed in, not the converted native one.
-            return CreateAnchorInstance(name, anchorId.Value, position, rotation);
+            // The instance holds the pose as its published poses give it: in Unity space, in metres.
+            return CreateAnchorInstance(name, anchorId.Value, unityPose.Position, rotation);
         }
 
         /// <inheritdoc />
