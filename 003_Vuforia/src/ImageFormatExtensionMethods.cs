@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Vuforia.Utility.ExtensionMethods;
 
 namespace Vuforia
 {
@@ -39,26 +40,7 @@ namespace Vuforia
 
         public static TextureFormat ToTextureFormat(this VuImagePixelFormat format)
         {
-            switch (format)
-            {
-                case VuImagePixelFormat.RGB565:
-                    return TextureFormat.RGB565;
-                case VuImagePixelFormat.RGB888:
-                    return TextureFormat.RGB24;
-                case VuImagePixelFormat.GRAYSCALE:
-                    return TextureFormat.Alpha8;
-                case VuImagePixelFormat.RGBA8888:
-                    return TextureFormat.RGBA32;
-                case VuImagePixelFormat.NV21:
-                case VuImagePixelFormat.NV12:
-                case VuImagePixelFormat.YV12:
-                case VuImagePixelFormat.YUV420P:
-                    return TextureFormat.R8;
-                case VuImagePixelFormat.YUYV:
-                    return TextureFormat.RG16;
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(format), format, null);
-            }
+            return format.ToPixelFormat().ToTextureFormat();
         }
 
         /// <summary>
