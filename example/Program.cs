@@ -10,7 +10,7 @@ namespace Example
     /// Plays the host's part of Unity for the scripts: starts the player (running the
     /// RuntimeInitializeOnLoadMethod methods), loads one scene built in code — an AR camera with
     /// VuforiaBehaviour, and an image target from the database that ships with the example once
-    /// Vuforia has started — runs frames and prints what the scripts report.
+    /// the engine has started — runs frames and prints what the scripts report.
     /// </summary>
     public static class Program
     {

@@ -8,7 +8,7 @@ namespace Vuforia.Tests
 {
     /// <summary>
     /// Job 33: a scene load that needs another external camera re-initialises the engine and
-    /// attaches Vuforia to the new scene's main camera.
+    /// attaches VuforiaBehaviour to the new scene's main camera.
     /// </summary>
     public class SceneLoadingTests
     {
@@ -24,7 +24,7 @@ namespace Vuforia.Tests
             Player.RunFrame();
             Assert.IsType<SimulatorCamera>(engine.ExternalCamera);
 
-            // The play mode switched to the webcam, then a scene with Vuforia content but no
+            // The play mode switched to the webcam, then a scene with target content but no
             // VuforiaBehaviour is loaded.
             typeof(VuforiaConfiguration.PlayModeConfiguration).GetField("mPlayModeType", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(configuration.PlayMode, PlayModeType.WEBCAM);
