@@ -28,8 +28,8 @@ namespace Example
                 Player.RunFrame();
             }
 
-            Console.WriteLine("Vuforia initialized: " + VuforiaApplication.Instance.IsInitialized
-                                                      + ", running: " + VuforiaApplication.Instance.IsRunning);
+            Console.WriteLine("After " + FRAMES + " frames: IsInitialized " + VuforiaApplication.Instance.IsInitialized
+                              + ", IsRunning " + VuforiaApplication.Instance.IsRunning);
             Player.Quit();
         }
 
