@@ -39,13 +39,13 @@ namespace Example
             arCamera.AddComponent<Camera>();
             arCamera.AddComponent<VuforiaBehaviour>();
 
-            VuforiaApplication.Instance.OnVuforiaInitialized += error => Console.WriteLine("Vuforia initialized: " + error);
+            VuforiaApplication.Instance.OnVuforiaInitialized += error => Console.WriteLine("Engine initialized: " + error);
             VuforiaApplication.Instance.OnVuforiaStarted += CreateTarget;
         }
 
         static void CreateTarget()
         {
-            Console.WriteLine("Vuforia started");
+            Console.WriteLine("Engine started");
             var target = VuforiaBehaviour.Instance.ObserverFactory.CreateImageTarget(DATABASE, TARGET);
             target.OnTargetStatusChanged += (behaviour, status) =>
                 Console.WriteLine(behaviour.TargetName + ": " + status.Status + " (" + status.StatusInfo + ")");

@@ -413,7 +413,7 @@ namespace Vuforia
             if (mAreaTargetCapture == null)
                 return;
 
-            // if the behaviour is destroyed prematurely -> destroy the capture, unless Vuforia's
+            // if the behaviour is destroyed prematurely -> destroy the capture, unless the engine's
             // deinitialization has released it already
             if (mShouldDestroyCapture && mAreaTargetCapture.VuAreaTargetCapture != null)
             {

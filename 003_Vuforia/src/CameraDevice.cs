@@ -8,7 +8,7 @@ namespace Vuforia
 {
     /// <summary>
     /// The device camera: focus, flash and video mode, the camera images and intrinsics of the
-    /// current frame, and the fields of an Android camera. It is usable between Vuforia's
+    /// current frame, and the fields of an Android camera. It is usable between the engine's
     /// initialization and deinitialization; before that every setter returns false and every
     /// getter its default.
     /// </summary>
@@ -240,7 +240,7 @@ namespace Vuforia
         {
             if (mCameraController == null)
             {
-                Log.Warning("The camera device is not available before Vuforia is initialized.");
+                Log.Warning("The camera device is not available before the engine is initialized.");
                 return false;
             }
 

@@ -46,7 +46,7 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// A player runs these scripts only when it was built with Vuforia turned on.
+        /// A player runs these scripts only when it was built with the SDK turned on.
         /// </summary>
         public bool IsVuforiaEnabledInPlayerSettings()
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Vuforia
 {
     /// <summary>
-    /// The Vuforia settings of the application, kept in one asset. Each group of settings is a
+    /// The SDK settings of the application, kept in one asset. Each group of settings is a
     /// nested configuration; a setting that is left empty gets its default.
     /// </summary>
     public class VuforiaConfiguration : ScriptableObject
@@ -52,7 +52,7 @@ namespace Vuforia
             public string UfoLicenseKey => mUfoLicenseKey;
 
             /// <summary>
-            /// When set, Vuforia is not initialized at start-up; the application calls
+            /// When set, the engine is not initialized at start-up; the application calls
             /// VuforiaApplication.Instance.Initialize itself.
             /// </summary>
             public bool DelayedInitialization => mDelayedInitialization;
@@ -117,7 +117,7 @@ namespace Vuforia
             [SerializeField] bool mUseThirdPartySeethroughEyewear = false;
 
             /// <summary>
-            /// Whether device tracking starts with Vuforia.
+            /// Whether device tracking starts with the engine.
             /// </summary>
             public bool AutoInitAndStartTracker => mAutoInitAndStartTracker;
 
@@ -175,7 +175,7 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Shaders of the materials Vuforia creates at runtime.
+        /// Shaders of the materials the SDK creates at runtime.
         /// </summary>
         [Serializable]
         public class ShaderConfiguration

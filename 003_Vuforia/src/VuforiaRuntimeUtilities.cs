@@ -27,7 +27,7 @@ namespace Vuforia
         internal static class GlobalVars
         {
             internal const string GROUND_PLANE_SMART_TERRAIN_ERROR =
-                "Anchors are not available: Vuforia is not initialized, or device tracking is not supported on this device.";
+                "Anchors are not available: the engine is not initialized, or device tracking is not supported on this device.";
         }
 
         #endregion // NESTED
@@ -122,7 +122,7 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Whether Vuforia is turned on in the player settings.
+        /// Whether the SDK is turned on in the player settings.
         /// </summary>
         internal static bool IsVuforiaEnabled()
         {
@@ -148,7 +148,7 @@ namespace Vuforia
         #region SCENE
 
         /// <summary>
-        /// Whether the loaded scenes hold any Vuforia component.
+        /// Whether the loaded scenes hold any component of the SDK.
         /// </summary>
         internal static bool AreVuforiaMonoBehavioursInScene()
         {
@@ -157,7 +157,7 @@ namespace Vuforia
 
         /// <summary>
         /// Adds a VuforiaBehaviour to the main camera after a scene has loaded, when the scene uses
-        /// Vuforia components and none of them is a VuforiaBehaviour.
+        /// components of the SDK and none of them is a VuforiaBehaviour.
         /// </summary>
         internal static void AttachVuforiaToMainCamera(Scene scene, LoadSceneMode mode)
         {
@@ -169,7 +169,7 @@ namespace Vuforia
             var mainCamera = Camera.main;
             if (mainCamera == null)
             {
-                Log.Warning("The scene uses Vuforia but has no main camera to add a VuforiaBehaviour to.");
+                Log.Warning("The scene uses the SDK but has no main camera to add a VuforiaBehaviour to.");
                 return;
             }
 

@@ -5,7 +5,7 @@ namespace Vuforia
 {
     /// <summary>
     /// The tracked world of the scene: keeps the registry of observer behaviours and provides
-    /// anchors and the illumination estimate while Vuforia is initialized.
+    /// anchors and the illumination estimate while the engine is initialized.
     /// </summary>
     public class World
     {
@@ -13,7 +13,7 @@ namespace Vuforia
         IObserverRegistry mObserverRegistry;
 
         /// <summary>
-        /// Creates anchors; null while Vuforia is not initialized or anchors are not supported.
+        /// Creates anchors; null while the engine is not initialized or anchors are not supported.
         /// </summary>
         internal IAnchorProvider AnchorProvider { get; private set; }
 

@@ -56,7 +56,7 @@ namespace Vuforia.Utility.ExtensionMethods
 
         static void LogException(Exception e)
         {
-            Log.Error("Exception in a Vuforia callback: " + e);
+            Log.Error("Exception in an SDK callback: " + e);
         }
     }
 }
