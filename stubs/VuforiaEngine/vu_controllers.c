@@ -44,6 +44,7 @@ struct VuControllers
     VuList* recordings; /* VuRecording* */
     int32_t nextJob;
     void* areaTargetCapture; /* the one capture an engine holds at a time */
+    void* holographicCoordinateSystem; /* the app's, as a see-through eyewear platform hands it in */
 };
 
 VuControllers* vuControllersNew(VuEngine* engine)
@@ -102,17 +103,17 @@ VU_API VuResult vuPlatformControllerSetViewOrientation(VuControllers* c, int32_t
     return VU_SUCCESS;
 }
 
-/* Holographic coordinate systems belong to a see-through eyewear platform, which this is not. */
+/* The stand-in keeps the coordinate system a see-through eyewear platform hands it; a null one is refused. */
 VU_API VuResult vuPlatformControllerSetHolographicAppCoordinateSystem(VuControllers* c, void* coordinateSystem)
 {
-    (void)c; (void)coordinateSystem;
-    return VU_FAILED;
+    if (!c || !coordinateSystem) return VU_FAILED;
+    c->holographicCoordinateSystem = coordinateSystem;
+    return VU_SUCCESS;
 }
 
 VU_API VuResult vuPlatformControllerSetHolographicAppCoordinateSystemFromIUnknown(VuControllers* c, void* unknown)
 {
-    (void)c; (void)unknown;
-    return VU_FAILED;
+    return vuPlatformControllerSetHolographicAppCoordinateSystem(c, unknown);
 }
 
 /* ---- Camera ---- */
