@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Host;
 using Vuforia.Internal.NativeBridge;
@@ -40,35 +39,32 @@ namespace Vuforia.Tests
         }
 
         [Fact]
-        public void RecordingPlayModeHandsTheRecordingFolderToTheFileDriver()
+        public void RecordingPlayModePlaysTheRecordingsFramesThroughTheFileDriver()
         {
             BehindTheChecks.StartPlayer();
             Player.IsEditor = true;
-            string folder = CreateRecording();
+            string folder = Path.Combine(AppContext.BaseDirectory, "Data", "Recording");
             // The path as set in the editor: the XML file, relative to the working directory.
             string sequencePath = Path.GetRelativePath(Directory.GetCurrentDirectory(),
                 Path.Combine(folder, "FileDriverRecording.xml"));
             var configuration = SetPlayMode(PlayModeType.RECORDING, sequencePath);
             var engine = BehindTheChecks.CreateDependencies();
             Player.Start("Main", BuildARCamera);
-            try
-            {
-                engine.Init(configuration.PlayMode.SequencePath);
-                Player.RunFrame();
-                Assert.True(VuforiaApplication.Instance.IsRunning);
+            engine.Init(configuration.PlayMode.SequencePath);
+            Player.RunFrame();
+            Assert.True(VuforiaApplication.Instance.IsRunning);
 
-                using (var configSet = new NativeEngineFactory().CreateEngineConfig(configuration, sequencePath))
-                {
-                    var driver = configSet.EngineConfigSet.Configs.OfType<VuDriverConfig>().Single();
-                    Assert.Contains("FileDriver", driver.driverName);
-                    var userData = Marshal.PtrToStructure<VuDriverConfig.FileDriverUserData>(driver.userData);
-                    Assert.Equal(folder, Marshal.PtrToStringAnsi(userData.sequenceDirectoryAbsolutePath));
-                    Assert.Equal(VuBool.True, configSet.EngineConfigSet.Configs.OfType<VuInternalConfig>().Single().enableAreaTargetWithVISLAM);
-                }
-            }
-            finally
+            // Two frames of 2x1 pixels, one per frame, then the last stays: red and green, then blue and white.
+            var camera = VuforiaBehaviour.Instance.CameraDevice;
+            Assert.Equal(new byte[] { 255, 0, 0, 255, 0, 255, 0, 255 }, camera.GetCameraImage(PixelFormat.RGBA8888).Pixels);
+            Player.RunFrame();
+            Assert.Equal(new byte[] { 0, 0, 255, 255, 255, 255, 255, 255 }, camera.GetCameraImage(PixelFormat.RGBA8888).Pixels);
+            Player.RunFrame();
+            Assert.Equal(new byte[] { 0, 0, 255, 255, 255, 255, 255, 255 }, camera.GetCameraImage(PixelFormat.RGBA8888).Pixels);
+
+            using (var configSet = new NativeEngineFactory().CreateEngineConfig(configuration, sequencePath))
             {
-                Directory.Delete(folder, true);
+                Assert.Equal(VuBool.True, configSet.EngineConfigSet.Configs.OfType<VuInternalConfig>().Single().enableAreaTargetWithVISLAM);
             }
         }
 

@@ -3,8 +3,9 @@
  * recorder, area target capture, validation area capture, upload).
  *
  * Every controller handle of an engine points at that engine's one VuControllers record, which
- * keeps the values set on the controllers and gives them back. The camera is the stand-in's own:
- * it offers the video modes of sModes and delivers no frames. The services behind generation and
+ * keeps the values set on the controllers and gives them back. The camera is the stand-in's own,
+ * which offers the video modes of sModes and delivers no frames, or a driver's, whose camera mode
+ * is the active video mode. The services behind generation and
  * uploads can't be had: a job (recording, capture, generation, upload) takes its credentials as
  * they come (empty ones refused), moves one step each time its status is read, writes or reads
  * only the files it is asked for, and ends. Recordings go to $TMPDIR/vu-recordings (or /tmp's).
@@ -44,6 +45,8 @@ struct VuControllers
     VuList* recordings; /* VuRecording* */
     int32_t nextJob;
     void* areaTargetCapture; /* the one capture an engine holds at a time */
+    VuBool hasDriverMode;
+    VuCameraVideoMode driverMode;
     void* holographicCoordinateSystem; /* the app's, as a see-through eyewear platform hands it in */
 };
 
@@ -118,7 +121,20 @@ VU_API VuResult vuPlatformControllerSetHolographicAppCoordinateSystemFromIUnknow
 
 /* ---- Camera ---- */
 
-static const VuCameraVideoMode* activeMode(const VuControllers* c) { return &sModes[c->activeMode]; }
+static VuCameraVideoMode activeMode(const VuControllers* c)
+{
+    VuCameraVideoMode mode = c->hasDriverMode ? c->driverMode : sModes[c->activeMode];
+    mode.presetMode = sModes[c->activeMode].presetMode;
+    return mode;
+}
+
+void vuControllersSetDriverMode(VuControllers* c, int32_t width, int32_t height, float fps, int32_t format)
+{
+    c->driverMode = (VuCameraVideoMode){ 0, { width, height }, fps, format };
+    c->hasDriverMode = VU_TRUE;
+}
+
+const VuList* vuControllersImageFormats(const VuControllers* c) { return c->imageFormats; }
 
 VU_API VuResult vuCameraControllerGetVideoModes(const VuControllers* c, VuList* list)
 {
@@ -134,7 +150,7 @@ VU_LIST_FUNCTIONS(ImagePixelFormatList, int32_t)
 VU_API VuResult vuCameraControllerGetActiveVideoMode(const VuControllers* c, VuCameraVideoMode* mode)
 {
     if (!c || !mode) return VU_FAILED;
-    *mode = *activeMode(c);
+    *mode = activeMode(c);
     return VU_SUCCESS;
 }
 
@@ -270,7 +286,7 @@ VU_API VuResult vuRenderControllerGetProjectionMatrixNearFar(const VuControllers
 VU_API VuResult vuRenderControllerGetVideoBackgroundViewInfo(const VuControllers* c, VuVideoBackgroundViewInfo* info)
 {
     if (!c || !info || c->renderView.resolution.x <= 0) return VU_FAILED;
-    VuVector2I view = c->renderView.resolution, image = activeMode(c)->resolution;
+    VuVector2I view = c->renderView.resolution, image = activeMode(c).resolution;
     if (c->viewOrientation == 2 || c->viewOrientation == 4) image = (VuVector2I){ image.y, image.x };
     float sx = (float)view.x / (float)image.x, sy = (float)view.y / (float)image.y;
     float scale = c->viewportMode == 2 ? (sx < sy ? sx : sy) : c->viewportMode == 3 ? 1.0f : (sx > sy ? sx : sy);
@@ -282,6 +298,38 @@ VU_API VuResult vuRenderControllerGetVideoBackgroundViewInfo(const VuControllers
     info->cameraImageSize = image;
     info->vbTextureSize = image;
     return VU_SUCCESS;
+}
+
+/* The projection of the frame's pinhole camera (x right, y up, looking along -z), between the near
+ * and far planes set, and the video background's: both scaled and moved from the frame to the
+ * video background's viewport within the render view. Without a render view the frame fills it. */
+void vuControllersGetRenderState(const VuControllers* c, const VuCameraIntrinsics* in, VuRenderState* rs)
+{
+    VuVideoBackgroundViewInfo info;
+    VuVector2I view = c->renderView.resolution;
+    if (!vuRenderControllerGetVideoBackgroundViewInfo(c, &info))
+    {
+        view = (VuVector2I){ (int32_t)in->size.x, (int32_t)in->size.y };
+        info.viewport = (VuVector4I){ 0, 0, view.x, view.y };
+    }
+    float sx = (float)info.viewport.z / (float)view.x, sy = (float)info.viewport.w / (float)view.y;
+    float ox = (2.0f * info.viewport.x + info.viewport.z) / (float)view.x - 1.0f;
+    float oy = (2.0f * info.viewport.y + info.viewport.w) / (float)view.y - 1.0f;
+    float n = c->nearPlane, f = c->farPlane;
+    float* vb = rs->vbProjectionMatrix.m; /* column-major */
+    float* p = rs->projectionMatrix.m;
+    rs->viewport = info.viewport;
+    rs->vbMesh = NULL;
+    rs->vbProjectionMatrix = vuIdentity;
+    vb[0] = sx, vb[5] = sy, vb[12] = ox, vb[13] = oy;
+    memset(p, 0, sizeof(rs->projectionMatrix.m));
+    p[0] = sx * 2.0f * in->focalLength.x / in->size.x;
+    p[5] = sy * 2.0f * in->focalLength.y / in->size.y;
+    p[8] = sx * (1.0f - 2.0f * in->principalPoint.x / in->size.x) - ox;
+    p[9] = sy * (2.0f * in->principalPoint.y / in->size.y - 1.0f) - oy;
+    p[10] = -(f + n) / (f - n);
+    p[11] = -1.0f;
+    p[14] = -2.0f * f * n / (f - n);
 }
 
 /* ---- Session recorder ---- */

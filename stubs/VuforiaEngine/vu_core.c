@@ -8,8 +8,10 @@
  * holds one observation per activated observer that follows a declared target (image, cylinder,
  * multi, model, area targets, validation areas, virtual buttons, device pose, meshes) and one per
  * anchor, all with NO_POSE and an identity pose; VuMark, barcode, cloud and illumination observers
- * report only what the camera shows, and the stand-in sees nothing. No driver posts camera frames
- * into the stand-in, so no state holds a frame, images, intrinsics or a render state.
+ * report only what the camera shows, and the stand-in sees nothing. A set's driver config starts
+ * that driver with the engine (vu_frames.c): each state taken after a frame arrived holds the
+ * latest one, with the pose posted with it as the device pose, the light estimated from its
+ * pixels, and the anchors of a driver that keeps them at the driver's poses.
  */
 #include <math.h>
 #include <stdlib.h>
@@ -113,9 +115,9 @@ typedef struct
 typedef struct { int32_t softwareContextType; const char* softwareVersion; } VuSoftwareContextConfig;
 typedef struct { void (*errorHandler)(int32_t, void*); void* clientData; } VuErrorHandlerConfig;
 
-/* A repeated add of the same kind replaces the earlier config. The stand-in loads no driver (the
- * driver library and its data are not used), needs no calibration or software context, and meets
- * none of the errors an error handler would hear of: those configs are checked and accepted. */
+/* A repeated add of the same kind replaces the earlier config. The driver is loaded as the engine
+ * is created. The stand-in needs no calibration or software context, and meets none of the errors
+ * an error handler would hear of: those configs are checked and accepted. */
 VU_API VuResult vuEngineConfigSetAddLicenseConfig(VuEngineConfigSet* set, const VuLicenseConfig* config)
 {
     if (!set || !config) return VU_FAILED;
@@ -126,7 +128,10 @@ VU_API VuResult vuEngineConfigSetAddLicenseConfig(VuEngineConfigSet* set, const 
 
 VU_API VuResult vuEngineConfigSetAddDriverConfig(VuEngineConfigSet* set, const VuDriverConfig* config)
 {
-    return set && config && config->driverName && *config->driverName ? VU_SUCCESS : VU_FAILED;
+    if (!set || !config || !config->driverName || !*config->driverName) return VU_FAILED;
+    VU_COPY(set->driverName, config->driverName);
+    set->driverUserData = config->userData;
+    return VU_SUCCESS;
 }
 
 VU_API VuResult vuEngineConfigSetAddFusionProviderConfig(VuEngineConfigSet* set, const VuFusionProviderConfig* config)
@@ -181,6 +186,14 @@ VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* confi
     created->maxTrackedImages = 1;
     created->observers = vuListNew(sizeof(VuObserver*));
     created->controllers = vuControllersNew(created);
+    error = *configSet->driverName ? vuDriverStart(created, configSet->driverName, configSet->driverUserData) : 0;
+    if (errorCode) *errorCode = error;
+    if (error)
+    {
+        vuEngineDestroy(created);
+        *engine = NULL;
+        return VU_FAILED;
+    }
     *engine = created;
     return VU_SUCCESS;
 }
@@ -188,6 +201,7 @@ VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* confi
 VU_API VuResult vuEngineDestroy(VuEngine* engine)
 {
     if (!engine) return VU_FAILED;
+    vuDriverStop(engine);
     while (engine->observers->size > 0) vuObserverFree(*(VuObserver**)vuListAt(engine->observers, 0));
     vuListFree(engine->observers);
     vuControllersFree(engine->controllers);
@@ -300,15 +314,15 @@ VU_API VuResult vuEngineGetDatabaseTargetInfo(VuEngine* engine, const char* data
 
 /* ---- States ---- */
 
-/* VuMark instances, barcodes, cloud results and light are only reported when seen; anchors are
- * reported one by one. */
-static int reportsTarget(int32_t type)
+/* VuMark instances, barcodes and cloud results are only reported when seen, light when there is
+ * a camera frame; anchors are reported one by one. */
+static int reportsTarget(int32_t type, const VuFrame* frame)
 {
-    return type != VU_VUMARK && type != VU_BARCODE && type != VU_CLOUD_IMAGE_TARGET && type != VU_ILLUMINATION &&
+    return type != VU_VUMARK && type != VU_BARCODE && type != VU_CLOUD_IMAGE_TARGET && (type != VU_ILLUMINATION || frame) &&
            type != VU_ANCHOR;
 }
 
-static void addObservation(VuState* state, int* cap, const VuObserver* observer, int32_t anchorId)
+static void addObservation(VuState* state, int* cap, VuObserver* observer, int32_t anchorId)
 {
     if (state->count == *cap)
     {
@@ -321,7 +335,18 @@ static void addObservation(VuState* state, int* cap, const VuObserver* observer,
     observation->anchorId = anchorId;
     observation->poseInfo.poseStatus = VU_NO_POSE;
     observation->poseInfo.pose = vuIdentity;
+    observation->statusInfo = 2; /* NOT_OBSERVED */
+    observation->frame = state->frame;
     observation->target = *observer;
+    /* The device pose posted with the frame, and the anchors a driver follows, are tracked. */
+    VuBool tracked = observer->type == VU_DEVICE_POSE && state->frame && state->frame->hasPose;
+    if (tracked) observation->poseInfo.pose = state->frame->pose;
+    if (anchorId) tracked = vuDriverGetAnchorPose(observer->engine, anchorId, &observation->poseInfo.pose);
+    if (tracked)
+    {
+        observation->poseInfo.poseStatus = 3; /* TRACKED */
+        observation->statusInfo = 1;          /* NORMAL */
+    }
 }
 
 VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
@@ -329,14 +354,20 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
     if (!engine || !state) return VU_FAILED;
     VuState* taken = (VuState*)calloc(1, sizeof(VuState));
     int cap = 0;
+    taken->frame = engine->running ? vuDriverAcquireFrame(engine) : NULL;
+    if (taken->frame)
+    {
+        vuControllersGetRenderState(engine->controllers, &taken->frame->intrinsics, &taken->renderState);
+        taken->renderState.viewMatrix = taken->frame->hasPose ? vuInverseRigid(&taken->frame->pose) : vuIdentity;
+    }
     /* Nothing is ever tracked: with noObservationsWhileNotTracking no observation is reported. */
     if (engine->running && !engine->config.noObservationsWhileNotTracking)
     {
         for (int32_t i = 0; i < engine->observers->size; ++i)
         {
-            const VuObserver* observer = *(VuObserver**)vuListAt(engine->observers, i);
+            VuObserver* observer = *(VuObserver**)vuListAt(engine->observers, i);
             if (!observer->activated) continue;
-            if (reportsTarget(observer->type)) addObservation(taken, &cap, observer, 0);
+            if (reportsTarget(observer->type, taken->frame)) addObservation(taken, &cap, observer, 0);
             for (int32_t a = 0; observer->anchors && a < observer->anchors->size; ++a)
                 addObservation(taken, &cap, observer, *(int32_t*)vuListAt(observer->anchors, a));
         }
@@ -348,6 +379,7 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
 VU_API VuResult vuStateRelease(VuState* state)
 {
     if (!state) return VU_FAILED;
+    vuFrameRelease(state->frame);
     free(state->observations);
     free(state);
     return VU_SUCCESS;
@@ -377,35 +409,6 @@ VU_API VuResult vuStateGetImageTargetObservations(const VuState* state, VuList* 
     return VU_SUCCESS;
 }
 
-/* No driver posts camera frames into the stand-in. */
-VU_API VuBool vuStateHasCameraFrame(const VuState* state) { (void)state; return VU_FALSE; }
-
-VU_API VuResult vuStateGetCameraFrame(const VuState* state, void** cameraFrame)
-{
-    (void)state;
-    if (cameraFrame) *cameraFrame = NULL;
-    return VU_FAILED;
-}
-
-VU_API VuResult vuStateGetCameraIntrinsics(const VuState* state, void* cameraIntrinsics)
-{
-    (void)state; (void)cameraIntrinsics;
-    return VU_FAILED;
-}
-
-VU_API VuResult vuStateGetRenderState(const VuState* state, void* renderState)
-{
-    (void)state; (void)renderState;
-    return VU_FAILED;
-}
-
-/* A camera frame's images; frames only come from a driver. */
-VU_API VuResult vuCameraFrameGetImages(const void* cameraFrame, VuList* images)
-{
-    (void)cameraFrame; (void)images;
-    return VU_FAILED;
-}
-
 typedef VuImage* VuImageHandle;
 VU_LIST_FUNCTIONS(ImageList, VuImageHandle)
 
@@ -424,13 +427,6 @@ VU_API VuResult vuImageDestroy(VuImage* image)
     free(image);
     return VU_SUCCESS;
 }
-
-typedef struct
-{
-    VuVector2F size, focalLength, principalPoint;
-    int32_t distortionMode;
-    float distortionParameters[8];
-} VuCameraIntrinsics;
 
 /* Horizontal and vertical field of view of a pinhole camera, in degrees. */
 VU_API VuVector2F vuCameraIntrinsicsGetFov(const VuCameraIntrinsics* intrinsics)

@@ -1,9 +1,10 @@
 /*
  * Stand-in for the native engine library: the types shared by its vu* functions.
  *
- * The engine sees nothing: there is no camera, no tracker and no licence server. It keeps what it is
- * given (configs, observers, controller settings), hands it back, and reports every observer's
- * target without a pose. Structs marked "as the wrapper" have the layout of the C# Internal structs
+ * The engine sees nothing: it has no camera of its own, no tracker and no licence server. It keeps
+ * what it is given (configs, observers, controller settings), hands it back, and reports every
+ * observer's target without a pose; camera frames, device poses and anchor poses come only from a
+ * driver (vu_frames.c). Structs marked "as the wrapper" have the layout of the C# Internal structs
  * of 002_Vuforia/src (x64, Sequential). Every VuResult/VuBool returned is exactly 0 or 1.
  */
 #ifndef VU_ENGINE_H
@@ -156,14 +157,64 @@ typedef struct VuObservation
 {
     int32_t type, observerId, anchorId;
     VuPoseInfo poseInfo;
+    int32_t statusInfo;
+    const struct VuFrame* frame; /* the state's camera frame, or NULL */
     VuObserver target; /* the observer's values when the state was taken (lists not owned) */
 } VuObservation;
+
+/* ---- Camera frames (vu_frames.c) ---- */
+typedef struct
+{
+    VuVector2F size, focalLength, principalPoint;
+    int32_t distortionMode;
+    float distortionParameters[8];
+} VuCameraIntrinsics;
+
+/* As the wrapper's VuRenderState.Internal. */
+typedef struct
+{
+    VuVector4I viewport;
+    VuMatrix44F vbProjectionMatrix;
+    void* vbMesh;
+    VuMatrix44F viewMatrix, projectionMatrix;
+} VuRenderState;
+
+typedef struct { float ambientIntensity, ambientColorTemperature, intensityCorrection; VuVector4F colorCorrection; } VuIlluminationInfo;
+
+/* A frame a driver delivered: its images (VuImage*, owned), intrinsics, the light estimated from
+ * its pixels and the device pose posted with it. Held by the engine and by each state holding it. */
+typedef struct VuFrame
+{
+    int32_t references;
+    VuList* images;
+    VuCameraIntrinsics intrinsics;
+    VuIlluminationInfo illumination;
+    VuBool hasPose;
+    VuMatrix44F pose;
+} VuFrame;
 
 typedef struct VuState
 {
     int32_t count;
     VuObservation* observations;
+    VuFrame* frame;
+    VuRenderState renderState;
 } VuState;
+
+struct VuDriverRun;
+/* Loads the named driver library and starts it with the user data: 0, or the creation error. */
+VU_HIDDEN int32_t vuDriverStart(struct VuEngine* engine, const char* name, void* userData);
+VU_HIDDEN void vuDriverStop(struct VuEngine* engine);
+/* The latest frame (with a reference for the caller), taking a new one from the driver; NULL
+ * before the first. */
+VU_HIDDEN VuFrame* vuDriverAcquireFrame(struct VuEngine* engine);
+VU_HIDDEN void vuFrameRelease(VuFrame* frame);
+/* The inverse of a rotation and translation. */
+VU_HIDDEN VuMatrix44F vuInverseRigid(const VuMatrix44F* pose);
+/* Anchors of a driver that keeps them: whether it made the anchor, and the pose it reports. */
+VU_HIDDEN VuBool vuDriverCreateAnchor(struct VuEngine* engine, int32_t anchorId, const VuMatrix44F* pose);
+VU_HIDDEN void vuDriverRemoveAnchor(struct VuEngine* engine, int32_t anchorId);
+VU_HIDDEN VuBool vuDriverGetAnchorPose(struct VuEngine* engine, int32_t anchorId, VuMatrix44F* pose);
 
 /* ---- Config set ---- */
 /* What the stand-in uses of the configs it collects. */
@@ -172,12 +223,20 @@ typedef struct VuEngineConfigSet
     VuBool hasLicense, hasLicenseKey; /* a licence config, with a key that is not empty */
     VuBool usePlatformFusionProvider;
     VuBool noObservationsWhileNotTracking;
+    char driverName[1024]; /* the driver config's library, empty when none */
+    void* driverUserData;
 } VuEngineConfigSet;
 
 /* ---- Controllers (vu_controllers.c) ---- */
 typedef struct VuControllers VuControllers;
 VU_HIDDEN VuControllers* vuControllersNew(struct VuEngine* engine);
 VU_HIDDEN void vuControllersFree(VuControllers* controllers);
+/* The camera of a driver: its mode becomes the active video mode. */
+VU_HIDDEN void vuControllersSetDriverMode(VuControllers* controllers, int32_t width, int32_t height, float fps, int32_t format);
+VU_HIDDEN const VuList* vuControllersImageFormats(const VuControllers* controllers); /* int32_t */
+/* The render state of a frame with these intrinsics, for the view set on the render controller. */
+VU_HIDDEN void vuControllersGetRenderState(const VuControllers* controllers, const VuCameraIntrinsics* intrinsics,
+                                           VuRenderState* renderState);
 
 /* ---- Engine ---- */
 typedef struct VuEngine
@@ -188,6 +247,7 @@ typedef struct VuEngine
     VuBool modelTargetRecoWhileExtendedTracked;
     VuList* observers; /* VuObserver* */
     VuControllers* controllers;
+    struct VuDriverRun* driver; /* the driver of the config set, NULL when none */
 } VuEngine;
 
 VU_HIDDEN char* vuCopyText(char* out, size_t size, const char* text);

@@ -2,22 +2,21 @@
  * Stand-in for the native engine library: what observations tell.
  *
  * An observation tells the values its observer had when the state was taken. Nothing is seen, so
- * every status info is NOT_OBSERVED (2 in each kind's enum), a virtual button is NOT_OBSERVED, a
- * validation has no valid pose and a mesh has no blocks. VuMark instances, barcodes, cloud
- * results and light estimates come only from what a camera sees: the stand-in makes no such
- * observations, and their infos can't be had. Strings point into the state and live as long as it.
+ * every status info is NOT_OBSERVED (2 in each kind's enum) but that of a device pose or anchor a
+ * driver reports (NORMAL), a virtual button is NOT_OBSERVED, a validation has no valid pose and a
+ * mesh has no blocks. VuMark instances, barcodes and cloud results come only from what a camera
+ * recognizes: the stand-in makes no such observations, and their infos can't be had. The light
+ * estimate is that of the state's camera frame. Strings point into the state and live as long as it.
  */
 #include <string.h>
 #include "vu_engine.h"
-
-#define VU_NOT_OBSERVED 2
 
 /* Status info of an observation of one type. */
 #define VU_OBSERVATION_STATUS(Fn, TYPE)                                                             \
     VU_API VuResult Fn(const VuObservation* observation, int32_t* statusInfo)                       \
     {                                                                                               \
         if (!observation || !statusInfo || observation->type != (TYPE)) return VU_FAILED;           \
-        *statusInfo = VU_NOT_OBSERVED;                                                              \
+        *statusInfo = observation->statusInfo;                                                      \
         return VU_SUCCESS;                                                                          \
     }
 
@@ -208,8 +207,8 @@ VU_API VuResult vuVuMarkObservationGetTemplateInfo(const VuObservation* observat
     return VU_SUCCESS;
 }
 
-/* Instance values (runtime id, instance id, image) and the infos of barcode, cloud and light
- * observations come from what a camera sees. */
+/* Instance values (runtime id, instance id, image) and the infos of barcode and cloud
+ * observations come from what a camera recognizes. */
 #define VU_UNSEEN(Fn)                                                                               \
     VU_API VuResult Fn(const VuObservation* observation, void* info)                                \
     {                                                                                               \
@@ -222,4 +221,10 @@ VU_UNSEEN(vuVuMarkObservationGetInstanceImage)
 VU_UNSEEN(vuBarcodeObservationGetInfo)
 VU_UNSEEN(vuBarcodeObservationGetInstanceInfo)
 VU_UNSEEN(vuCloudImageTargetObservationGetTargetInfo)
-VU_UNSEEN(vuIlluminationObservationGetInfo)
+
+VU_API VuResult vuIlluminationObservationGetInfo(const VuObservation* observation, VuIlluminationInfo* info)
+{
+    if (!observation || !info || observation->type != VU_ILLUMINATION || !observation->frame) return VU_FAILED;
+    *info = observation->frame->illumination;
+    return VU_SUCCESS;
+}

@@ -92,6 +92,8 @@ void vuObserverFree(VuObserver* observer)
     vuListFree(observer->guideViews);
     vuListFree(observer->states);
     vuListFree(observer->labels);
+    for (int32_t i = 0; observer->anchors && i < observer->anchors->size; ++i)
+        vuDriverRemoveAnchor(observer->engine, *(int32_t*)vuListAt(observer->anchors, i));
     vuListFree(observer->anchors);
     vuListFree(observer->barcodeTypes);
     free(observer);
@@ -881,11 +883,14 @@ VU_API VuResult vuEngineCreateAnchorObserver(VuEngine* engine, VuObserver** obse
     return finishCreate(o, observer, error, 0);
 }
 
-/* An anchor is placed at the pose given (or hit); with nothing tracked it is reported without pose. */
+/* An anchor is placed at the pose given (or hit). A driver that keeps anchors makes it and reports
+ * its pose; otherwise, with nothing tracked, it is reported without pose. */
 static VuResult addAnchor(VuObserver* o, const VuMatrix44F* pose, int32_t* anchorId)
 {
     if (!o || o->type != VU_ANCHOR || !pose || !anchorId) return VU_FAILED;
-    *anchorId = o->engine->nextObserverId++; /* one id space for observers and anchors */
+    int32_t id = o->engine->nextObserverId; /* one id space for observers and anchors */
+    if (!vuDriverCreateAnchor(o->engine, id, pose)) return VU_FAILED;
+    *anchorId = o->engine->nextObserverId++;
     vuListAdd(o->anchors, anchorId);
     return VU_SUCCESS;
 }
@@ -907,6 +912,7 @@ VU_API VuResult vuAnchorObserverDestroyAnchor(VuObserver* o, int32_t anchorId)
     for (int32_t i = 0; o && o->type == VU_ANCHOR && i < o->anchors->size; ++i)
         if (*(int32_t*)vuListAt(o->anchors, i) == anchorId)
         {
+            vuDriverRemoveAnchor(o->engine, anchorId);
             vuListRemoveAt(o->anchors, i);
             return VU_SUCCESS;
         }
@@ -916,6 +922,7 @@ VU_API VuResult vuAnchorObserverDestroyAnchor(VuObserver* o, int32_t anchorId)
 VU_API VuResult vuAnchorObserverDestroyAnchors(VuObserver* o)
 {
     if (!o || o->type != VU_ANCHOR) return VU_FAILED;
+    for (int32_t i = 0; i < o->anchors->size; ++i) vuDriverRemoveAnchor(o->engine, *(int32_t*)vuListAt(o->anchors, i));
     o->anchors->size = 0;
     return VU_SUCCESS;
 }

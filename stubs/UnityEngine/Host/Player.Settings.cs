@@ -22,6 +22,7 @@ namespace UnityEngine.Host
         static Player()
         {
             ResetSettings();
+            FindPluginsByTheirPlatformNames();
         }
 
         #region SETTINGS

@@ -78,11 +78,13 @@ namespace Vuforia.Internal.NativeBridge
             else if (VuforiaRuntimeUtilities.IsWebCamPlayMode() || VuforiaRuntimeUtilities.IsSimulatorPlayMode())
             {
                 driverName = VuforiaRuntimeUtilities.GetDriverLibraryPath(VuforiaRuntimeUtilities.DriverType.UNITY_DRIVER);
+                UnityDriver.Instance = new NativeUnityDriver();
                 mDriverUserData = UnityDriver.Instance.CreateDriverData();
                 darUserData = mDriverUserData.UserDataPtr;
             }
             else if (VuforiaRuntimeUtilities.IsPlatformARFoundation())
             {
+                UnityDriver.Instance = new NativeUnityDriver();
                 driverName = UnityDriver.Instance.GetDriverNameForARFoundation();
                 mDriverUserData = UnityDriver.Instance.CreateDriverData();
                 darUserData = mDriverUserData.UserDataPtr;

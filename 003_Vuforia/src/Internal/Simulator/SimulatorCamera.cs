@@ -88,7 +88,7 @@ namespace Vuforia.Internal.Simulator
             mCameraImage.Format = DRIVER_PIXEL_FORMAT;
             // Eight zero coefficients describe a lens with no distortion.
             mCameraImage.Intrinsics.DistortionCoefficients = new float[8];
-            mCameraImage.BufferSize = mCameraImage.Width * mCameraImage.Height * 4;
+            mCameraImage.BufferSize = mCameraImage.Width * mCameraImage.Height * DRIVER_PIXEL_FORMAT.ToVuImagePixelFormat().GetBytesPerPixel();
         }
 
         /// <summary>

@@ -18,9 +18,7 @@ namespace Vuforia.Internal.VuforiaDriver
                 case RuntimePlatform.Android:
                     return "libUnityDriver.so";
                 default:
-                    // The literal "$" before the brace is printed in the message as a plain
-                    // character.
-                    throw new NotSupportedException($"Platform ${Application.platform} not supported!");
+                    throw new NotSupportedException($"Platform {Application.platform} not supported!");
             }
         }
 
