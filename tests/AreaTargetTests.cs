@@ -57,7 +57,6 @@ namespace Vuforia.Tests
             Assert.Equal("hall-42", hall.TargetName);
             Assert.Equal(Status.NO_POSE, hall.TargetStatus.Status);
             Assert.NotNull(hall.GetComponent<RuntimeMeshRenderingBehaviour>());
-            Assert.NotNull(hall.GetComponent<RuntimeMeshBehaviour>().Observer);
         }
 
         [Fact]
@@ -71,9 +70,10 @@ namespace Vuforia.Tests
         }
 
         /// <summary>
-        /// A cloud area target set up in the editor, with a runtime collider, in a started scene.
+        /// A cloud area target set up in the editor, with a runtime collider, in a started scene
+        /// with what buildScene adds.
         /// </summary>
-        static CloudAreaTargetBehaviour StartCloudAreaTarget(string clientSecret)
+        internal static CloudAreaTargetBehaviour StartCloudAreaTarget(string clientSecret, Action buildScene = null)
         {
             CloudAreaTargetBehaviour target = null;
             BehindTheChecks.StartArScene(() =>
@@ -84,6 +84,7 @@ namespace Vuforia.Tests
                 SetSerialized(target, "mTargetId", "hall-42");
                 SetSerialized(target, "mInitializedInEditor", true);
                 target.RuntimeCollider = true;
+                buildScene?.Invoke();
             });
             Player.RunFrame();
             return target;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Host;
 using Vuforia.Internal;
@@ -68,15 +69,21 @@ namespace Vuforia.Tests
         {
             IEngine engine = null;
             VuforiaBehaviour behaviour = null;
+            SynchronizationContext mainThread = null;
             Player.Start("Main", () =>
             {
                 engine = CreateDependencies();
+                mainThread = UnityEngine.Object.FindObjectOfType<UnityLifeCycleListener>().UnitySynchronizationContext;
                 var arCamera = new GameObject("ARCamera");
                 arCamera.AddComponent<Camera>();
                 behaviour = arCamera.AddComponent<VuforiaBehaviour>();
                 buildScene?.Invoke();
             });
+            // Called as a script calls it: on the main thread, whose context is then current.
+            var testContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(mainThread);
             engine.Init();
+            SynchronizationContext.SetSynchronizationContext(testContext);
             Player.RunFrame();
             return behaviour;
         }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Host;
+using Object = UnityEngine.Object;
 using Vuforia.Internal.Core;
+using Vuforia.Internal.Observers;
 using Xunit;
 
 namespace Vuforia.Tests
@@ -47,6 +50,29 @@ namespace Vuforia.Tests
         }
 
         [Fact]
+        public void CloudAreaTargetMeshObserverIsCreatedOnTheCreationThread()
+        {
+            BehindTheChecks.StartPlayer();
+            PostingThreads posting = null;
+            var hall = AreaTargetTests.StartCloudAreaTarget("secret", () =>
+            {
+                // The context the listener took in Awake now notes who hands work to the main thread.
+                var listener = Object.FindObjectOfType<UnityLifeCycleListener>();
+                posting = new PostingThreads(listener.UnitySynchronizationContext);
+                typeof(UnityLifeCycleListener).GetProperty("UnitySynchronizationContext").SetValue(listener, posting);
+            });
+            var meshBehaviour = hall.GetComponent<RuntimeMeshBehaviour>();
+            for (int frame = 0; frame < 1000 && meshBehaviour.Observer == null; frame++)
+            {
+                Thread.Sleep(1);
+                Player.RunFrame();
+            }
+
+            Assert.IsType<MeshObserver>(meshBehaviour.Observer);
+            Assert.Equal(new[] { "Async Observer Creation Thread" }, posting.Names);
+        }
+
+        [Fact]
         public void WaitForTheFirstWebcamImageTimesOut()
         {
             var log = BehindTheChecks.StartPlayer();
@@ -63,6 +89,28 @@ namespace Vuforia.Tests
 
             Assert.Contains("Error: The webcam 'Broken Cam' delivered no image.", log);
             Assert.False(VuforiaApplication.Instance.IsInitialized);
+        }
+
+        /// <summary>
+        /// The main thread's context as the SDK's life cycle listener took it, noting the threads
+        /// that hand work to the main thread through it.
+        /// </summary>
+        class PostingThreads : SynchronizationContext
+        {
+            readonly SynchronizationContext mMainThread;
+
+            public readonly ConcurrentQueue<string> Names = new ConcurrentQueue<string>();
+
+            public PostingThreads(SynchronizationContext mainThread)
+            {
+                mMainThread = mainThread;
+            }
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                Names.Enqueue(Thread.CurrentThread.Name);
+                mMainThread.Post(callback, state);
+            }
         }
     }
 }

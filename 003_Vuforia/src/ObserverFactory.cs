@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using UnityEngine;
 using Exception = System.Exception;
 using Vuforia.Internal.Core;
@@ -338,15 +337,15 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Registers the mesh observer of a cloud area target with the given behaviour. The mesh is
-        /// streamed from the cloud, so no occlusion model path is given. The observer is created
-        /// here, on the main thread, because creating an observer registers it with the engine.
+        /// Creates the mesh observer of a cloud area target off the main thread and registers it
+        /// with the given behaviour once it exists. The mesh is streamed from the cloud, so no
+        /// occlusion model path is given.
         /// </summary>
         internal void CreateRuntimeMeshObserverAsync(AreaTargetObserver areaTargetObserver,
             RuntimeMeshBehaviour runtimeMeshBehaviour)
         {
-            var meshObserver = mFactory.CreateMeshObserver((IVuAreaTargetObserver)areaTargetObserver.VuObserver, null);
-            runtimeMeshBehaviour.RegisterObserverAsync(Task.FromResult<IObserver>(meshObserver));
+            runtimeMeshBehaviour.RegisterObserverAsync(
+                mFactory.CreateMeshObserverAsync((IVuAreaTargetObserver)areaTargetObserver.VuObserver, null));
         }
 
         /// <summary>

@@ -53,7 +53,15 @@ namespace Vuforia
 
         internal async void RegisterObserverAsync(Task<IObserver> observerTask)
         {
-            RegisterObserver(await observerTask);
+            // A creation the engine refuses is logged as a synchronous one is, and no mesh comes.
+            try
+            {
+                RegisterObserver(await observerTask);
+            }
+            catch (Exception e)
+            {
+                ActionExtensionMethods.LogException(e);
+            }
         }
 
         protected override void CreateFromSerializedTarget()

@@ -183,6 +183,7 @@ VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* confi
     VuEngine* created = (VuEngine*)calloc(1, sizeof(VuEngine));
     created->config = *configSet;
     created->nextObserverId = 1;
+    pthread_mutex_init(&created->observersLock, NULL);
     created->maxTrackedImages = 1;
     created->observers = vuListNew(sizeof(VuObserver*));
     created->controllers = vuControllersNew(created);
@@ -205,6 +206,7 @@ VU_API VuResult vuEngineDestroy(VuEngine* engine)
     while (engine->observers->size > 0) vuObserverFree(*(VuObserver**)vuListAt(engine->observers, 0));
     vuListFree(engine->observers);
     vuControllersFree(engine->controllers);
+    pthread_mutex_destroy(&engine->observersLock);
     free(engine);
     return VU_SUCCESS;
 }
@@ -347,6 +349,10 @@ static void addObservation(VuState* state, int* cap, VuObserver* observer, int32
         observation->poseInfo.poseStatus = 3; /* TRACKED */
         observation->statusInfo = 1;          /* NORMAL */
     }
+    /* With noObservationsWhileNotTracking, what has a pose is reported only while it is tracked. */
+    else if (observer->type != VU_ILLUMINATION && observer->type != VU_VIRTUAL_BUTTON &&
+             observer->engine->config.noObservationsWhileNotTracking)
+        state->count--;
 }
 
 VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
@@ -360,9 +366,9 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
         vuControllersGetRenderState(engine->controllers, &taken->frame->intrinsics, &taken->renderState);
         taken->renderState.viewMatrix = taken->frame->hasPose ? vuInverseRigid(&taken->frame->pose) : vuIdentity;
     }
-    /* Nothing is ever tracked: with noObservationsWhileNotTracking no observation is reported. */
-    if (engine->running && !engine->config.noObservationsWhileNotTracking)
+    if (engine->running)
     {
+        pthread_mutex_lock(&engine->observersLock);
         for (int32_t i = 0; i < engine->observers->size; ++i)
         {
             VuObserver* observer = *(VuObserver**)vuListAt(engine->observers, i);
@@ -371,6 +377,7 @@ VU_API VuResult vuEngineAcquireLatestState(VuEngine* engine, VuState** state)
             for (int32_t a = 0; observer->anchors && a < observer->anchors->size; ++a)
                 addObservation(taken, &cap, observer, *(int32_t*)vuListAt(observer->anchors, a));
         }
+        pthread_mutex_unlock(&engine->observersLock);
     }
     *state = taken;
     return VU_SUCCESS;

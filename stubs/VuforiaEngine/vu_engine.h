@@ -10,6 +10,7 @@
 #ifndef VU_ENGINE_H
 #define VU_ENGINE_H
 
+#include <pthread.h>
 #include <stdint.h>
 #include <stddef.h>
 #include "cs_gltf.h" /* VuImage, shared with the glTF reader */
@@ -243,7 +244,10 @@ typedef struct VuEngine
 {
     VuEngineConfigSet config;
     VuBool running;
-    int32_t nextObserverId, maxTrackedImages;
+    _Atomic int32_t nextObserverId; /* observers may be created on another thread than the states'
+                                      * (the program's observer creation thread) */
+    pthread_mutex_t observersLock;  /* guards `observers` */
+    int32_t maxTrackedImages;
     VuBool modelTargetRecoWhileExtendedTracked;
     VuList* observers; /* VuObserver* */
     VuControllers* controllers;

@@ -24,18 +24,21 @@ VuObserver* vuObserverNew(VuEngine* engine, int32_t type, VuBool activate)
     observer->trackingOptimization = 1; /* DEFAULT */
     observer->motionHint = 1;           /* STATIC */
     observer->trackingMode = 1;         /* DEFAULT */
+    pthread_mutex_lock(&engine->observersLock);
     vuListAdd(engine->observers, &observer);
+    pthread_mutex_unlock(&engine->observersLock);
     return observer;
 }
 
 VuObserver* vuEngineFindObserver(VuEngine* engine, int32_t id)
 {
-    for (int32_t i = 0; engine && i < engine->observers->size; ++i)
-    {
-        VuObserver* observer = *(VuObserver**)vuListAt(engine->observers, i);
-        if (observer->id == id) return observer;
-    }
-    return NULL;
+    VuObserver* found = NULL;
+    if (!engine) return NULL;
+    pthread_mutex_lock(&engine->observersLock);
+    for (int32_t i = 0; !found && i < engine->observers->size; ++i)
+        if ((*(VuObserver**)vuListAt(engine->observers, i))->id == id) found = *(VuObserver**)vuListAt(engine->observers, i);
+    pthread_mutex_unlock(&engine->observersLock);
+    return found;
 }
 
 /* A box centred on the origin that reaches half the size to each side. */
@@ -81,8 +84,10 @@ typedef struct VuValidationAreaLabel { char name[VU_NAME_MAX]; } VuValidationAre
 void vuObserverFree(VuObserver* observer)
 {
     VuList* observers = observer->engine->observers;
+    pthread_mutex_lock(&observer->engine->observersLock);
     for (int32_t i = 0; i < observers->size; ++i)
         if (*(VuObserver**)vuListAt(observers, i) == observer) vuListRemoveAt(observers, i--);
+    pthread_mutex_unlock(&observer->engine->observersLock);
     for (int32_t i = 0; observer->guideViews && i < observer->guideViews->size; ++i)
         free(*(void**)vuListAt(observer->guideViews, i));
     for (int32_t i = 0; observer->states && i < observer->states->size; ++i)
@@ -811,12 +816,15 @@ VU_API VuResult vuVirtualButtonObserverSetSensitivity(VuObserver* o, int32_t sen
 /* A mesh observer takes one source (capture or observer); a source feeds one mesh observer. */
 static int sourceTaken(VuEngine* engine, const void* capture, int32_t observerId)
 {
-    for (int32_t i = 0; i < engine->observers->size; ++i)
+    int taken = 0;
+    pthread_mutex_lock(&engine->observersLock);
+    for (int32_t i = 0; !taken && i < engine->observers->size; ++i)
     {
         const VuObserver* o = *(VuObserver**)vuListAt(engine->observers, i);
-        if (o->type == VU_MESH && ((capture && o->capture == capture) || (observerId && o->associatedId == observerId))) return 1;
+        taken = o->type == VU_MESH && ((capture && o->capture == capture) || (observerId && o->associatedId == observerId));
     }
-    return 0;
+    pthread_mutex_unlock(&engine->observersLock);
+    return taken;
 }
 
 typedef struct { void* capture; VuBool activate; } VuMeshAreaTargetCaptureConfig;
@@ -888,9 +896,9 @@ VU_API VuResult vuEngineCreateAnchorObserver(VuEngine* engine, VuObserver** obse
 static VuResult addAnchor(VuObserver* o, const VuMatrix44F* pose, int32_t* anchorId)
 {
     if (!o || o->type != VU_ANCHOR || !pose || !anchorId) return VU_FAILED;
-    int32_t id = o->engine->nextObserverId; /* one id space for observers and anchors */
+    int32_t id = o->engine->nextObserverId++; /* one id space for observers and anchors */
     if (!vuDriverCreateAnchor(o->engine, id, pose)) return VU_FAILED;
-    *anchorId = o->engine->nextObserverId++;
+    *anchorId = id;
     vuListAdd(o->anchors, anchorId);
     return VU_SUCCESS;
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Vuforia.ARFoundation;
 using Vuforia.Internal.AreaTargetCapture;
 using Vuforia.Internal.ARFoundation;
@@ -61,6 +62,7 @@ namespace Vuforia.Internal.Core
         // Factories
         private readonly IEngineFactory mEngineFactory;
         private readonly ObserverFactory mObserverFactory;
+        private CancellationTokenSource mObserverCreationCancellation;
 
         // Configuration
         private IEngineConfigSet mEngineConfigSet;
@@ -269,7 +271,7 @@ namespace Vuforia.Internal.Core
             ValidationAreaCaptureUploadFactory = validationAreaCaptureUploadFactory;
             DeviceInfo = new DeviceInfo(vuforiaConfiguration);
             UniqueIDProvider = new UniqueIDProvider();
-            mObserverFactory = new ObserverFactory(this);
+            mObserverFactory = new ObserverFactory(this, new UnityMainThreadTaskScheduler(unityLifeCycleListener));
             mObserverOffsetCalculatorFactory = observerOffsetCalculatorFactory;
 
             mExternalCameraFactory.CreateExternalCameraMonitor(this);
@@ -430,6 +432,10 @@ namespace Vuforia.Internal.Core
             }
 
             mEngineState = EngineState.Stopped;
+
+            // Asynchronous observer creations run on one thread for the engine's lifetime.
+            mObserverCreationCancellation = new CancellationTokenSource();
+            mObserverFactory.ObserverCreationTaskScheduler = new SingleThreadTaskScheduler(mObserverCreationCancellation.Token);
 
             if (!SetHints())
             {
@@ -835,6 +841,8 @@ namespace Vuforia.Internal.Core
                 mEngineConfigSet = null;
                 ExternalCamera = null;
                 mEngine = null;
+                // Ends the observer creation thread; creations still queued never run.
+                mObserverCreationCancellation.Cancel();
                 SessionRecorder = null;
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Vuforia.Internal.Observers;
 
@@ -44,6 +45,11 @@ namespace Vuforia.Internal.Core
         MeshObserver CreateMeshObserver(ModelTargetObserver modelTargetObserver);
 
         MeshObserver CreateMeshObserver(IVuAreaTargetObserver areaTarget, string occlusionMeshPath);
+
+        /// <summary>
+        /// Creates the mesh observer off the main thread; the task faults when the engine refuses it.
+        /// </summary>
+        Task<IObserver> CreateMeshObserverAsync(IVuAreaTargetObserver areaTarget, string occlusionMeshPath);
 
         MeshObserver CreateMeshObserver(IVuAreaTargetCapture areaTargetCapture);
 

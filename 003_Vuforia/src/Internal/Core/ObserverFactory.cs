@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Vuforia.Internal.NativeBridge;
 using Vuforia.Internal.Observers;
@@ -24,6 +26,13 @@ namespace Vuforia.Internal.Core
         private readonly IEngine mEngine;
 
         private IVuEngine mVuEngine;
+
+        private readonly IUnityMainThreadTaskScheduler mMainThreadTaskScheduler;
+
+        /// <summary>
+        /// The thread that asynchronous creations run on, given by the engine for its lifetime.
+        /// </summary>
+        internal TaskScheduler ObserverCreationTaskScheduler { get; set; }
         
         /// <summary>
         /// Sets the engine used for creation; until this is called, every Create method
@@ -38,9 +47,10 @@ namespace Vuforia.Internal.Core
         /// Constructor for an observer factory.
         /// </summary>
         /// <param name="engine"></param>
-        public ObserverFactory(IEngine engine)
+        public ObserverFactory(IEngine engine, IUnityMainThreadTaskScheduler mainThreadTaskScheduler)
         {
             mEngine = engine;
+            mMainThreadTaskScheduler = mainThreadTaskScheduler;
         }
 
         /// <summary>
@@ -315,6 +325,25 @@ namespace Vuforia.Internal.Core
         /// <returns></returns>
         public MeshObserver CreateMeshObserver(IVuAreaTargetObserver areaTarget, string occlusionMeshPath)
         {
+            return new MeshObserver(mEngine, CreateVuMeshObserver(areaTarget, occlusionMeshPath));
+        }
+
+        /// <summary>
+        /// Generates a new mesh observer as a task: the engine creates it on the observer creation
+        /// thread, and its managed observer, which registers with the engine, is made on the main
+        /// thread. A refused creation faults the task.
+        /// </summary>
+        public Task<IObserver> CreateMeshObserverAsync(IVuAreaTargetObserver areaTarget, string occlusionMeshPath)
+        {
+            return Task.Factory.StartNew<IObserver>(() =>
+            {
+                var meshObserver = CreateVuMeshObserver(areaTarget, occlusionMeshPath);
+                return mMainThreadTaskScheduler.RunOnMainThread(() => new MeshObserver(mEngine, meshObserver));
+            }, CancellationToken.None, TaskCreationOptions.None, ObserverCreationTaskScheduler);
+        }
+
+        private IVuMeshObserver CreateVuMeshObserver(IVuAreaTargetObserver areaTarget, string occlusionMeshPath)
+        {
             // Unlike the other mesh variants, this one is created already active.
             var config = new VuMeshAreaTargetConfig
             {
@@ -331,7 +360,7 @@ namespace Vuforia.Internal.Core
                     error, "MeshObserver");
             }
 
-            return new MeshObserver(mEngine, meshObserver);
+            return meshObserver;
         }
 
         /// <summary>

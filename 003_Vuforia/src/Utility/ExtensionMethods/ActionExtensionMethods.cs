@@ -54,7 +54,7 @@ namespace Vuforia.Utility.ExtensionMethods
             }
         }
 
-        static void LogException(Exception e)
+        internal static void LogException(Exception e)
         {
             Log.Error("Exception in an SDK callback: " + e);
         }
