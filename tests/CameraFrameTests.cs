@@ -6,9 +6,9 @@ using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Host;
 using Vuforia.ARFoundation;
-using Pose = UnityEngine.Pose;
 using Vuforia.Internal.Observers;
 using Xunit;
+using Pose = UnityEngine.Pose;
 
 namespace Vuforia.Tests
 {

@@ -5,10 +5,10 @@
  * Every controller handle of an engine points at that engine's one VuControllers record, which
  * keeps the values set on the controllers and gives them back. The camera is the stand-in's own,
  * which offers the video modes of sModes and delivers no frames, or a driver's, whose camera mode
- * is the active video mode. The services behind generation and
- * uploads can't be had: a job (recording, capture, generation, upload) takes its credentials as
- * they come (empty ones refused), moves one step each time its status is read, writes or reads
- * only the files it is asked for, and ends. Recordings go to $TMPDIR/vu-recordings (or /tmp's).
+ * is the active video mode. The services behind generation and uploads can't be had: a job
+ * (recording, capture, generation, upload) takes its credentials as they come (empty ones
+ * refused), moves one step each time its status is read, writes or reads only the files it is
+ * asked for, and ends. Recordings go to $TMPDIR/vu-recordings (or /tmp's).
  */
 #define _POSIX_C_SOURCE 200809L
 #include <ctype.h>

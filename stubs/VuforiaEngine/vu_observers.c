@@ -36,7 +36,10 @@ VuObserver* vuEngineFindObserver(VuEngine* engine, int32_t id)
     if (!engine) return NULL;
     pthread_mutex_lock(&engine->observersLock);
     for (int32_t i = 0; !found && i < engine->observers->size; ++i)
-        if ((*(VuObserver**)vuListAt(engine->observers, i))->id == id) found = *(VuObserver**)vuListAt(engine->observers, i);
+    {
+        VuObserver* observer = *(VuObserver**)vuListAt(engine->observers, i);
+        if (observer->id == id) found = observer;
+    }
     pthread_mutex_unlock(&engine->observersLock);
     return found;
 }
