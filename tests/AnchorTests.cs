@@ -10,7 +10,8 @@ namespace Vuforia.Tests
     /// Job 14: anchors and content placement, wired as in a scene: a click on the
     /// AnchorInputListenerBehaviour confirms the MidAirPositionerBehaviour's indicator, whose pose
     /// the ContentPositioningBehaviour anchors its stage at (in the simulator, where the device is
-    /// tracked); anchors of webcam play mode, which are tracked at their pose; anchor names.
+    /// tracked); anchors of the simulator and of webcam play mode, which are tracked at their pose;
+    /// anchor names.
     /// </summary>
     public class AnchorTests
     {
@@ -54,8 +55,35 @@ namespace Vuforia.Tests
             Assert.Equal("Stage", anchor.name);
             Assert.NotSame(positioning.AnchorStage.gameObject, anchor);
             Assert.True(anchor.transform.position == new Vector3(0f, 0f, 1f));
+            Player.RunFrame();
+            Assert.Equal(Status.TRACKED, anchor.GetComponent<AnchorBehaviour>().TargetStatus.Status);
+            Assert.True(anchor.transform.position == new Vector3(0f, 0f, 1f));
             // Anchors and observers share one id space, as the registry keys both by id.
             Assert.NotEqual(target.ID, anchor.GetComponent<AnchorBehaviour>().ID);
+        }
+
+        [Fact]
+        public void SimulatorTracksAnAnchorAtItsPoseWhileTheCameraFlies()
+        {
+            BehindTheChecks.StartPlayer();
+            Player.IsEditor = true;
+            PlayModeTests.SetPlayMode(PlayModeType.SIMULATOR);
+            var arCamera = BehindTheChecks.StartArScene().transform;
+            var rotation = Quaternion.AngleAxis(30f, Vector3.up);
+            var anchor = VuforiaBehaviour.Instance.ObserverFactory.CreateAnchorBehaviour("Shelf", new Vector3(1f, 0.5f, 3f), rotation);
+            Player.RunFrame();
+            Player.RunFrame();
+            Assert.Equal(Status.TRACKED, anchor.TargetStatus.Status);
+            Assert.True(anchor.transform.position == new Vector3(1f, 0.5f, 3f));
+            Assert.True(anchor.transform.rotation == rotation);
+
+            // W held for half a second: the camera flies 1 unit forward, the anchor stays.
+            Player.SetKey(KeyCode.W, true);
+            Player.RunFrame(0.5f);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 1f), arCamera.position) < 1e-4f);
+            Assert.Equal(Status.TRACKED, anchor.TargetStatus.Status);
+            Assert.True(anchor.transform.position == new Vector3(1f, 0.5f, 3f));
+            Assert.True(anchor.transform.rotation == rotation);
         }
 
         [Fact]

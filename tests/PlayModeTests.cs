@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Host;
+using Vuforia.Internal.Core;
 using Vuforia.Internal.NativeBridge;
 using Xunit;
 
@@ -27,12 +29,17 @@ namespace Vuforia.Tests
             engine.Init();
             Player.RunFrame();
             Assert.False(VuforiaApplication.Instance.IsInitialized);
+            SynchronizationContext startedOn = null;
+            VuforiaApplication.Instance.OnVuforiaStarted += () => startedOn = SynchronizationContext.Current;
 
             Player.PushWebCamImage("Desk Cam", 4, 2, new Color32[8]);
             Player.RunFrame();
             Player.RunFrame();
 
             Assert.True(VuforiaApplication.Instance.IsRunning);
+            // Started from the webcam's coroutine, which runs with the main thread's context.
+            Assert.Same(UnityEngine.Object.FindObjectOfType<UnityLifeCycleListener>().UnitySynchronizationContext, startedOn);
+            Assert.NotNull(startedOn);
             Assert.IsType<WebCam>(engine.ExternalCamera);
             Assert.True(((WebCam)engine.ExternalCamera).IsPlaying);
             Assert.True(Application.runInBackground);

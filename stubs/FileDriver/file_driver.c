@@ -4,8 +4,8 @@
  * it with the driver config's user data (vu_driver.h), which names the recording.
  *
  * A recording is read in the stand-in's own plainest form: a folder that FileDriverRecording.xml
- * marks as one, whose .png files, in name order, are its frames at 30 a second. The driver hands
- * them to the engine one per state, as RGBA camera frames, until the last, then nothing more. An
+ * marks as one, whose .png files, in name order, are its frames, stamped 1/30 s apart. The driver
+ * hands them to the engine one per state, as RGBA camera frames, until the last, then nothing more. An
  * .mp4 recording plays nothing here. The playback controls (NativeFileDriver) are not part of it.
  */
 #define _DEFAULT_SOURCE

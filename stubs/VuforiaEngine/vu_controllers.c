@@ -5,7 +5,7 @@
  * Every controller handle of an engine points at that engine's one VuControllers record, which
  * keeps the values set on the controllers and gives them back. The camera is the stand-in's own,
  * which offers the video modes of sModes and delivers no frames, or a driver's, whose camera mode
- * is the active video mode. The services behind generation and uploads can't be had: a job
+ * (where it has a size) is the active video mode. The services behind generation and uploads can't be had: a job
  * (recording, capture, generation, upload) takes its credentials as they come (empty ones
  * refused), moves one step each time its status is read, writes or reads only the files it is
  * asked for, and ends. Recordings go to $TMPDIR/vu-recordings (or /tmp's).
@@ -128,8 +128,10 @@ static VuCameraVideoMode activeMode(const VuControllers* c)
     return mode;
 }
 
+/* A driver mode without a size (nothing to play yet) leaves the stand-in's own mode active. */
 void vuControllersSetDriverMode(VuControllers* c, int32_t width, int32_t height, float fps, int32_t format)
 {
+    if (width <= 0 || height <= 0) return;
     c->driverMode = (VuCameraVideoMode){ 0, { width, height }, fps, format };
     c->hasDriverMode = VU_TRUE;
 }
@@ -454,7 +456,7 @@ VU_API VuResult vuRecordingGetStatusInfo(const VuRecording* r, int32_t* statusIn
     return VU_SUCCESS;
 }
 
-/* The stand-in writes no frames (it has none), so a recording's folder is all its data. */
+/* The stand-in writes no frames, so a recording's folder is all its data. */
 static void deleteRecordingData(const VuRecording* r) { rmdir(r->path); }
 
 VU_API VuResult vuRecordingDestroy(VuRecording* r, VuBool deleteData)
@@ -680,7 +682,7 @@ typedef struct VuValidationAreaCapture
 
 typedef struct { VuObserver* validationAreaObserver; const char* captureDirectory; VuBool start; } VuValidationAreaCaptureConfig;
 
-/* Samples of a session go to <capture directory>/<session id>; no frames, no samples. */
+/* Samples of a session go to <capture directory>/<session id>; the stand-in writes none. */
 VU_API VuResult vuValidationAreaCaptureStart(VuValidationAreaCapture* capture)
 {
     if (!capture || capture->status != VU_VALIDATION_INITIALIZED || !capture->owner->engine->running) return VU_FAILED;

@@ -7,11 +7,11 @@
  * A set that holds no licence config creates an engine. Each state taken from a running engine
  * holds one observation per activated observer that follows a declared target (image, cylinder,
  * multi, model, area targets, validation areas, virtual buttons, device pose, meshes) and one per
- * anchor, all with NO_POSE and an identity pose; VuMark, barcode, cloud and illumination observers
- * report only what the camera shows, and the stand-in sees nothing. A set's driver config starts
- * that driver with the engine (vu_frames.c): each state taken after a frame arrived holds the
- * latest one, with the pose posted with it as the device pose, the light estimated from its
- * pixels, and the anchors of a driver that keeps them at the driver's poses.
+ * anchor, with NO_POSE and an identity pose unless a driver gives a pose below; VuMark, barcode and
+ * cloud observers report only what the camera shows, and the stand-in recognizes nothing in it. A
+ * set's driver config starts that driver with the engine (vu_frames.c): each state taken after a
+ * frame arrived holds the latest one, with the pose posted with it as the tracked device pose, the
+ * light estimated from its pixels, and the anchors tracked (vu_frames.c tells at which poses).
  */
 #include <math.h>
 #include <stdlib.h>
@@ -166,6 +166,8 @@ VU_API VuResult vuEngineConfigSetAddErrorHandlerConfig(VuEngineConfigSet* set, c
 /* ---- Engine ---- */
 
 enum { VU_ENGINE_CREATION_ERROR_INITIALIZATION = 4, VU_LICENSE_CONFIG_MISSING_KEY = 512, VU_LICENSE_CONFIG_INVALID_KEY };
+
+VU_API VuResult vuEngineDestroy(VuEngine* engine);
 
 VU_API VuResult vuEngineCreate(VuEngine** engine, const VuEngineConfigSet* configSet, int32_t* errorCode)
 {

@@ -146,7 +146,7 @@ typedef struct VuObserver
     VuList* labels;             /* VuValidationAreaLabel* (validation area) */
 } VuObserver;
 
-/* Creates an observer of `type`, registered with the engine, activated as asked. */
+/* Creates an observer of `type` of the engine, activated as asked; it joins the engine's list once created. */
 VU_HIDDEN VuObserver* vuObserverNew(struct VuEngine* engine, int32_t type, VuBool activate);
 /* Copies a database entry's name, size and box into the observer. */
 VU_HIDDEN void vuObserverSetTarget(VuObserver* observer, const VuDatabaseTarget* target);
@@ -212,7 +212,7 @@ VU_HIDDEN VuFrame* vuDriverAcquireFrame(struct VuEngine* engine);
 VU_HIDDEN void vuFrameRelease(VuFrame* frame);
 /* The inverse of a rotation and translation. */
 VU_HIDDEN VuMatrix44F vuInverseRigid(const VuMatrix44F* pose);
-/* Anchors of a driver that keeps them: whether it made the anchor, and the pose it reports. */
+/* Anchors while a driver runs: whether the anchor was made, and its pose while it is tracked. */
 VU_HIDDEN VuBool vuDriverCreateAnchor(struct VuEngine* engine, int32_t anchorId, const VuMatrix44F* pose);
 VU_HIDDEN void vuDriverRemoveAnchor(struct VuEngine* engine, int32_t anchorId);
 VU_HIDDEN VuBool vuDriverGetAnchorPose(struct VuEngine* engine, int32_t anchorId, VuMatrix44F* pose);

@@ -9,7 +9,8 @@
  * sees 60 degrees from the top of the image to its bottom (as Unity's default camera); the light
  * estimated from the pixels; and the pose posted with
  * it, which is the state's device pose. The anchors of a driver that keeps them are made by it
- * and take the poses it reports.
+ * and take the poses it reports; those of a driver that keeps none stay at the pose they were
+ * made at, tracked while the latest frame came with a pose.
  */
 #include <dlfcn.h>
 #include <math.h>
@@ -23,7 +24,7 @@ enum { VU_RGB888 = 3, VU_GRAYSCALE, VU_RGBA8888, VU_NV21, VU_NV12, VU_YUYV = 10 
 enum { VU_DRIVER_LIBRARY_NOT_FOUND = 256, VU_DRIVER_LOAD_ERROR };
 enum { VU_DISTORTION_LINEAR = 1, VU_DISTORTION_8PARAMS = 8 };
 
-typedef struct { int32_t anchorId, driverAnchorId; } VuDriverAnchor;
+typedef struct { int32_t anchorId, driverAnchorId; VuMatrix44F pose; } VuDriverAnchor; /* driverAnchorId -1: the engine's own */
 
 typedef struct VuDriverRun
 {
@@ -305,14 +306,16 @@ static int32_t findAnchor(const VuDriverRun* run, int32_t anchorId)
     return -1;
 }
 
-/* Without a driver that keeps anchors, the engine keeps them itself. */
+/* Without a driver, the engine keeps anchors without pose; a driver that keeps none leaves them
+ * to the engine at the pose they were made at. */
 VuBool vuDriverCreateAnchor(VuEngine* engine, int32_t anchorId, const VuMatrix44F* pose)
 {
     VuDriverRun* run = engine->driver;
-    if (!run || !run->functions.createAnchor) return VU_TRUE;
+    if (!run) return VU_TRUE;
+    VuDriverAnchor anchor = { anchorId, -1, *pose };
     VuDriverPose driverPose = toDriverPose(pose);
-    VuDriverAnchor anchor = { anchorId, run->functions.createAnchor(run->driver, &driverPose) };
-    if (anchor.driverAnchorId < 0) return VU_FALSE;
+    if (run->functions.createAnchor && (anchor.driverAnchorId = run->functions.createAnchor(run->driver, &driverPose)) < 0)
+        return VU_FALSE;
     vuListAdd(run->anchors, &anchor);
     return VU_TRUE;
 }
@@ -321,17 +324,24 @@ void vuDriverRemoveAnchor(VuEngine* engine, int32_t anchorId)
 {
     int32_t index = findAnchor(engine->driver, anchorId);
     if (index < 0) return;
-    engine->driver->functions.removeAnchor(engine->driver->driver, ((VuDriverAnchor*)vuListAt(engine->driver->anchors, index))->driverAnchorId);
+    if (engine->driver->functions.removeAnchor)
+        engine->driver->functions.removeAnchor(engine->driver->driver, ((VuDriverAnchor*)vuListAt(engine->driver->anchors, index))->driverAnchorId);
     vuListRemoveAt(engine->driver->anchors, index);
 }
 
 VuBool vuDriverGetAnchorPose(VuEngine* engine, int32_t anchorId, VuMatrix44F* pose)
 {
     int32_t index = findAnchor(engine->driver, anchorId);
+    if (index < 0) return VU_FALSE;
+    const VuDriverAnchor* anchor = (const VuDriverAnchor*)vuListAt(engine->driver->anchors, index);
     VuDriverPose driverPose;
-    if (index < 0 || !engine->driver->functions.getAnchorPose(engine->driver->driver,
-            ((VuDriverAnchor*)vuListAt(engine->driver->anchors, index))->driverAnchorId, &driverPose))
-        return VU_FALSE;
+    if (anchor->driverAnchorId < 0)
+    {
+        if (!engine->driver->frame || !engine->driver->frame->hasPose) return VU_FALSE;
+        *pose = anchor->pose;
+        return VU_TRUE;
+    }
+    if (!engine->driver->functions.getAnchorPose(engine->driver->driver, anchor->driverAnchorId, &driverPose)) return VU_FALSE;
     *pose = fromDriverPose(&driverPose);
     return VU_TRUE;
 }

@@ -24,9 +24,6 @@ VuObserver* vuObserverNew(VuEngine* engine, int32_t type, VuBool activate)
     observer->trackingOptimization = 1; /* DEFAULT */
     observer->motionHint = 1;           /* STATIC */
     observer->trackingMode = 1;         /* DEFAULT */
-    pthread_mutex_lock(&engine->observersLock);
-    vuListAdd(engine->observers, &observer);
-    pthread_mutex_unlock(&engine->observersLock);
     return observer;
 }
 
@@ -164,11 +161,18 @@ static int isObserver(VuEngine* engine, const VuObserver* observer, int32_t type
     return observer && observer->engine == engine && observer->type == type;
 }
 
+/* A created observer joins the engine's list once it is filled in: states may be taken meanwhile. */
 static VuResult finishCreate(VuObserver* observer, VuObserver** out, int32_t* error, int32_t code)
 {
     if (error) *error = code;
     if (out) *out = code ? NULL : observer;
     if (code && observer) vuObserverFree(observer);
+    if (!code && observer)
+    {
+        pthread_mutex_lock(&observer->engine->observersLock);
+        vuListAdd(observer->engine->observers, &observer);
+        pthread_mutex_unlock(&observer->engine->observersLock);
+    }
     return code ? VU_FAILED : VU_SUCCESS;
 }
 
@@ -895,7 +899,8 @@ VU_API VuResult vuEngineCreateAnchorObserver(VuEngine* engine, VuObserver** obse
 }
 
 /* An anchor is placed at the pose given (or hit). A driver that keeps anchors makes it and reports
- * its pose; otherwise, with nothing tracked, it is reported without pose. */
+ * its pose; one that keeps none leaves it at that pose, tracked while frames come with a pose;
+ * without a driver it is reported without pose. */
 static VuResult addAnchor(VuObserver* o, const VuMatrix44F* pose, int32_t* anchorId)
 {
     if (!o || o->type != VU_ANCHOR || !pose || !anchorId) return VU_FAILED;

@@ -352,7 +352,7 @@ namespace UnityEngine.Host
             {
                 if (!coroutine.IsDone)
                 {
-                    coroutine.Step();
+                    InvokeOnMainThread(coroutine.Step);
                 }
             }
             sCoroutines.RemoveAll(c => c.IsDone);
