@@ -5,7 +5,7 @@
  * Every controller handle of an engine points at that engine's one VuControllers record, which
  * keeps the values set on the controllers and gives them back. The camera is the stand-in's own,
  * which offers the video modes of sModes and delivers no frames, or a driver's, whose camera mode
- * (where it has a size) is the active video mode. The services behind generation and uploads can't be had: a job
+ * is the active video mode. The services behind generation and uploads can't be had: a job
  * (recording, capture, generation, upload) takes its credentials as they come (empty ones
  * refused), moves one step each time its status is read, writes or reads only the files it is
  * asked for, and ends. Recordings go to $TMPDIR/vu-recordings (or /tmp's).

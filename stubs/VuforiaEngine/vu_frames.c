@@ -24,7 +24,8 @@ enum { VU_RGB888 = 3, VU_GRAYSCALE, VU_RGBA8888, VU_NV21, VU_NV12, VU_YUYV = 10 
 enum { VU_DRIVER_LIBRARY_NOT_FOUND = 256, VU_DRIVER_LOAD_ERROR };
 enum { VU_DISTORTION_LINEAR = 1, VU_DISTORTION_8PARAMS = 8 };
 
-typedef struct { int32_t anchorId, driverAnchorId; VuMatrix44F pose; } VuDriverAnchor; /* driverAnchorId -1: the engine's own */
+/* An anchor made while the driver runs: the driver's id, or -1 where the engine keeps it at its pose. */
+typedef struct { int32_t anchorId, driverAnchorId; VuMatrix44F pose; } VuDriverAnchor;
 
 typedef struct VuDriverRun
 {
@@ -313,9 +314,12 @@ VuBool vuDriverCreateAnchor(VuEngine* engine, int32_t anchorId, const VuMatrix44
     VuDriverRun* run = engine->driver;
     if (!run) return VU_TRUE;
     VuDriverAnchor anchor = { anchorId, -1, *pose };
-    VuDriverPose driverPose = toDriverPose(pose);
-    if (run->functions.createAnchor && (anchor.driverAnchorId = run->functions.createAnchor(run->driver, &driverPose)) < 0)
-        return VU_FALSE;
+    if (run->functions.createAnchor)
+    {
+        VuDriverPose driverPose = toDriverPose(pose);
+        anchor.driverAnchorId = run->functions.createAnchor(run->driver, &driverPose);
+        if (anchor.driverAnchorId < 0) return VU_FALSE;
+    }
     vuListAdd(run->anchors, &anchor);
     return VU_TRUE;
 }
@@ -324,8 +328,8 @@ void vuDriverRemoveAnchor(VuEngine* engine, int32_t anchorId)
 {
     int32_t index = findAnchor(engine->driver, anchorId);
     if (index < 0) return;
-    if (engine->driver->functions.removeAnchor)
-        engine->driver->functions.removeAnchor(engine->driver->driver, ((VuDriverAnchor*)vuListAt(engine->driver->anchors, index))->driverAnchorId);
+    int32_t driverAnchorId = ((VuDriverAnchor*)vuListAt(engine->driver->anchors, index))->driverAnchorId;
+    if (driverAnchorId >= 0) engine->driver->functions.removeAnchor(engine->driver->driver, driverAnchorId);
     vuListRemoveAt(engine->driver->anchors, index);
 }
 

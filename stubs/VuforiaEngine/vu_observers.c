@@ -167,7 +167,7 @@ static VuResult finishCreate(VuObserver* observer, VuObserver** out, int32_t* er
     if (error) *error = code;
     if (out) *out = code ? NULL : observer;
     if (code && observer) vuObserverFree(observer);
-    if (!code && observer)
+    else if (observer)
     {
         pthread_mutex_lock(&observer->engine->observersLock);
         vuListAdd(observer->engine->observers, &observer);

@@ -7,8 +7,8 @@ namespace UnityEngine.Host
 {
     /// <summary>
     /// Unity's main thread has a synchronization context: the scripts see it as
-    /// SynchronizationContext.Current while their messages and coroutines run, and the callbacks posted to it,
-    /// from any thread, run on the main thread in the next frame, after the Update pass.
+    /// SynchronizationContext.Current while their messages and coroutines run, and the callbacks
+    /// posted to it, from any thread, run on the main thread in the next frame, after the Update pass.
     /// </summary>
     public static partial class Player
     {
