@@ -183,12 +183,8 @@ namespace Vuforia
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
         internal static extern CsResult csAttributeListGetElementByName(IntPtr list, CsAttributeName name, out IntPtr attribute);
 
-        /// <summary>
-        /// Unlike its neighbours, the name parameter here is an int passed by value, not an out
-        /// parameter.
-        /// </summary>
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
-        internal static extern CsResult csAttributeGetName(IntPtr attribute, int attributeName);
+        internal static extern CsResult csAttributeGetName(IntPtr attribute, out CsAttributeName attributeName);
 
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
         internal static extern CsResult csAttributeGetComponentType(IntPtr attribute, out CsAttributeComponentType componentType);

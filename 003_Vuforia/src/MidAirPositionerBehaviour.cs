@@ -97,7 +97,7 @@ namespace Vuforia
 
         void Update()
         {
-            if (!isActiveAndEnabled || mAnchorProvider == null || mDevicePoseBehaviour == null || MidAirIndicator == null)
+            if (!isActiveAndEnabled || mAnchorProvider == null || mDevicePoseBehaviour == null || MidAirIndicator == null || mCamera == null)
             {
                 return;
             }

@@ -974,7 +974,7 @@ namespace Vuforia.Internal.Core
 
         /// <summary>
         /// Creates one observer per supported target in the database; unsupported types are left
-        /// out. A creation failure propagates and abandons the observers already created.
+        /// out. A creation failure propagates after the observers already created are disposed.
         /// </summary>
         public IEnumerable<IObserverWithName> CreateObserversFromDatabase(string dataSetPath)
         {
@@ -985,13 +985,21 @@ namespace Vuforia.Internal.Core
             }
 
             var result = new List<IObserverWithName>();
-            foreach (var info in infos)
+            try
             {
-                var observer = CreateObserver(dataSetPath, info.observerType, info.name);
-                if (observer != null)
+                foreach (var info in infos)
                 {
-                    result.Add(observer);
+                    var observer = CreateObserver(dataSetPath, info.observerType, info.name);
+                    if (observer != null)
+                    {
+                        result.Add(observer);
+                    }
                 }
+            }
+            catch
+            {
+                result.ForEach(observer => observer.Dispose());
+                throw;
             }
 
             return result;

@@ -141,7 +141,8 @@ namespace Vuforia.Internal.Observers
                 throw new Exception("Failed to create hit test anchor");
             }
 
-            return CreateAnchorInstance(name, anchorId.Value, hitTestResult.Position, hitTestResult.Rotation);
+            return CreateAnchorInstance(name, anchorId.Value,
+                hitTestResult.Position / VuforiaConfiguration.Instance.Vuforia.VirtualSceneScaleFactor, hitTestResult.Rotation);
         }
 
         /// <inheritdoc />
@@ -177,7 +178,8 @@ namespace Vuforia.Internal.Observers
             var nativePose = hitTest.Pose.ConvertNativePoseMatrixToUnityPose();
             var unityPose = WorldOriginUtility.NativeToUnity(nativePose, Engine.ObserverOffsetCalculator.CurrentOffset.Pose);
 
-            return new HitTestResult(unityPose.Position, unityPose.Rotation, hitTest);
+            return new HitTestResult(unityPose.Position * VuforiaConfiguration.Instance.Vuforia.VirtualSceneScaleFactor,
+                unityPose.Rotation, hitTest);
         }
 
         /// <inheritdoc />

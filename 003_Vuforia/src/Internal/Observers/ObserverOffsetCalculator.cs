@@ -187,8 +187,8 @@ namespace Vuforia.Internal.Observers
         private static OffsetResult GetOffsetForCameraPose(
             ICameraController cameraController)
         {
-            // The orientation is fixed to LandscapeLeft and not read from the screen, so the undo
-            // rotation is always the same for this path.
+            // The engine's camera frames are in landscape left; the rotation from the screen's
+            // orientation to it is the one to undo.
             var primaryDeviceScreenOrientation = ScreenOrientation.LandscapeLeft;
             var rotateAmount = VuforiaRuntimeUtilities.ScreenOrientation.RotateToOrientation(
                 primaryDeviceScreenOrientation);

@@ -27,9 +27,9 @@ namespace Vuforia.Internal.Utility
         )
         {
             float timer = timeout;
-            // MoveNext runs before the timer check, so one more step of the routine executes after
-            // the timeout has expired.
-            while (routine.MoveNext() && timer > 0f)
+            // The timer is checked before MoveNext, so no step of the routine runs after the
+            // timeout has expired.
+            while (timer > 0f && routine.MoveNext())
             {
                 float start = Time.time;
                 yield return routine.Current;
