@@ -49,6 +49,40 @@ namespace Vuforia.Tests
         }
 
         [Fact]
+        public void EditorAreaTargetTakesTheOcclusionMeshBesideItsDatabaseOrNone()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "area-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(ModelTargetTests.Database, Path.Combine(folder, "Trackables.txt"));
+            File.WriteAllText(Path.Combine(folder, "Trackables_occlusion.3dt"), "");
+            try
+            {
+                // Set up in the editor with no occlusion path, so the app resource storage type.
+                foreach (string database in new[] { Path.Combine(folder, "Trackables.txt"), ModelTargetTests.Database })
+                {
+                    var log = BehindTheChecks.StartPlayer();
+                    AreaTargetBehaviour target = null;
+                    BehindTheChecks.StartArScene(() =>
+                    {
+                        target = new GameObject("Office").AddComponent<AreaTargetBehaviour>();
+                        SetSerialized(target, "mDataSetPath", database);
+                        SetSerialized(target, "mTrackableName", "Office");
+                        SetSerialized(target, "mInitializedInEditor", true);
+                        target.RuntimeCollider = true;
+                    });
+                    Player.RunFrame();
+
+                    Assert.IsType<MeshObserver>(target.GetComponent<RuntimeMeshBehaviour>()?.Observer);
+                    Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void CloudAreaTargetIsStreamedOnStartWithItsCredentials()
         {
             BehindTheChecks.StartPlayer();

@@ -417,10 +417,15 @@ namespace Vuforia
             // deinitialization has released it already
             if (mShouldDestroyCapture && mAreaTargetCapture.VuAreaTargetCapture != null)
             {
-                // Before the native capture is destroyed, wait for any pending cancellation that
-                // was started through CancelTargetGeneration.
+                // A generating capture can't be destroyed: wait for any pending cancellation that
+                // was started through CancelTargetGeneration, or cancel here if none was.
                 if (mAreaTargetCapture.Status == AreaTargetCaptureStatus.GENERATING)
                 {
+                    if (mCancelGenerationTask == Task.CompletedTask)
+                    {
+                        mAreaTargetCapture.CancelGeneration();
+                    }
+
                     Task.WaitAll(mCancelGenerationTask);
                 }
 

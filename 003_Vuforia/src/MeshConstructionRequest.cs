@@ -12,10 +12,9 @@ namespace Vuforia
 
         internal MeshConstructionRequest()
         {
-            // The read and the increment are two separate steps, so two requests built at the same
-            // moment can receive the same id.
-            UniqueId = sID;
-            Interlocked.Increment(ref sID);
+            // The read and the increment are one step, so two requests built at the same moment
+            // never receive the same id.
+            UniqueId = Interlocked.Increment(ref sID) - 1;
         }
     }
 }

@@ -68,10 +68,11 @@ namespace Vuforia
             IObserverFactory observerFactory = CoreDependencies.Instance.Engine.ObserverFactory;
 
             // An empty occlusion path falls back to a "<dataset>_occlusion.3dt" file beside the
-            // dataset, and may stay null if none is found.
+            // dataset, and may stay null if none is found; either is used as it is.
             if (string.IsNullOrEmpty(occlusionModelPath))
             {
                 occlusionModelPath = LocateOcclusionMesh(datasetPath, datasetName);
+                occlusionMeshStorageType = StorageType.ABSOLUTE;
             }
 
             // Only non-absolute paths are resolved against the app's storage or editor assets.

@@ -86,10 +86,11 @@ namespace Vuforia.Internal.Utility
         {
             if (mMeshRoot != null)
             {
-                // Destroying the root removes the child mesh objects, but mMeshBlocks is not
-                // cleared here.
+                // Destroying the root removes the child mesh objects; their entries go with them.
                 Destroy(mMeshRoot);
             }
+
+            mMeshBlocks.Clear();
         }
 
         protected override void CreateFromSerializedTarget()

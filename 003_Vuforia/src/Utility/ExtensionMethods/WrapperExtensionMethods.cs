@@ -1239,6 +1239,10 @@ namespace Vuforia.Utility.ExtensionMethods
 				vertices[i] = NativeArrayToUnityVector3(tmpBuffer, i * 3);
 			}
 
+			// Setting 32-bit indices before assigning vertices keeps the engine from rejecting
+			// meshes with more than 65535 vertices, which the default 16-bit format cannot
+			// address.
+			mesh.indexFormat = IndexFormat.UInt32;
 			// Vertices must be assigned before triangles, because the engine rejects triangle
 			// indices that point past the current vertex count.
 			mesh.vertices = vertices;
@@ -1277,10 +1281,6 @@ namespace Vuforia.Utility.ExtensionMethods
 			var countOfIndices = vuMesh.numFaces * 3;
 			// Three indices per face. Example: 50 faces give 150 indices.
 			var faceIndices = new int[countOfIndices];
-			// Setting 32-bit indices before assigning triangles keeps the engine from rejecting
-			// meshes with more than 65535 vertices, which the default 16-bit format cannot
-			// address.
-			mesh.indexFormat = IndexFormat.UInt32;
 			// Native indices are read as 32-bit signed ints. Values above int.MaxValue would turn
 			// negative here.
 			Marshal.Copy(vuMesh.faceIndices, faceIndices, 0, countOfIndices);
