@@ -215,7 +215,7 @@ namespace Vuforia.Internal.Simulator
 
             float maxDepth = cameras[0].depth;
 
-            for (int i = 1; i < cameras.Length; i++)
+            for (int i = 0; i < cameras.Length; i++)
             {
                 // Keeps the smallest depth found, despite the variable name.
                 if (maxDepth > cameras[i].depth)

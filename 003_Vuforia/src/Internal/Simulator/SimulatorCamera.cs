@@ -104,9 +104,9 @@ namespace Vuforia.Internal.Simulator
             {
                 pPose = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DevicePose)));
                 Marshal.StructureToPtr(
-                    new DevicePose(VuforiaBehaviour.Instance.transform, (ulong)Time.unscaledTime, Matrix4x4.identity), pPose,
+                    new DevicePose(VuforiaBehaviour.Instance.transform, (ulong)(Time.unscaledTime * 1e9), Matrix4x4.identity), pPose,
                     false);
-                mCameraImage.Timestamp = (long)Time.unscaledTime;
+                mCameraImage.Timestamp = (long)(Time.unscaledTime * 1e9);
                 pCameraImage = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CameraImage)));
                 // mCameraImage is marshalled into new memory each frame, so fDeleteOld is false:
                 // there is no earlier content to release.

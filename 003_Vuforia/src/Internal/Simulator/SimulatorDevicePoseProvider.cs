@@ -28,6 +28,12 @@ namespace Vuforia.Internal.Simulator
 		{
 			mYaw = transform.rotation.eulerAngles.y;
 			mPitch = transform.rotation.eulerAngles.x;
+			// Euler angles run from 0 to 360; an upward tilt such as 350 is taken as -10 so the
+			// clamp keeps it.
+			if (mPitch > 180f)
+			{
+				mPitch -= 360f;
+			}
 		}
 
 		void Start()

@@ -41,8 +41,13 @@ namespace Vuforia.Internal.Simulator
 
         private static LayerAccessError IsCreatingVuforiaLayerSuccessful(List<string> existingLayers)
         {
-            // Add the Vuforia layer right after all existing Unity layers.
-            var firstFreeUnityLayerIndex = existingLayers.Count + 8;
+            // Add the occlusion layer at the first user layer without a name; named layers may
+            // leave gaps.
+            var firstFreeUnityLayerIndex = 8;
+            while (existingLayers.Contains(LayerMask.LayerToName(firstFreeUnityLayerIndex)))
+            {
+                ++firstFreeUnityLayerIndex;
+            }
             return PlayModeEditorUtility.Instance.InsertNewLayerAt(firstFreeUnityLayerIndex, "PhysicalWorld");
         }
 
