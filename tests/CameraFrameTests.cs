@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Host;
@@ -96,6 +97,37 @@ namespace Vuforia.Tests
             }
             finally
             {
+                ARFoundationFacade.Instance = null;
+            }
+        }
+
+        [Fact]
+        public void PaddedNV21ImageFillsTheVideoBackgroundPlanes()
+        {
+            BehindTheChecks.StartPlayer();
+            Player.Platform = RuntimePlatform.Android;
+            ARFoundationFacade.Instance = new ARFoundationSession();
+            var buffer = new byte[] { 10, 20, 30, 40, 50, 60, 70, 80, 0, 0, 0, 0, 0, 0, 0, 0, 150, 100, 160, 110, 0, 0, 0, 0 };
+            var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            try
+            {
+                var engine = BehindTheChecks.CreateDependencies();
+                Player.Start("Main", PlayModeTests.BuildARCamera);
+                engine.Init();
+                Player.RunFrame();
+                // A script starts the video background of the session's 4x2 NV21 camera.
+                VuforiaBehaviour.Instance.VideoBackground.StartVideoBackgroundRendering();
+
+                // The 4x2 image in a buffer 4 rows high: two rows of padding after the Y plane.
+                var image = new Image(new ImageDescription(4, 2, 4, 4, 4, PixelFormat.NV21, buffer.Length), handle.AddrOfPinnedObject());
+                engine.VideoBackgroundRenderer.UpdateVideoBackgroundTextures(new List<Image> { image });
+                var material = engine.VideoBackgroundRenderer.Material;
+                Assert.Equal(new byte[] { 10, 20, 30, 40, 50, 60, 70, 80 }, ((Texture2D)material.GetTexture("_MainTex")).GetRawTextureData());
+                Assert.Equal(new byte[] { 150, 100, 160, 110 }, ((Texture2D)material.GetTexture("_UVTex1")).GetRawTextureData());
+            }
+            finally
+            {
+                handle.Free();
                 ARFoundationFacade.Instance = null;
             }
         }

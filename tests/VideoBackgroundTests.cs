@@ -22,10 +22,13 @@ namespace Vuforia.Tests
             Assert.NotNull(background.GetComponent<MeshRenderer>().material);
             Assert.Equal(1280, videoBackground.VideoBackgroundTexture.width);
 
+            var firstTexture = videoBackground.VideoBackgroundTexture;
             var changes = 0;
             videoBackground.OnVideoBackgroundChanged += () => changes++;
             Assert.True(behaviour.CameraDevice.SetActiveVideoMode(CameraMode.MODE_OPTIMIZE_QUALITY));
             Assert.Equal(1, changes);
+            // The texture of the old video mode is released, not left behind.
+            Assert.True(firstTexture == null);
             Assert.Equal(1920, videoBackground.VideoBackgroundTexture.width);
             Assert.Equal(1080, videoBackground.VideoBackgroundTexture.height);
 
@@ -44,6 +47,21 @@ namespace Vuforia.Tests
             behaviour.enabled = true;
             Player.RunFrame();
             Assert.Equal(1920, behaviour.VideoBackground.VideoBackgroundTexture.width);
+        }
+
+        [Fact]
+        public void VideoBackgroundStoppedWhilePausedIsReleased()
+        {
+            BehindTheChecks.StartPlayer();
+            var behaviour = BehindTheChecks.StartArScene();
+            var background = behaviour.transform.Cast<Transform>().Single(child => child.name == "VideoBackground");
+            var texture = behaviour.VideoBackground.VideoBackgroundTexture;
+
+            behaviour.enabled = false;
+            behaviour.VideoBackground.StopVideoBackgroundRendering();
+            Player.RunFrame();
+            Assert.True(background == null);
+            Assert.True(texture == null);
         }
     }
 }

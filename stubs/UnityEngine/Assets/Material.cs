@@ -160,6 +160,11 @@ namespace UnityEngine
             mKeywords.Add(keyword);
         }
 
+        public void DisableKeyword(string keyword)
+        {
+            mKeywords.Remove(keyword);
+        }
+
         #endregion // PUBLIC_METHODS
 
 

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Shader> sShaders = new Dictionary<string, Shader>();
         static readonly Dictionary<string, int> sPropertyIds = new Dictionary<string, int>();
-        static readonly HashSet<string> sGlobalKeywords = new HashSet<string>();
 
         #endregion // PRIVATE_MEMBER_VARIABLES
 
@@ -75,14 +74,6 @@ namespace UnityEngine
 
                 return id;
             }
-        }
-
-        /// <summary>
-        /// Turns a keyword off for every shader.
-        /// </summary>
-        public static void DisableKeyword(string keyword)
-        {
-            sGlobalKeywords.Remove(keyword);
         }
 
         #endregion // PUBLIC_METHODS

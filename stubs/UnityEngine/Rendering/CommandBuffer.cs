@@ -52,6 +52,14 @@ namespace UnityEngine.Rendering
             mCommands.Add(new Command { Target = rt });
         }
 
+        /// <summary>
+        /// Frees the buffer: its recorded commands are dropped.
+        /// </summary>
+        public void Release()
+        {
+            mCommands.Clear();
+        }
+
         #endregion // PUBLIC_METHODS
     }
 

@@ -121,12 +121,13 @@ namespace Vuforia.Internal.Rendering
 
         public void Stop()
         {
-            // Deinit and Dispose run on whatever is current, so Stop after Pause only touches the
-            // null objects.
-            mCurrentTextureUpdater.Deinit();
+            // Deinit and Dispose run on the real updater and behaviour, so Stop after Pause releases
+            // them too; a null object then takes the behaviour's place for a later Stop or Resume.
+            mTextureUpdater.Deinit();
             mCurrentTextureUpdater = new NullTextureUpdater();
 
-            mCurrentVbBehaviour.Dispose();
+            mVideoBackgroundBehaviour?.Dispose();
+            mVideoBackgroundBehaviour = new NullBackgroundBehaviour();
             mCurrentVbBehaviour = new NullBackgroundBehaviour();
         }
 

@@ -123,6 +123,9 @@ namespace Vuforia.Internal.Rendering
                 // Must match the camera event used in InitializeCommandBuffer or the buffer is
                 // never removed.
                 mARCamera.RemoveCommandBuffer(CameraEvent.BeforeForwardOpaque, mCommandBuffer);
+                mCommandBuffer.Release();
+                mCommandBuffer = null;
+                UnityEngine.Object.DestroyImmediate(mVBRenderTexture);
             }
         }
 
@@ -155,17 +158,17 @@ namespace Vuforia.Internal.Rendering
         }
 
         /// <summary>
-        /// NV12/NV21: the interleaved UV plane starts right after the Y plane, so its offset is the
-        /// Y texture's byte length.
+        /// NV12/NV21: the interleaved UV plane starts right after the Y plane of the buffer, padding
+        /// included, so its offset is the buffer's width times its height.
         /// </summary>
         static void UpdateTextureYUV2Tex(IList<TextureData> textures, Image cameraImage)
         {
             var yTextureData = textures[0];
             ApplyTexture(yTextureData.Texture, cameraImage.PixelBufferPtr, yTextureData.BufferLength);
 
+            var uvPixelPtr = cameraImage.BufferWidth * cameraImage.BufferHeight;
             var uvTextureData = textures[1];
-            ApplyTexture(uvTextureData.Texture, cameraImage.PixelBufferPtr + yTextureData.BufferLength,
-                         uvTextureData.BufferLength);
+            ApplyTexture(uvTextureData.Texture, cameraImage.PixelBufferPtr + uvPixelPtr, uvTextureData.BufferLength);
         }
 
         /// <summary>
@@ -192,9 +195,8 @@ namespace Vuforia.Internal.Rendering
             //if the requested size is not available, fall back to any image of the requested format
             //otherwise the background will just be black
             var image = cameraImages.SingleOrDefault(c => c.Width == width && c.Height == height && c.PixelFormat == format);
-            // SingleOrDefault throws if more than one image matches, not just when none does.
             if (image == null)
-                image = cameraImages.SingleOrDefault(c => c.PixelFormat == format);
+                image = cameraImages.FirstOrDefault(c => c.PixelFormat == format);
 
             if (image == null)
             {
@@ -284,9 +286,8 @@ namespace Vuforia.Internal.Rendering
             }
 
             mat.EnableKeyword(keyword);
-            // Enables the keyword on the material but disables the others globally through Shader,
-            // not on the material.
-            sShaderKeywords.Where(k => k != keyword).ForEach(Shader.DisableKeyword);
+            // Disables the others on the material, where an earlier Init may have enabled one.
+            sShaderKeywords.Where(k => k != keyword).ForEach(mat.DisableKeyword);
         }
 
         static Texture2D CreateTexture(int width, int height, TextureFormat textureFormat)
