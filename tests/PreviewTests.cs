@@ -31,6 +31,25 @@ namespace Vuforia.Tests
         }
 
         [Fact]
+        public void CylinderTargetRepresentationHasAMeshOfItsOwn()
+        {
+            BehindTheChecks.StartPlayer();
+            Player.IsEditor = true;
+            PlayModeTests.SetPlayMode(PlayModeType.SIMULATOR);
+            BehindTheChecks.StartArScene().ObserverFactory.CreateCylinderTarget(
+                Path.Combine(System.AppContext.BaseDirectory, "Data", "Tracking.txt"), "Mug");
+            Player.RunFrame();
+            var preview = GameObject.Find("Mug (simulated)").GetComponent<CylinderTargetPreview>();
+            var previewMesh = preview.GetComponentInChildren<MeshFilter>(true).sharedMesh;
+
+            preview.CreateTargetRepresentation();
+
+            var representation = GameObject.Find("Mug Target Representation").GetComponent<MeshFilter>().sharedMesh;
+            Assert.NotSame(previewMesh, representation);
+            Assert.Equal(previewMesh.bounds.size, representation.bounds.size);
+        }
+
+        [Fact]
         public void EditorPreviewChildrenAreStrippedAtRuntime()
         {
             BehindTheChecks.StartPlayer();

@@ -71,10 +71,9 @@ namespace Vuforia
 
             meshRenderer = cylinderPreview.AddComponent<MeshRenderer>();
             meshFilter = cylinderPreview.AddComponent<MeshFilter>();
-            // The mesh passed in is the preview's own field, not the out parameter, so a new
-            // preview, occlusion object or target representation starts from the current preview
-            // mesh.
-            meshFilter.sharedMesh = CylinderMeshFactory.CreateCylinderMesh(mMeshFilter.sharedMesh, mCastedBehaviour.SideLength,
+            // The new filter has no mesh yet, so each preview, occlusion object or target
+            // representation gets a mesh of its own.
+            meshFilter.sharedMesh = CylinderMeshFactory.CreateCylinderMesh(meshFilter.sharedMesh, mCastedBehaviour.SideLength,
                 mCastedBehaviour.TopDiameter, mCastedBehaviour.BottomDiameter, NUM_PERIMETER_VERTICES,
                 !string.IsNullOrEmpty(cylinderData.previewTop),
                 !string.IsNullOrEmpty(cylinderData.previewBottom),

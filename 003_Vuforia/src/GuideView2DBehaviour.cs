@@ -48,7 +48,7 @@ namespace Vuforia
             // Cleared first so a failed call never leaves the previous target's texture in use.
             mGuideViewTexture = null;
 
-            var viewCamera = modelTarget.GetComponentInChildren<GuideViewCameraBehaviour>(true);
+            var viewCamera = modelTarget ? modelTarget.GetComponentInChildren<GuideViewCameraBehaviour>(true) : null;
             if (viewCamera)
             {
                 guideView.OverrideFromCamera(viewCamera);

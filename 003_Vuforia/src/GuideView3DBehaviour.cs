@@ -52,20 +52,20 @@ namespace Vuforia
 
             UpdateFromGuideViewPose();
 
-            // A supplied model takes precedence; a prefab is instantiated, a scene object is
-            // reparented, and mesh block subscription is skipped.
+            // A supplied model takes precedence; a prefab is instantiated once (the target then
+            // keeps the copy as its model), a scene object is reparented, and mesh block
+            // subscription is skipped.
             if (modelTarget.m3DGuideViewModel
                 && modelTarget.m3DGuideViewModel.transform.parent != transform)
             {
                 var modelTransform = VuforiaRuntimeUtilities.IsPrefab(modelTarget.m3DGuideViewModel)
-                    ? Instantiate(modelTarget.m3DGuideViewModel).transform
+                    ? (modelTarget.m3DGuideViewModel = Instantiate(modelTarget.m3DGuideViewModel)).transform
                     : modelTarget.m3DGuideViewModel.transform;
 
                 modelTransform.SetParent(transform, false);
                 modelTransform.gameObject.SetActive(true);
                 modelTransform.localPosition = Vector3.zero;
                 modelTransform.localRotation = Quaternion.identity;
-                return;
             }
 
             // The mesh block container is made once and reused across targets; its 180 degree Y
@@ -96,10 +96,14 @@ namespace Vuforia
                     previousModelTarget.OnMeshBlockRemoved -= OnMeshBlockRemoved;
                 }
 
-                // Connect to mesh model observers of the current Model Target
-                mModelTarget.OnMeshBlockAdded += OnMeshBlockAdded;
-                mModelTarget.OnMeshBlockUpdated += OnMeshBlockUpdated;
-                mModelTarget.OnMeshBlockRemoved += OnMeshBlockRemoved;
+                // Connect to mesh model observers of the current Model Target, unless it supplies
+                // its own model
+                if (!mModelTarget.m3DGuideViewModel)
+                {
+                    mModelTarget.OnMeshBlockAdded += OnMeshBlockAdded;
+                    mModelTarget.OnMeshBlockUpdated += OnMeshBlockUpdated;
+                    mModelTarget.OnMeshBlockRemoved += OnMeshBlockRemoved;
+                }
             }
         }
 

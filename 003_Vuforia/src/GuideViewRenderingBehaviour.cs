@@ -249,10 +249,10 @@ namespace Vuforia
                 return;
             }
 
-            // Only the first target in the scene that has a pose is compared. The guide is hidden
-            // only when that target is the tracked one.
+            // The guide is hidden only while this guide's own target has a pose; other targets
+            // with a pose do not count.
             ModelTargetBehaviour trackedTarget = FindObjectsOfType<ModelTargetBehaviour>()
-                .FirstOrDefault(mt => mt.TargetStatus.Status != Status.NO_POSE);
+                .FirstOrDefault(mt => mt == mTrackedTarget && mt.TargetStatus.Status != Status.NO_POSE);
             if (trackedTarget != null && trackedTarget == mTrackedTarget)
             {
                 if(mGuideViewShown)

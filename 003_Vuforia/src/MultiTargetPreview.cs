@@ -76,13 +76,11 @@ namespace Vuforia
         /// </summary>
         GameObject CreateMesh()
         {
-            var previewObject = new GameObject("MultiTargetPreview");
             var config = PreviewResourceLoader.LoadConfigData(mCastedBehaviour.DataSetName, mCastedBehaviour.TargetName);
 
             if (config == null)
             {
-                // A missing config makes this return before the preview object is filled, and the
-                // empty object stays in the scene.
+                // A missing config makes this return before the preview object is made.
                 Debug.LogError("Could not update Multi Target parts. A data set with the given name does not exist.");
                 return null;
             }
@@ -95,6 +93,7 @@ namespace Vuforia
                 return null;
             }
 
+            var previewObject = new GameObject("MultiTargetPreview");
             // Rebuilt on every call; all parts of this preview share the one mesh.
             CreateBaseMesh();
 
