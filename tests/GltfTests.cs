@@ -46,6 +46,51 @@ namespace Vuforia.Tests
         }
 
         [Fact]
+        public void VertexColorsChangeTheShaderOfTheirOwnPrimitiveOnly()
+        {
+            BehindTheChecks.StartPlayer();
+            Player.Start("Main", null);
+            // The triangle twice with one material, the first with white vertex colours.
+            string folder = Path.Combine(Path.GetTempPath(), "gltf-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "colored.gltf"), @"{
+  ""asset"": { ""version"": ""2.0"" },
+  ""scenes"": [ { ""nodes"": [ 0 ] } ],
+  ""nodes"": [ { ""name"": ""Triangles"", ""mesh"": 0 } ],
+  ""meshes"": [ { ""primitives"": [ { ""attributes"": { ""POSITION"": 1, ""COLOR_0"": 2 }, ""indices"": 0, ""material"": 0 },
+                                  { ""attributes"": { ""POSITION"": 1 }, ""indices"": 0, ""material"": 0 } ] } ],
+  ""materials"": [ { ""name"": ""Red"" } ],
+  ""accessors"": [
+    { ""bufferView"": 0, ""componentType"": 5123, ""count"": 3, ""type"": ""SCALAR"" },
+    { ""bufferView"": 1, ""componentType"": 5126, ""count"": 3, ""type"": ""VEC3"" },
+    { ""bufferView"": 2, ""componentType"": 5126, ""count"": 3, ""type"": ""VEC4"" }
+  ],
+  ""bufferViews"": [
+    { ""buffer"": 0, ""byteOffset"": 0, ""byteLength"": 6 },
+    { ""buffer"": 0, ""byteOffset"": 8, ""byteLength"": 36 },
+    { ""buffer"": 1, ""byteOffset"": 0, ""byteLength"": 48 }
+  ],
+  ""buffers"": [
+    { ""byteLength"": 44, ""uri"": ""data:application/octet-stream;base64,AAABAAIAAAAAAAAAAAAAAAAAAAAAAIA/AAAAAAAAAAAAAAAAAACAPwAAAAA="" },
+    { ""byteLength"": 48, ""uri"": ""data:application/octet-stream;base64,AACAPwAAgD8AAIA/AACAPwAAgD8AAIA/AACAPwAAgD8AAIA/AACAPwAAgD8AAIA/"" }
+  ]
+}");
+            try
+            {
+                GameObject model = new GLTFExtractorUtility().Extract(Path.Combine(folder, "colored.gltf"), new Material(Shader.Find("Unlit/Texture")));
+
+                MeshRenderer[] renderers = model.GetComponentsInChildren<MeshRenderer>(true);
+                Assert.Equal(2, renderers.Length);
+                Assert.Equal("Particles/Standard Unlit", renderers[0].sharedMaterial.shader.name);
+                Assert.Equal("Unlit/Texture", renderers[1].sharedMaterial.shader.name);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void LoadsTriangleNodeMatrixAndMaterial()
         {
             string path = Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf");

@@ -51,7 +51,7 @@ namespace Vuforia.Tests
                 var points = (ColoredPointCloudData)loaded;
                 Assert.Equal(new[] { new Vector3(-1, 3, -2), new Vector3(-4, 6, -5), new Vector3(-7, 9, -8) }, points.PointPosition);
                 Assert.Equal(new[] { Vector3.zero, Vector3.zero, Vector3.zero }, points.PointNormal);
-                Assert.Equal(new[] { new Color32(255, 0, 0, 1), new Color32(0, 255, 0, 1), new Color32(0, 0, 255, 1) }, points.PointColor);
+                Assert.Equal(new[] { new Color32(255, 0, 0, 255), new Color32(0, 255, 0, 255), new Color32(0, 0, 255, 255) }, points.PointColor);
             }
             finally
             {

@@ -19,11 +19,11 @@ namespace Vuforia
         {
             DracoMeshData tileData = ReadTileMesh(FileName, zipHandle);
             // Meshes with fewer than 3 vertices are replaced by a single vertex at the origin with
-            // one zero index, so consumers always get non-empty arrays.
+            // one degenerate triangle of zero indices, so consumers always get non-empty arrays.
             if (tileData?.vertices == null || tileData.vertices.Length < 3)
             {
                 // Failed to load or empty tile
-                tileData = new DracoMeshData() { triangles = new int[1], vertices = new Vector3[] { Vector3.zero } };
+                tileData = new DracoMeshData() { triangles = new int[3], vertices = new Vector3[] { Vector3.zero } };
             }
 
             SetDone(tileData);

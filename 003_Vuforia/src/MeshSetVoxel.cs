@@ -9,8 +9,8 @@ namespace Vuforia
     internal class MeshSetVoxel : Voxel
     {
         /// <summary>
-        /// The caches are filled on the loading thread and read on the main thread, so every access
-        /// takes the lock.
+        /// The caches are filled when the file load ends and read when the mesh is built; every
+        /// access takes the lock.
         /// </summary>
         private Vector3[] mVertexCache = new Vector3[0];
 

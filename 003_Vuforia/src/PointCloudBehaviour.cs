@@ -34,6 +34,7 @@ namespace Vuforia
             base.OnDestroy();
             DestroyZipPtr();
             UnityEngine.Object.DestroyImmediate(RootGameObject);
+            mLevelMaterials.ForEach(delegate(PointCloudMaterial m) { UnityEngine.Object.DestroyImmediate(m.CloudMaterial); });
             VuforiaConfiguration.GenericVuforiaConfiguration.VirtualSceneScaleFactorUpdated -= OnVirtualSceneScaleUpdated;
         }
 

@@ -115,8 +115,8 @@ namespace Vuforia
 
             for (var i = 0; i < byteArray.Length; i += 3)
             {
-                // Alpha is set to 1 of 255, which is close to fully transparent.
-                pointCol[i / 3] = new Color32(byteArray[i], byteArray[i + 1], byteArray[i + 2], (byte)1);
+                // The tile holds no alpha, so the points are opaque.
+                pointCol[i / 3] = new Color32(byteArray[i], byteArray[i + 1], byteArray[i + 2], (byte)255);
             }
             return pointCol;
         }

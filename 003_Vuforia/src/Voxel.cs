@@ -165,10 +165,11 @@ namespace Vuforia
                 return;
             }
 
-            // The tree caps concurrent build requests; when refused, the state stays as it is and
-            // the voxel retries on a later loading call.
+            // The tree caps concurrent build requests; when refused, the state stays as it is, the
+            // callback fires, and the voxel retries on a later loading call.
             if (!mTreeBehaviour.TryRequestLoading(out mRequest))
             {
+                InvokeOnLoadingDoneEvent();
                 return;
             }
 
@@ -201,8 +202,16 @@ namespace Vuforia
         private void StartLoadingContent()
         {
             mCurrentState = MeshState.NATIVE_LOADING;
-            mLoadingTask = CreateLoadTask();
-            mLoadingTask.OnTaskCompletedEvent += OnContentLoaded;
+            FileIOTask task = mLoadingTask = CreateLoadTask();
+            SynchronizationContext mainThread = SynchronizationContext.Current;
+            // The result is handed to the main thread; a load cancelled meanwhile is dropped.
+            mLoadingTask.OnTaskCompletedEvent += loadedData => mainThread.Post(_ =>
+            {
+                if (mLoadingTask == task)
+                {
+                    OnContentLoaded(loadedData);
+                }
+            }, null);
             ThreadPool.QueueUserWorkItem(ProcessLoadingTask, mLoadingTask);
         }
 
@@ -246,8 +255,8 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Called from the loading thread. The state becomes native-loaded, and the next load call
-        /// assembles the mesh.
+        /// Called on the main thread once the file is loaded. The state becomes native-loaded, and
+        /// the next load call assembles the mesh.
         /// </summary>
         protected virtual void OnContentLoaded(object loadedData)
         {

@@ -189,8 +189,8 @@ namespace Vuforia
                 // only update their visibility.
                 if (!value.voxel.IsLoaded && RunningCoroutines < CoroutineLimit)
                 {
-                    value.voxel.LoadVoxelMeshes(OnVoxelMeshesLoaded);
                     Interlocked.Increment(ref RunningCoroutines);
+                    value.voxel.LoadVoxelMeshes(OnVoxelMeshesLoaded);
                 }
                 else
                 {

@@ -383,14 +383,14 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
             if (material != null)
             {
-                // Assigning .material makes a per-renderer copy, so the shader change applies only
+                // Reading .material makes a per-renderer copy, so the shader change applies only
                 // to this mesh, not to the cached material.
                 meshRenderer.material = material;
                 if (mesh.colors != null && mesh.colors.Length > 0)
                 {
                     // Meshes with vertex colors use a particle shader so that those colors are
                     // drawn.
-                    meshRenderer.sharedMaterial.shader = Shader.Find("Particles/Standard Unlit");
+                    meshRenderer.material.shader = Shader.Find("Particles/Standard Unlit");
                 }
             }
             else

@@ -346,14 +346,19 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 new byte[vertexCount
                          * dataTypeSize
                          * BYTES_PER_TYPE[componentType]];
-            IntPtr arrayPinnedPtr =
-                Marshal.UnsafeAddrOfPinnedArrayElement(arrayOfUnsignedIntData,
-                                                       0);
-
-            result =
-                VuCesiumTiles.csAttributeDataCopyData(attributeDataPtr,
-                                                      arrayPinnedPtr,
-                                                      arrayOfUnsignedIntData.Length);
+            GCHandle arrayHandle =
+                GCHandle.Alloc(arrayOfUnsignedIntData, GCHandleType.Pinned);
+            try
+            {
+                result =
+                    VuCesiumTiles.csAttributeDataCopyData(attributeDataPtr,
+                                                          arrayHandle.AddrOfPinnedObject(),
+                                                          arrayOfUnsignedIntData.Length);
+            }
+            finally
+            {
+                arrayHandle.Free();
+            }
             if (result != CsResult.CS_RESULT_SUCCESS)
             {
                 Log.Error("Unable to copy attribute data");
@@ -456,14 +461,20 @@ namespace Vuforia.Internal.Utility.GLTFLoading
              
             byte[] arrayOfUnsignedIntData =
                 new byte[indicesCount * bytesPerType];
-            IntPtr arrayPinnedPtr =
-                Marshal.UnsafeAddrOfPinnedArrayElement(arrayOfUnsignedIntData,
-                                                       0);
+            GCHandle arrayHandle =
+                GCHandle.Alloc(arrayOfUnsignedIntData, GCHandleType.Pinned);
             // The result of the copy is not checked, so on failure the indices come from whatever
             // the buffer holds, which starts out zeroed.
-            VuCesiumTiles.csMeshCopyIndexData(meshSetPointer,
-                                              arrayPinnedPtr,
-                                              arrayOfUnsignedIntData.Length);
+            try
+            {
+                VuCesiumTiles.csMeshCopyIndexData(meshSetPointer,
+                                                  arrayHandle.AddrOfPinnedObject(),
+                                                  arrayOfUnsignedIntData.Length);
+            }
+            finally
+            {
+                arrayHandle.Free();
+            }
             switch (vType)
             {
                 case CsAttributeComponentType.BYTE:
