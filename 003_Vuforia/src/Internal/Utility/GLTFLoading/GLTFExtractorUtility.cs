@@ -330,9 +330,10 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             foreach (GLTFPrimitive mesh in node.Meshes)
             {
                 Mesh newMesh = new Mesh();
-                newMesh.vertices = mesh.Vertices;
-                // 32-bit indices let a mesh hold more than 65535 vertices.
+                // 32-bit indices let a mesh hold more than 65535 vertices; they are set before
+                // the vertices, which a 16-bit mesh would refuse.
                 newMesh.indexFormat = IndexFormat.UInt32;
+                newMesh.vertices = mesh.Vertices;
                 newMesh.triangles = mesh.Indices;
                 newMesh.normals = mesh.Normals;
                 newMesh.uv = mesh.TexCoords;
