@@ -21,24 +21,8 @@ namespace Vuforia.Tests
         [Fact]
         public void MeshSetStreamsTheTileInViewIntoAMeshThatFollowsTheTarget()
         {
-            BehindTheChecks.StartPlayer();
-            BehindTheChecks.CreateDependencies();
-            GameObject hall = null;
-            Player.Start("Main", () =>
-            {
-                PlayModeTests.BuildARCamera();
-                hall = new GameObject("Hall");
-            });
-            hall.transform.position = new Vector3(0f, 0f, 2f);
-            string folder = Path.Combine(Path.GetTempPath(), "meshset-" + Guid.NewGuid());
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "Hall_occlusion.3dt");
-            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
-            {
-                Write(zip, "tileset.json", Encoding.UTF8.GetBytes(
-                    "{\"asset\":{\"version\":\"1.0\"},\"root\":{\"boundingVolume\":{\"sphere\":[0,0,0,1]},\"content\":{\"uri\":\"0.gltf\"}}}"));
-                Write(zip, "0.gltf", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf")));
-            }
+            string path = StartHallWithTileSet(out GameObject hall);
+            string folder = Path.GetDirectoryName(path);
 
             try
             {
@@ -70,24 +54,8 @@ namespace Vuforia.Tests
         [Fact]
         public void TileLoadReportsOnTheMainThreadAndARefusedBuildIsRetried()
         {
-            BehindTheChecks.StartPlayer();
-            BehindTheChecks.CreateDependencies();
-            GameObject hall = null;
-            Player.Start("Main", () =>
-            {
-                PlayModeTests.BuildARCamera();
-                hall = new GameObject("Hall");
-            });
-            hall.transform.position = new Vector3(0f, 0f, 2f);
-            string folder = Path.Combine(Path.GetTempPath(), "meshset-" + Guid.NewGuid());
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "Hall_occlusion.3dt");
-            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
-            {
-                Write(zip, "tileset.json", Encoding.UTF8.GetBytes(
-                    "{\"asset\":{\"version\":\"1.0\"},\"root\":{\"boundingVolume\":{\"sphere\":[0,0,0,1]},\"content\":{\"uri\":\"0.gltf\"}}}"));
-                Write(zip, "0.gltf", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf")));
-            }
+            string path = StartHallWithTileSet(out GameObject hall);
+            string folder = Path.GetDirectoryName(path);
 
             try
             {
@@ -132,6 +100,35 @@ namespace Vuforia.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// Starts a scene of an AR camera and a "Hall" at (0, 0, 2), and packs a tile set of one
+        /// triangle tile for it into a new folder; returns the set's path.
+        /// </summary>
+        private static string StartHallWithTileSet(out GameObject hall)
+        {
+            BehindTheChecks.StartPlayer();
+            BehindTheChecks.CreateDependencies();
+            GameObject sceneHall = null;
+            Player.Start("Main", () =>
+            {
+                PlayModeTests.BuildARCamera();
+                sceneHall = new GameObject("Hall");
+            });
+            hall = sceneHall;
+            hall.transform.position = new Vector3(0f, 0f, 2f);
+            string folder = Path.Combine(Path.GetTempPath(), "meshset-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "Hall_occlusion.3dt");
+            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                Write(zip, "tileset.json", Encoding.UTF8.GetBytes(
+                    "{\"asset\":{\"version\":\"1.0\"},\"root\":{\"boundingVolume\":{\"sphere\":[0,0,0,1]},\"content\":{\"uri\":\"0.gltf\"}}}"));
+                Write(zip, "0.gltf", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "triangle.gltf")));
+            }
+
+            return path;
         }
 
         private static void Write(ZipArchive zip, string name, byte[] bytes)

@@ -186,12 +186,15 @@ namespace Vuforia
 
         #endregion // ATTRIBUTES
 
-        static void CopyData<T>(IntPtr source, T[] buffer, int bufferSize, Func<IntPtr, IntPtr, int, CsResult> copy) where T : struct
+        /// <summary>
+        /// Runs the native copy into buffer while the buffer is pinned, and returns its result.
+        /// </summary>
+        internal static CsResult CopyData<T>(IntPtr source, T[] buffer, int bufferSize, Func<IntPtr, IntPtr, int, CsResult> copy) where T : struct
         {
             var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             try
             {
-                copy(source, handle.AddrOfPinnedObject(), bufferSize);
+                return copy(source, handle.AddrOfPinnedObject(), bufferSize);
             }
             finally
             {

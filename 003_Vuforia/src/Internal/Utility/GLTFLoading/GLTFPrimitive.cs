@@ -346,19 +346,11 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 new byte[vertexCount
                          * dataTypeSize
                          * BYTES_PER_TYPE[componentType]];
-            GCHandle arrayHandle =
-                GCHandle.Alloc(arrayOfUnsignedIntData, GCHandleType.Pinned);
-            try
-            {
-                result =
-                    VuCesiumTiles.csAttributeDataCopyData(attributeDataPtr,
-                                                          arrayHandle.AddrOfPinnedObject(),
-                                                          arrayOfUnsignedIntData.Length);
-            }
-            finally
-            {
-                arrayHandle.Free();
-            }
+            result =
+                CesiumTiles.CopyData(attributeDataPtr,
+                                     arrayOfUnsignedIntData,
+                                     arrayOfUnsignedIntData.Length,
+                                     VuCesiumTiles.csAttributeDataCopyData);
             if (result != CsResult.CS_RESULT_SUCCESS)
             {
                 Log.Error("Unable to copy attribute data");
@@ -461,20 +453,12 @@ namespace Vuforia.Internal.Utility.GLTFLoading
              
             byte[] arrayOfUnsignedIntData =
                 new byte[indicesCount * bytesPerType];
-            GCHandle arrayHandle =
-                GCHandle.Alloc(arrayOfUnsignedIntData, GCHandleType.Pinned);
             // The result of the copy is not checked, so on failure the indices come from whatever
             // the buffer holds, which starts out zeroed.
-            try
-            {
-                VuCesiumTiles.csMeshCopyIndexData(meshSetPointer,
-                                                  arrayHandle.AddrOfPinnedObject(),
-                                                  arrayOfUnsignedIntData.Length);
-            }
-            finally
-            {
-                arrayHandle.Free();
-            }
+            CesiumTiles.CopyData(meshSetPointer,
+                                 arrayOfUnsignedIntData,
+                                 arrayOfUnsignedIntData.Length,
+                                 VuCesiumTiles.csMeshCopyIndexData);
             switch (vType)
             {
                 case CsAttributeComponentType.BYTE:
