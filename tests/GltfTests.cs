@@ -101,7 +101,7 @@ namespace Vuforia.Tests
             Assert.Equal(CsErrorCode.ERROR_CODE_NONE, error);
             try
             {
-                Assert.Equal(CsResult.CS_RESULT_SUCCESS, VuCesiumTiles.csSceneListGetSize(scenes, out int sceneCount));
+                Assert.Equal(CsResult.OK, VuCesiumTiles.csSceneListGetSize(scenes, out int sceneCount));
                 Assert.Equal(1, sceneCount);
                 VuCesiumTiles.csSceneListGetElement(scenes, 0, out IntPtr scene);
                 VuCesiumTiles.csSceneGetName(scene, out IntPtr sceneName);
@@ -155,7 +155,7 @@ namespace Vuforia.Tests
                 Assert.Equal(new ushort[] { 0, 1, 2 }, indices);
 
                 // Material: name and base colour, no texture.
-                Assert.Equal(CsBool.CS_TRUE, VuCesiumTiles.csMeshHasMaterial(mesh));
+                Assert.Equal(CsBool.TRUE, VuCesiumTiles.csMeshHasMaterial(mesh));
                 VuCesiumTiles.csMeshGetMaterial(mesh, out IntPtr material);
                 VuCesiumTiles.csMaterialGetName(material, out IntPtr materialName);
                 Assert.Equal("Red", Marshal.PtrToStringAnsi(materialName));

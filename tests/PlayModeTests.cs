@@ -71,7 +71,7 @@ namespace Vuforia.Tests
 
             using (var configSet = new NativeEngineFactory().CreateEngineConfig(configuration, sequencePath))
             {
-                Assert.Equal(VuBool.True, configSet.EngineConfigSet.Configs.OfType<VuInternalConfig>().Single().enableAreaTargetWithVISLAM);
+                Assert.Equal(VuBool.TRUE, configSet.EngineConfigSet.Configs.OfType<VuInternalConfig>().Single().enableAreaTargetWithVISLAM);
             }
         }
 

@@ -10,7 +10,7 @@ namespace Vuforia
         {
             // Compares against False rather than True, so any non-zero native value reads as true,
             // not only the exact True value.
-            return vuBool != VuBool.False;
+            return vuBool != VuBool.FALSE;
         }
 
         // Utility to translate a native call result into a C# bool that is true on success
@@ -22,7 +22,7 @@ namespace Vuforia
         // Utility to make sure that the C# bool values true and false are translated to the VuBool struct values non-zero and zero
         public static VuBool ToVuBool(bool value)
         {
-            return value ? VuBool.True : VuBool.False;
+            return value ? VuBool.TRUE : VuBool.FALSE;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ namespace Vuforia
     /// </summary>
     internal enum CsBool
     {
-        TRUE = 1,
-        CS_TRUE = TRUE
+        TRUE = 1
     }
 }

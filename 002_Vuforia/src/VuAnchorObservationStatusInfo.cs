@@ -7,7 +7,6 @@ namespace Vuforia
     {
         NORMAL = 1,
         NOT_OBSERVED = 2,
-        RELOCALIZING = 3,
-        Normal = NORMAL
+        RELOCALIZING = 3
     }
 }

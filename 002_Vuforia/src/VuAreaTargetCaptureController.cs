@@ -18,10 +18,10 @@ namespace Vuforia
 
         internal static VuAreaTargetCaptureController Create(VuEngine engine)
         {
-            // Only FAIL_GENERAL throws here; any other non-success result still wraps whatever
+            // Only FAILED throws here; any other non-success result still wraps whatever
             // handle came back.
             if (vuEngineGetAreaTargetCaptureController(engine.NativeHandle, out var nativeHandle) ==
-                VuResult.FAIL_GENERAL)
+                VuResult.FAILED)
             {
                 throw new Exception("Failed to retrieve Area Target capture controller");
             }

@@ -6,7 +6,6 @@ namespace Vuforia
     internal enum VuBarcodeDetectionMode
     {
         SINGLE = 1,
-        MULTIPLE = 2,
-        MULTI = MULTIPLE
+        MULTIPLE = 2
     }
 }

@@ -6,10 +6,6 @@ namespace Vuforia
     internal enum VuBool
     {
         FALSE = 0,
-        TRUE = 1,
-        False = FALSE,
-        True = TRUE,
-        VU_FALSE = FALSE,
-        VU_TRUE = TRUE
+        TRUE = 1
     }
 }

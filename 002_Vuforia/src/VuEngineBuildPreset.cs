@@ -7,8 +7,6 @@ namespace Vuforia
     {
         PRIVATE = 1,
 
-        PUBLIC,
-
-        VU_ENGINE_BUILD_PRESET_PUBLIC = PUBLIC
+        PUBLIC
     }
 }

@@ -11,16 +11,7 @@ namespace Vuforia
 
         TRACKED,
 
-        EXTENDED_TRACKED,
-
-        NoPose = NO_POSE,
-        Tracked = TRACKED,
-        VU_OBSERVATION_POSE_NO_POSE = NO_POSE,
-        VU_OBSERVATION_POSE_LIMITED = LIMITED,
-        VU_OBSERVATION_POSE_TRACKED = TRACKED,
-        VU_OBSERVATION_POSE_EXTENDED_TRACKED = EXTENDED_TRACKED,
-
-        UNKNOWN = NO_POSE
+        EXTENDED_TRACKED
     }
 
     /// <summary>
@@ -56,28 +47,8 @@ namespace Vuforia
 
         BARCODE,
 
-        Anchor = ANCHOR,
-        AnchorType = ANCHOR,
-        AreaTarget = AREA_TARGET,
-        CloudImageTarget = CLOUD_IMAGE_TARGET,
-        CylinderTarget = CYLINDER_TARGET,
-        DevicePose = DEVICE_POSE,
-        ImageTarget = IMAGE_TARGET,
-        ModelTarget = MODEL_TARGET,
-        MultiTarget = MULTI_TARGET,
-        VuMark = VUMARK,
-        VU_OBSERVATION_TYPE_ANCHOR = ANCHOR,
-        VU_OBSERVATION_TYPE_AREA_TARGET = AREA_TARGET,
-        VU_OBSERVATION_TYPE_CYLINDER_TARGET = CYLINDER_TARGET,
-        VU_OBSERVATION_TYPE_DEVICE_POSE = DEVICE_POSE,
-        VU_OBSERVATION_TYPE_IMAGE_TARGET = IMAGE_TARGET,
-        VU_OBSERVATION_TYPE_MARK = VUMARK,
-        VU_OBSERVATION_TYPE_MODEL_TARGET = MODEL_TARGET,
-        VU_OBSERVATION_TYPE_MULTI_TARGET = MULTI_TARGET,
-
         MARKER_GROUP = 12,
-        VIRTUAL_BUTTON = 13,
-        VU_OBSERVATION_TYPE_MARKER_GROUP = MARKER_GROUP
+        VIRTUAL_BUTTON = 13
     }
 
     /// <summary>
@@ -112,11 +83,6 @@ namespace Vuforia
 
         BARCODE,
 
-        AnchorObserver = ANCHOR,
-        VU_OBSERVER_TYPE_ANCHOR = ANCHOR,
-        VU_OBSERVER_TYPE_AREA_TARGET = AREA_TARGET,
-        VU_OBSERVER_TYPE_DEVICE_POSE = DEVICE_POSE,
-        VU_OBSERVER_TYPE_MODEL_TARGET = MODEL_TARGET,
 
         VIRTUAL_BUTTON = 13
     }

@@ -6,8 +6,6 @@ namespace Vuforia
         /// <summary>
         /// FAILED is zero, so a default-initialized VuResult reads as failure, never success.
         /// </summary>
-        SUCCESS,
-        Failed = FAILED,
-        FAIL_GENERAL = FAILED
+        SUCCESS
     }
 }

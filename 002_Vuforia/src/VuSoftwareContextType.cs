@@ -6,7 +6,6 @@ namespace Vuforia
         /// Values start at 1; zero is not a named context type.
         /// </summary>
         NATIVE = 1,
-        UNITY = 2,
-        UNITY_GAME_ENGINE = UNITY
+        UNITY = 2
     }
 }

@@ -36,7 +36,7 @@ namespace Vuforia
                     // ObservationList must take what it needs during construction.
                     using (var vuObservationList = new VuObservationList())
                     {
-                        if (vuStateGetObservations(mNativeHandle, vuObservationList.NativeHandle) == VuResult.Failed)
+                        if (vuStateGetObservations(mNativeHandle, vuObservationList.NativeHandle) == VuResult.FAILED)
                         {
                             throw new System.Exception("Failed to retrieve observations from state");
                         }
@@ -81,7 +81,7 @@ namespace Vuforia
                 {
                     nint cameraFrameHandle;
 
-                    if (vuStateGetCameraFrame(mNativeHandle, out cameraFrameHandle) == VuResult.Failed)
+                    if (vuStateGetCameraFrame(mNativeHandle, out cameraFrameHandle) == VuResult.FAILED)
                     {
                         throw new System.Exception("Failed to retrieve camera frame from state");
                     }
@@ -106,7 +106,7 @@ namespace Vuforia
                 if (mVuCameraIntrinsics == null)
                 {
                     VuCameraIntrinsics.Internal cameraIntrinsics;
-                    if (vuStateGetCameraIntrinsics(mNativeHandle, out cameraIntrinsics) == VuResult.Failed)
+                    if (vuStateGetCameraIntrinsics(mNativeHandle, out cameraIntrinsics) == VuResult.FAILED)
                     {
                         throw new System.Exception("Error on retrieving camera intrinsics from state");
                     }

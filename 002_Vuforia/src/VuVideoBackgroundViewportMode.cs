@@ -8,7 +8,6 @@ namespace Vuforia
         SCALE_TO_FILL = 1,
         SCALE_TO_FIT,
         NATIVE_VIDEO,
-        PLATFORM_NATIVE = 4,
-        VU_VIDEO_BACKGROUND_VIEWPORT_MODE_PLATFORM_NATIVE = PLATFORM_NATIVE
+        PLATFORM_NATIVE = 4
     }
 }

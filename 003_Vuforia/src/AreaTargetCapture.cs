@@ -68,7 +68,7 @@ namespace Vuforia
             var config = new VuAreaTargetCaptureConfig
             {
                 devicePoseObserver = mDeviceObserver?.VuObserver,
-                start = VuBool.False
+                start = VuBool.FALSE
             };
 
             mVuCapture = mController.CreateAreaTargetCapture(config, out var error);

@@ -33,7 +33,7 @@ namespace Vuforia
             {
                 var result = VuCesiumTiles.cs3DTilesCreate(out tiles, nativePath.Ptr, storageType.ToCsStorageType(), out var error);
                 errorCode = error.ToErrorCode();
-                return result == CsResult.CS_RESULT_SUCCESS;
+                return result == CsResult.OK;
             }
         }
 
@@ -44,7 +44,7 @@ namespace Vuforia
 
         internal static bool Has3DTilesSet(IntPtr tiles)
         {
-            return VuCesiumTiles.cs3DTilesHasTileSet(tiles) == CsBool.CS_TRUE;
+            return VuCesiumTiles.cs3DTilesHasTileSet(tiles) == CsBool.TRUE;
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Vuforia
         /// </summary>
         internal static void Get3DTilesSet(IntPtr tiles, out string json)
         {
-            json = VuCesiumTiles.cs3DTilesGetTileSet(tiles, out var jsonTextBuffer) == CsResult.CS_RESULT_SUCCESS
+            json = VuCesiumTiles.cs3DTilesGetTileSet(tiles, out var jsonTextBuffer) == CsResult.OK
                 ? Marshal.PtrToStringUTF8(jsonTextBuffer)
                 : null;
         }
@@ -70,7 +70,7 @@ namespace Vuforia
             {
                 var result = VuCesiumTiles.csMeshCreate(out mesh, tiles, nativeFile.Ptr, out var error);
                 errorCode = error.ToErrorCode();
-                return result == CsResult.CS_RESULT_SUCCESS;
+                return result == CsResult.OK;
             }
         }
 
@@ -81,7 +81,7 @@ namespace Vuforia
 
         internal static bool HasMeshIndices(IntPtr mesh)
         {
-            return VuCesiumTiles.csMeshHasIndices(mesh) == CsBool.CS_TRUE;
+            return VuCesiumTiles.csMeshHasIndices(mesh) == CsBool.TRUE;
         }
 
         internal static void GetMeshVertexCount(IntPtr mesh, out int vertexCount)
@@ -133,7 +133,7 @@ namespace Vuforia
             {
                 var result = VuCesiumTiles.csPointCloudCreate(out pointCloud, tiles, nativeFile.Ptr, out var error);
                 errorCode = error.ToErrorCode();
-                return result == CsResult.CS_RESULT_SUCCESS;
+                return result == CsResult.OK;
             }
         }
 
@@ -161,7 +161,7 @@ namespace Vuforia
         /// </summary>
         internal static void GetAttributeListElement(IntPtr attributes, int attributeType, out IntPtr attribute)
         {
-            if (VuCesiumTiles.csAttributeListGetElementByName(attributes, (CsAttributeName)attributeType, out attribute) != CsResult.CS_RESULT_SUCCESS)
+            if (VuCesiumTiles.csAttributeListGetElementByName(attributes, (CsAttributeName)attributeType, out attribute) != CsResult.OK)
             {
                 attribute = IntPtr.Zero;
             }
@@ -169,7 +169,7 @@ namespace Vuforia
 
         internal static void GetAttributeData(IntPtr attribute, out IntPtr data)
         {
-            if (VuCesiumTiles.csAttributeGetAttributeData(attribute, out data) != CsResult.CS_RESULT_SUCCESS)
+            if (VuCesiumTiles.csAttributeGetAttributeData(attribute, out data) != CsResult.OK)
             {
                 data = IntPtr.Zero;
             }

@@ -70,12 +70,12 @@ namespace Vuforia
                 recordingConfig,
                 out VuRecordingCreationError creationResult);
 
-            if (creationResult == VuRecordingCreationError.UNSUPPORTED_DATA_FLAGS)
+            if (creationResult == VuRecordingCreationError.DATA_FLAGS_NOT_SUPPORTED)
             {
                 return RecordingStartError.DATA_FLAGS_NOT_SUPPORTED;
             }
 
-            if (creationResult != VuRecordingCreationError.NO_ERROR)
+            if (creationResult != VuRecordingCreationError.NONE)
             {
                 return RecordingStartError.INTERNAL;
             }
@@ -122,12 +122,12 @@ namespace Vuforia
             mCurrentRecording = 
                 mController.CreateRecording(recordingConfig, out VuRecordingCreationError creationResult);
 
-            if (creationResult == VuRecordingCreationError.UNSUPPORTED_DATA_FLAGS)
+            if (creationResult == VuRecordingCreationError.DATA_FLAGS_NOT_SUPPORTED)
             {
                 return RecordingStartError.DATA_FLAGS_NOT_SUPPORTED;
             }
 
-            if (creationResult != VuRecordingCreationError.NO_ERROR)
+            if (creationResult != VuRecordingCreationError.NONE)
             {
                 return RecordingStartError.INTERNAL;
             }
@@ -145,7 +145,7 @@ namespace Vuforia
         /// <inheritdoc/>
         public bool ShareRecording() =>
             mCurrentRecording is not null &&
-            mCurrentRecording.Status ==VuRecordingStatus.CLOSED &&
+            mCurrentRecording.Status ==VuRecordingStatus.STOPPED &&
             VuforiaShare.Share(mCurrentRecording.Path);
 
         /// <inheritdoc/>

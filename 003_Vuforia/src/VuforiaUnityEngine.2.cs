@@ -505,7 +505,7 @@ namespace Vuforia.Internal.Observers
             }
         }
         /// Provides the DetectionMode of the Barcode observer this observer follows
-        public bool DetectMultipleBarcodes => mBarcodeObserver.DetectionMode == VuBarcodeDetectionMode.MULTI;
+        public bool DetectMultipleBarcodes => mBarcodeObserver.DetectionMode == VuBarcodeDetectionMode.MULTIPLE;
 
         /// Constructor
         public BarcodeObserver(

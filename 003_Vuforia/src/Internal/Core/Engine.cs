@@ -350,7 +350,7 @@ namespace Vuforia.Internal.Core
 
         public static BuildPreset GetBuildPreset()
         {
-            return VuEngine.GetBuildPreset() == VuEngineBuildPreset.VU_ENGINE_BUILD_PRESET_PUBLIC ? BuildPreset.Public : BuildPreset.Private;
+            return VuEngine.GetBuildPreset() == VuEngineBuildPreset.PUBLIC ? BuildPreset.Public : BuildPreset.Private;
         }
 
         public bool Init(String driverName, IntPtr userData)
@@ -460,7 +460,7 @@ namespace Vuforia.Internal.Core
                 // null.
                 bool isAnchorSupported = mIsUsingARFoundation
                     ? ARFoundationFacade.Instance.IsAnchorSupported
-                    : mEngine.PlatformController.FusionProviderType != VuFusionProviderType.VU_FUSION_PROVIDER_TYPE_OPEN_GL;
+                    : mEngine.PlatformController.FusionProviderType != VuFusionProviderType.OPEN_GL;
                 if (isAnchorSupported)
                 {
                     AnchorObserver = mObserverFactory.CreateAnchorObserver(DeviceObserver);
@@ -870,7 +870,7 @@ namespace Vuforia.Internal.Core
             };
             mEngine.RenderController.SetRenderViewConfig(config);
             // Currently hard fix to platform native render background
-            mEngine.RenderController.SetVideoBackgroundViewportMode(VuVideoBackgroundViewportMode.VU_VIDEO_BACKGROUND_VIEWPORT_MODE_PLATFORM_NATIVE);
+            mEngine.RenderController.SetVideoBackgroundViewportMode(VuVideoBackgroundViewportMode.PLATFORM_NATIVE);
             mEngine.RenderController.SetProjectionMatrixNearFar(new Tuple<float, float>(camera.nearClipPlane, camera.farClipPlane));
         }
 

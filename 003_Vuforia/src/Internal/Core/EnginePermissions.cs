@@ -49,7 +49,7 @@ namespace Vuforia.Internal.Core
             // denied.
             permissionRequester.Request(new Permission[]
             {
-                Permission.CameraCapture
+                Permission.Camera
             });
         }
 

@@ -26,7 +26,7 @@ namespace Vuforia.Internal.Core
             {
                 // Throws KeyNotFoundException only if a key in mHints is missing from mHintMap,
                 // which SetHint prevents by filtering.
-                mHintMap[hint.Key].Invoke(configSet, hint.Value ? VuBool.VU_TRUE : VuBool.VU_FALSE);
+                mHintMap[hint.Key].Invoke(configSet, hint.Value ? VuBool.TRUE : VuBool.FALSE);
             }
 
             // The internal and calibration configs are added after the hints are written, so they

@@ -66,7 +66,7 @@ namespace Vuforia.Internal.Core
             var config = new VuAnchorObserverConfig
             {
                 devicePoseObserver = deviceObserver.DevicePoseObserver,
-                activate = VuBool.True
+                activate = VuBool.TRUE
             };
 
             var anchorObserver = mVuEngine.CreateAnchorObserver(config, out var error);
@@ -111,7 +111,7 @@ namespace Vuforia.Internal.Core
                 databasePath = dataSetPath,
                 targetName = targetName,
                 requiresExternalPositions = requiresExternalPositions.ToVuBool(),
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var areaTargetObserver = mVuEngine.CreateAreaTargetObserver(config, out var error);
@@ -142,7 +142,7 @@ namespace Vuforia.Internal.Core
                 secretAuth = clientSecret,
                 targetId = targetId,
                 requiresExternalPositions = requiresExternalPositions.ToVuBool(),
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var areaTargetObserver = mVuEngine.CreateAreaTargetObserver(config, out VuAreaTargetCloudCreationError error);
@@ -179,7 +179,7 @@ namespace Vuforia.Internal.Core
             {
                 databasePath = dataSetPath,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             (IVuCylinderTargetObserver observer, VuCylinderTargetCreationError? error)
@@ -256,7 +256,7 @@ namespace Vuforia.Internal.Core
             var config = new VuImageTargetCloudObservationConfig
             {
                 observation = observation,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var imageTargetObserver = mVuEngine.CreateImageTargetObserver(config, out var error);
@@ -280,7 +280,7 @@ namespace Vuforia.Internal.Core
             var config = new VuMeshAreaTargetCaptureConfig
             {
                 capture = areaTargetCapture,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             // The three MeshObserver overloads are told apart by their config type, and each
@@ -303,7 +303,7 @@ namespace Vuforia.Internal.Core
             var config = new VuMeshModelTargetConfig
             {
                 modelTargetObserver = (IVuModelTargetObserver)modelTargetObserver.VuObserver,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var meshObserver = mVuEngine.CreateMeshObserver(config, out VuMeshModelTargetCreationError error);
@@ -349,7 +349,7 @@ namespace Vuforia.Internal.Core
             {
                 areaTargetObserver = areaTarget,
                 occlusionMeshPath = occlusionMeshPath,
-                activate = VuBool.True
+                activate = VuBool.TRUE
             };
 
             var meshObserver = mVuEngine.CreateMeshObserver(config, out VuMeshAreaTargetCreationError error);
@@ -374,7 +374,7 @@ namespace Vuforia.Internal.Core
             // wrapper.
             var config = new VuDevicePoseConfig
             {
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var devicePoseObserver = mVuEngine.CreateDevicePoseObserver(
@@ -400,7 +400,7 @@ namespace Vuforia.Internal.Core
             // activation step.
             var config = new VuIlluminationConfig
             {
-                activate = VuBool.True
+                activate = VuBool.TRUE
             };
 
             var illuminationObserver = mVuEngine.CreateIlluminationObserver(
@@ -423,7 +423,7 @@ namespace Vuforia.Internal.Core
             {
                 databasePath = datasetPath,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             (IVuImageTargetObserver observer, VuImageTargetCreationError? error)
@@ -480,7 +480,7 @@ namespace Vuforia.Internal.Core
                 path = filePath,
                 targetWidth = widthInMeters,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var imageTargetObserver = mVuEngine.CreateImageTargetObserver(config, out var error);
@@ -573,7 +573,7 @@ namespace Vuforia.Internal.Core
                 pixelBuffer = texturePointer,
                 targetWidth = widthInMeters,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             (IVuImageTargetObserver observer, VuImageTargetCreationError? error)
@@ -623,7 +623,7 @@ namespace Vuforia.Internal.Core
             {
                 databasePath = dataSetPath,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             (IVuModelTargetObserver observer, VuModelTargetCreationError? error)
@@ -673,7 +673,7 @@ namespace Vuforia.Internal.Core
             {
                 databasePath = datasetPath,
                 targetName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
             
             (IVuMultiTargetObserver observer, VuMultiTargetCreationError? error)
@@ -782,7 +782,7 @@ namespace Vuforia.Internal.Core
                     bufferSize = new VuVector2I(convertedTexture.width, convertedTexture.height),
                     label = label,
                     validationAreaName = name,
-                    activate = VuBool.False
+                    activate = VuBool.FALSE
                 };
 
                 var observer = mVuEngine.CreateValidationAreaObserver(config, out VuValidationAreaBufferCreationError error);
@@ -822,7 +822,7 @@ namespace Vuforia.Internal.Core
             {
                 observer = imageTargetObserver.VuObserver,
                 area = area.ToVuRectangle(),
-                activate = VuBool.False,
+                activate = VuBool.FALSE,
                 sensitivity = sensitivity.ToVuVirtualButtonSensitivity()
             };
 
@@ -852,7 +852,7 @@ namespace Vuforia.Internal.Core
             {
                 databasePath = datasetPath,
                 templateName = targetName,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             (IVuMarkObserver observer, VuVuMarkCreationError? error) CreateAndConfigureObserver()
@@ -906,7 +906,7 @@ namespace Vuforia.Internal.Core
             {
                 userAuth = userAuth,
                 secretAuth = secretAuth,
-                activate = VuBool.False
+                activate = VuBool.FALSE
             };
 
             var cloudImageTargetObserver = mVuEngine.CreateCloudImageTargetObserver(config, out var error);

@@ -122,19 +122,19 @@ namespace Vuforia.Internal.NativeBridge
 
             var calibrationConfig = new VuDeviceCalibrationConfig
             {
-                asyncFetchLatestCalibration = VuBool.False
+                asyncFetchLatestCalibration = VuBool.FALSE
             };
             mConfigSet.AddDeviceCalibrationConfig(calibrationConfig);
 
             var internalConfig = new VuInternalConfig
             {
-                enableSideLoadedDeviceCalibration = VuBool.True,
-                noObservationsWhileNotTracking = VuBool.False
+                enableSideLoadedDeviceCalibration = VuBool.TRUE,
+                noObservationsWhileNotTracking = VuBool.FALSE
             };
 
             if (VuforiaRuntimeUtilities.IsRecordingPlayMode())
             {
-                internalConfig.enableAreaTargetWithVISLAM = VuBool.True;
+                internalConfig.enableAreaTargetWithVISLAM = VuBool.TRUE;
             }
 
             mConfigSet.AddInternalConfig(internalConfig);
@@ -148,7 +148,7 @@ namespace Vuforia.Internal.NativeBridge
 
             var softwareContextConfig = new VuSoftwareContextConfig
             {
-                softwareContextType = VuSoftwareContextType.UNITY_GAME_ENGINE
+                softwareContextType = VuSoftwareContextType.UNITY
                 , softwareVersion = Application.unityVersion
             };
             mConfigSet.AddSoftwareContextConfig(softwareContextConfig);

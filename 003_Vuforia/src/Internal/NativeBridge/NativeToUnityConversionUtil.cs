@@ -18,25 +18,25 @@ namespace Vuforia.Internal.NativeBridge
         {
             switch (observation.ObservationType)
             {
-                case VuObservationType.VU_OBSERVATION_TYPE_ANCHOR:
+                case VuObservationType.ANCHOR:
                     return ((IVuAnchorObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_AREA_TARGET:
+                case VuObservationType.AREA_TARGET:
                     return ((IVuAreaTargetObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_CYLINDER_TARGET:
+                case VuObservationType.CYLINDER_TARGET:
                     return ((IVuCylinderTargetObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_DEVICE_POSE:
+                case VuObservationType.DEVICE_POSE:
                     return ((IVuDevicePoseObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_IMAGE_TARGET:
+                case VuObservationType.IMAGE_TARGET:
                     return ((IVuImageTargetObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_MODEL_TARGET:
+                case VuObservationType.MODEL_TARGET:
                     return ((IVuModelTargetObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_MULTI_TARGET:
+                case VuObservationType.MULTI_TARGET:
                     return ((IVuMultiTargetObservation)observation).StatusInfo.ToStatusInfo();
-                case VuObservationType.VU_OBSERVATION_TYPE_MARK:
+                case VuObservationType.VUMARK:
                     return ((IVuMarkObservation)observation).StatusInfo.ToStatusInfo();
                 // Marker groups report no status info of their own, so they map to UNKNOWN instead
                 // of throwing.
-                case VuObservationType.VU_OBSERVATION_TYPE_MARKER_GROUP:
+                case VuObservationType.MARKER_GROUP:
                     return StatusInfo.UNKNOWN;
             }
 
@@ -88,17 +88,17 @@ namespace Vuforia.Internal.NativeBridge
             VuMatrix44F nativePose, VuObservationType observationType)
         {
             Core.Pose pose = ConvertNativePoseMatrixToUnityPose(nativePose);
-            if (observationType == VuObservationType.VU_OBSERVATION_TYPE_MODEL_TARGET
-                || observationType == VuObservationType.VU_OBSERVATION_TYPE_AREA_TARGET)
+            if (observationType == VuObservationType.MODEL_TARGET
+                || observationType == VuObservationType.AREA_TARGET)
             {
                 pose.Rotate(180f, Vector3.up);
             }
-            else if (observationType != VuObservationType.VU_OBSERVATION_TYPE_ANCHOR
-                     && observationType != VuObservationType.VU_OBSERVATION_TYPE_DEVICE_POSE)
+            else if (observationType != VuObservationType.ANCHOR
+                     && observationType != VuObservationType.DEVICE_POSE)
             {
                 pose.Rotate(90f, Vector3.left);
             }
-            else if (observationType == VuObservationType.VU_OBSERVATION_TYPE_DEVICE_POSE)
+            else if (observationType == VuObservationType.DEVICE_POSE)
             {
                 var deviceRotation = VuforiaRuntimeUtilities.ScreenOrientation.RotateToOrientation(
                     ScreenOrientation.LandscapeLeft);
@@ -117,13 +117,13 @@ namespace Vuforia.Internal.NativeBridge
             , VuObservationType observationType)
         {
             Core.Pose nativePose = pose;
-            if (observationType == VuObservationType.VU_OBSERVATION_TYPE_MODEL_TARGET
-                || observationType == VuObservationType.VU_OBSERVATION_TYPE_AREA_TARGET)
+            if (observationType == VuObservationType.MODEL_TARGET
+                || observationType == VuObservationType.AREA_TARGET)
             {
                 nativePose.Rotate(-180f, Vector3.up);
             }
-            else if (observationType != VuObservationType.VU_OBSERVATION_TYPE_DEVICE_POSE
-                     && observationType != VuObservationType.VU_OBSERVATION_TYPE_ANCHOR)
+            else if (observationType != VuObservationType.DEVICE_POSE
+                     && observationType != VuObservationType.ANCHOR)
             {
                 nativePose.Rotate(-90f, Vector3.left);
             }
@@ -246,13 +246,13 @@ namespace Vuforia.Internal.NativeBridge
             var bounds = ConvertNativeAABBToUnityBounds(aabb);
             var centerPosition = bounds.center;
 
-            if (observerType == VuObserverType.VU_OBSERVER_TYPE_AREA_TARGET ||
-                observerType == VuObserverType.VU_OBSERVER_TYPE_MODEL_TARGET)
+            if (observerType == VuObserverType.AREA_TARGET ||
+                observerType == VuObserverType.MODEL_TARGET)
             {
                 centerPosition = Quaternion.AngleAxis(180, Vector3.up) * bounds.center;
             }
-            else if (observerType != VuObserverType.VU_OBSERVER_TYPE_ANCHOR &&
-                     observerType != VuObserverType.VU_OBSERVER_TYPE_DEVICE_POSE)
+            else if (observerType != VuObserverType.ANCHOR &&
+                     observerType != VuObserverType.DEVICE_POSE)
             {
                 centerPosition = Quaternion.AngleAxis(90, Vector3.left) * bounds.center;
             }
@@ -264,13 +264,13 @@ namespace Vuforia.Internal.NativeBridge
         {
             var centerPosition = bounds.center;
 
-            if (observerType == VuObserverType.VU_OBSERVER_TYPE_AREA_TARGET
-                || observerType == VuObserverType.VU_OBSERVER_TYPE_MODEL_TARGET)
+            if (observerType == VuObserverType.AREA_TARGET
+                || observerType == VuObserverType.MODEL_TARGET)
             {
                 centerPosition = Quaternion.AngleAxis(-180, Vector3.up) * bounds.center;
             }
-            else if (observerType != VuObserverType.VU_OBSERVER_TYPE_ANCHOR &&
-                     observerType != VuObserverType.VU_OBSERVER_TYPE_DEVICE_POSE)
+            else if (observerType != VuObserverType.ANCHOR &&
+                     observerType != VuObserverType.DEVICE_POSE)
             {
                 centerPosition = Quaternion.AngleAxis(-90, Vector3.left) * bounds.center;
             }
@@ -285,9 +285,9 @@ namespace Vuforia.Internal.NativeBridge
         public static byte[] ConvertTextureToNativePixelBuffer(Texture2D texture)
         {
             VuImagePixelFormat imagePixelFormat = texture.format.ToVuImagePixelFormat();
-            if (imagePixelFormat != VuImagePixelFormat.VU_IMAGE_PIXEL_FORMAT_RGB 
-                && imagePixelFormat != VuImagePixelFormat.VU_IMAGE_PIXEL_FORMAT_RGB888 
-                && imagePixelFormat != VuImagePixelFormat.VU_IMAGE_PIXEL_FORMAT_RGBA8888)
+            if (imagePixelFormat != VuImagePixelFormat.RGB888 
+                && imagePixelFormat != VuImagePixelFormat.RGB888 
+                && imagePixelFormat != VuImagePixelFormat.RGBA8888)
             {
                 Utility.Log.Error("Error: Unsupported image pixel format provided.");
                 return null;

@@ -16,7 +16,7 @@ namespace Vuforia.Internal.Observations
             PoseInfo = new VuPoseInfo
             {
                 pose = NativeToUnityConversionUtil.ConvertUnityObserverPoseToNativePoseMatrix(Pose.Identity, ObservationType),
-                poseStatus = VuObservationPoseStatus.UNKNOWN
+                poseStatus = VuObservationPoseStatus.NO_POSE
             };
         }
 

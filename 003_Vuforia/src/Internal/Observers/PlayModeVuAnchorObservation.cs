@@ -10,11 +10,11 @@ namespace Vuforia.Internal.Observers
         /// </summary>
         public int ObserverId { get; }
 
-        public VuObservationType ObservationType => VuObservationType.AnchorType;
+        public VuObservationType ObservationType => VuObservationType.ANCHOR;
 
         public VuPoseInfo PoseInfo { get; }
 
-        public VuAnchorObservationStatusInfo StatusInfo => VuAnchorObservationStatusInfo.Normal;
+        public VuAnchorObservationStatusInfo StatusInfo => VuAnchorObservationStatusInfo.NORMAL;
 
         public int AnchorId { get; }
 
@@ -28,7 +28,7 @@ namespace Vuforia.Internal.Observers
             PoseInfo = new VuPoseInfo
             {
                 pose = pose,
-                poseStatus = VuObservationPoseStatus.Tracked
+                poseStatus = VuObservationPoseStatus.TRACKED
             };
 
             AnchorId = anchorId;

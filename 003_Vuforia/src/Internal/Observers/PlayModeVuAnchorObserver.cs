@@ -11,7 +11,7 @@ namespace Vuforia.Internal.Observers
     /// </summary>
     internal class PlayModeVuAnchorObserver : AVuObserver, IVuAnchorObserver, IObservationProvider
     {
-        public override VuObserverType ObserverType => VuObserverType.AnchorObserver;
+        public override VuObserverType ObserverType => VuObserverType.ANCHOR;
 
         /// <summary>
         /// Returns a new list each call, so changes to it do not affect the stored anchors.

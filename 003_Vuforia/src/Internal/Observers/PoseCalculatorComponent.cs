@@ -40,7 +40,7 @@ namespace Vuforia.Internal.Observers
 
             // No tracking, no pose
             // Having no tracking is valid
-            if (poseInfo.poseStatus == VuObservationPoseStatus.NoPose)
+            if (poseInfo.poseStatus == VuObservationPoseStatus.NO_POSE)
             {
                 Pose = null;
                 return;

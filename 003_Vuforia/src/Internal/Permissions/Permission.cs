@@ -6,12 +6,6 @@ namespace Vuforia.Internal.Permissions
     internal enum Permission
     {
         Camera = 0,
-        Microphone = 1,
-
-        /// <summary>
-        /// Capturing camera images, which is what the camera permission grants: the same value as
-        /// Camera, so every platform maps it to its camera permission.
-        /// </summary>
-        CameraCapture = Camera
+        Microphone = 1
     }
 }

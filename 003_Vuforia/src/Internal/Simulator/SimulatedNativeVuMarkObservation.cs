@@ -36,7 +36,7 @@ namespace Vuforia.Internal.Simulator
 			int runtimeId)
 		{
 			ObserverId = observer.Id;
-			ObservationType = VuObservationType.VuMark;
+			ObservationType = VuObservationType.VUMARK;
 			PoseInfo = new VuPoseInfo
 			{
 				// observer are always centered the world origin in the simulator mode

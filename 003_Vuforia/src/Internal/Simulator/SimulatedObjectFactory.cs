@@ -37,7 +37,7 @@ namespace Vuforia.Internal.Simulator
             if (cylinderTarget != null)
             {
                 return CreateTargetVisualization<CylinderTargetBehaviour, CylinderTargetPreview>(cylinderTarget,
-                    SimulatedVisibility.ANY_ANGLE);
+                    SimulatedVisibility.FULLY_OMNIDIRECTIONAL);
             }
 
             var devicePose = behaviour as DevicePoseBehaviour;
@@ -56,31 +56,31 @@ namespace Vuforia.Internal.Simulator
                 if (imageTarget.ImageTargetType.Equals(ImageTargetType.PREDEFINED))
                 {
                     return CreateTargetVisualization<ImageTargetBehaviour, ImageTargetPreview>(imageTarget,
-                        SimulatedVisibility.ABOVE_SURFACE_LEVEL);
+                        SimulatedVisibility.FRONT_ONLY);
                 }
 
-                return new SimulatedObject(null, SimulatedVisibility.ABOVE_SURFACE_LEVEL);
+                return new SimulatedObject(null, SimulatedVisibility.FRONT_ONLY);
             }
 
             var modelTarget = behaviour as ModelTargetBehaviour;
             if (modelTarget != null)
             {
                 return CreateTargetVisualization<ModelTargetBehaviour, ModelTargetPreview>(modelTarget,
-                    SimulatedVisibility.ANY_ANGLE);
+                    SimulatedVisibility.FULLY_OMNIDIRECTIONAL);
             }
 
             var multiTarget = behaviour as MultiTargetBehaviour;
             if (multiTarget != null)
             {
                 return CreateTargetVisualization<MultiTargetBehaviour, MultiTargetPreview>(multiTarget,
-                    SimulatedVisibility.ANY_ANGLE);
+                    SimulatedVisibility.FULLY_OMNIDIRECTIONAL);
             }
 
             var vumark = behaviour as VuMarkBehaviour;
             if (vumark != null)
             {
                 return CreateTargetVisualization<VuMarkBehaviour, VuMarkPreview>(vumark,
-                    SimulatedVisibility.ABOVE_SURFACE_LEVEL);
+                    SimulatedVisibility.FRONT_ONLY);
             }
 
             Log.Warning($"Observers of type {behaviour.GetType()} are not supported in Simulator Mode.");

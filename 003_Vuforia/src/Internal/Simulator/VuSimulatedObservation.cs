@@ -39,23 +39,23 @@ namespace Vuforia.Internal.Simulator
 		{
 			switch (observation.ObservationType)
 			{
-				case VuObservationType.Anchor:
+				case VuObservationType.ANCHOR:
 					return new VuAnchorSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.AreaTarget:
+				case VuObservationType.AREA_TARGET:
 					return new VuAreaTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.CloudImageTarget:
+				case VuObservationType.CLOUD_IMAGE_TARGET:
 					return new VuCloudImageTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.CylinderTarget:
+				case VuObservationType.CYLINDER_TARGET:
 					return new VuCylinderTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.DevicePose:
+				case VuObservationType.DEVICE_POSE:
 					return new VuDevicePoseSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.ImageTarget:
+				case VuObservationType.IMAGE_TARGET:
 					return new VuImageTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.ModelTarget:
+				case VuObservationType.MODEL_TARGET:
 					return new VuModelTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.MultiTarget:
+				case VuObservationType.MULTI_TARGET:
 					return new VuMultiTargetSimulatedObservation(observation, poseInfo, statusInfo);
-				case VuObservationType.VuMark:
+				case VuObservationType.VUMARK:
 					return new VuMarkSimulatedObservation(observation, poseInfo, statusInfo);
 				default:
 					throw new Exception("Invalid observation type: " + observation.ObservationType);

@@ -367,7 +367,7 @@ namespace Vuforia.Utility.ExtensionMethods
 				case VuModelTargetObservationStatusInfo.RELOCALIZING:
 					return StatusInfo.RELOCALIZING;
 
-				case VuModelTargetObservationStatusInfo.RECOMMENDING_GUIDANCE:
+				case VuModelTargetObservationStatusInfo.NO_DETECTION_RECOMMENDING_GUIDANCE:
 					return StatusInfo.RECOMMENDING_GUIDANCE;
 
 				case VuModelTargetObservationStatusInfo.WRONG_SCALE:
@@ -398,7 +398,7 @@ namespace Vuforia.Utility.ExtensionMethods
 					return VuModelTargetObservationStatusInfo.RELOCALIZING;
 
 				case StatusInfo.RECOMMENDING_GUIDANCE:
-					return VuModelTargetObservationStatusInfo.RECOMMENDING_GUIDANCE;
+					return VuModelTargetObservationStatusInfo.NO_DETECTION_RECOMMENDING_GUIDANCE;
 
 				case StatusInfo.WRONG_SCALE:
 					return VuModelTargetObservationStatusInfo.WRONG_SCALE;
@@ -451,16 +451,16 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (status)
 			{
-				case VuObservationPoseStatus.VU_OBSERVATION_POSE_NO_POSE:
+				case VuObservationPoseStatus.NO_POSE:
 					return Status.NO_POSE;
 
-				case VuObservationPoseStatus.VU_OBSERVATION_POSE_LIMITED:
+				case VuObservationPoseStatus.LIMITED:
 					return Status.LIMITED;
 
-				case VuObservationPoseStatus.VU_OBSERVATION_POSE_TRACKED:
+				case VuObservationPoseStatus.TRACKED:
 					return Status.TRACKED;
 
-				case VuObservationPoseStatus.VU_OBSERVATION_POSE_EXTENDED_TRACKED:
+				case VuObservationPoseStatus.EXTENDED_TRACKED:
 					return Status.EXTENDED_TRACKED;
 
 				default:
@@ -473,16 +473,16 @@ namespace Vuforia.Utility.ExtensionMethods
 			switch (status)
 			{
 				case Status.NO_POSE:
-					return VuObservationPoseStatus.VU_OBSERVATION_POSE_NO_POSE;
+					return VuObservationPoseStatus.NO_POSE;
 
 				case Status.LIMITED:
-					return VuObservationPoseStatus.VU_OBSERVATION_POSE_LIMITED;
+					return VuObservationPoseStatus.LIMITED;
 
 				case Status.TRACKED:
-					return VuObservationPoseStatus.VU_OBSERVATION_POSE_TRACKED;
+					return VuObservationPoseStatus.TRACKED;
 
 				case Status.EXTENDED_TRACKED:
-					return VuObservationPoseStatus.VU_OBSERVATION_POSE_EXTENDED_TRACKED;
+					return VuObservationPoseStatus.EXTENDED_TRACKED;
 
 				default:
 					throw new ArgumentOutOfRangeException("status", status, null);
@@ -575,7 +575,7 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (format)
 			{
-				case VuImagePixelFormat.UNKNOWN_FORMAT:
+				case VuImagePixelFormat.UNKNOWN:
 					return PixelFormat.UNKNOWN_FORMAT;
 
 				case VuImagePixelFormat.RGB565:
@@ -618,25 +618,25 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (creationError)
 			{
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_NONE:
+				case VuCloudImageTargetCreationError.NONE:
 					return CloudRecoBehaviour.InitError.NONE;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_INTERNAL:
+				case VuCloudImageTargetCreationError.INTERNAL:
 					return CloudRecoBehaviour.InitError.INTERNAL;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_AUTOACTIVATION_FAILED:
+				case VuCloudImageTargetCreationError.AUTOACTIVATION_FAILED:
 					return CloudRecoBehaviour.InitError.AUTOACTIVATION_FAILED;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_FEATURE_NOT_SUPPORTED:
+				case VuCloudImageTargetCreationError.FEATURE_NOT_SUPPORTED:
 					return CloudRecoBehaviour.InitError.FEATURE_NOT_SUPPORTED;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_SERVICE_MISSING_AUTHENTICATION:
+				case VuCloudImageTargetCreationError.SERVICE_MISSING_AUTHENTICATION:
 					return CloudRecoBehaviour.InitError.SERVICE_MISSING_AUTHENTICATION;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_NO_NETWORK_CONNECTION:
+				case VuCloudImageTargetCreationError.NO_NETWORK_CONNECTION:
 					return CloudRecoBehaviour.InitError.NO_NETWORK_CONNECTION;
 
-				case VuCloudImageTargetCreationError.VU_CLOUD_IMAGE_TARGET_CREATION_ERROR_SERVICE_NOT_AVAILABLE:
+				case VuCloudImageTargetCreationError.SERVICE_NOT_AVAILABLE:
 					return CloudRecoBehaviour.InitError.SERVICE_NOT_AVAILABLE;
 
 				default:
@@ -648,31 +648,31 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (queryError)
 			{
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_NONE:
+				case VuCloudImageTargetQueryError.NONE:
 					return CloudRecoBehaviour.QueryError.NONE;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_AUTHORIZATION_FAILED:
+				case VuCloudImageTargetQueryError.AUTHORIZATION_FAILED:
 					return CloudRecoBehaviour.QueryError.AUTHORIZATION_FAILED;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_PROJECT_SUSPENDED:
+				case VuCloudImageTargetQueryError.PROJECT_SUSPENDED:
 					return CloudRecoBehaviour.QueryError.PROJECT_SUSPENDED;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_NO_NETWORK_CONNECTION:
+				case VuCloudImageTargetQueryError.NO_NETWORK_CONNECTION:
 					return CloudRecoBehaviour.QueryError.NO_NETWORK_CONNECTION;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_SERVICE_NOT_AVAILABLE:
+				case VuCloudImageTargetQueryError.SERVICE_NOT_AVAILABLE:
 					return CloudRecoBehaviour.QueryError.SERVICE_NOT_AVAILABLE;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_BAD_FRAME_QUALITY:
+				case VuCloudImageTargetQueryError.BAD_FRAME_QUALITY:
 					return CloudRecoBehaviour.QueryError.BAD_FRAME_QUALITY;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_UPDATE_SDK:
+				case VuCloudImageTargetQueryError.UPDATE_SDK:
 					return CloudRecoBehaviour.QueryError.UPDATE_SDK;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_TIMESTAMP_OUT_OF_RANGE:
+				case VuCloudImageTargetQueryError.TIMESTAMP_OUT_OF_RANGE:
 					return CloudRecoBehaviour.QueryError.TIMESTAMP_OUT_OF_RANGE;
 
-				case VuCloudImageTargetQueryError.VU_CLOUD_IMAGE_TARGET_QUERY_ERROR_REQUEST_TIMEOUT:
+				case VuCloudImageTargetQueryError.REQUEST_TIMEOUT:
 					return CloudRecoBehaviour.QueryError.REQUEST_TIMEOUT;
 
 				default:
@@ -714,22 +714,22 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (statusInfo)
 			{
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_NORMAL:
+				case VuRecordingStatusInfo.NORMAL:
 					return RecordingStatusInfo.NORMAL;
 
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_SUCCESS:
+				case VuRecordingStatusInfo.SUCCESS:
 					return RecordingStatusInfo.SUCCESS;
 
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_ERROR_INTERNAL:
+				case VuRecordingStatusInfo.ERROR_INTERNAL:
 					return RecordingStatusInfo.ERROR_INTERNAL;
 
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_ERROR_ORIENTATION_CHANGED:
+				case VuRecordingStatusInfo.ERROR_ORIENTATION_CHANGED:
 					return RecordingStatusInfo.ERROR_ORIENTATION_CHANGED;
 
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_ERROR_INSUFFICIENT_FREE_SPACE:
+				case VuRecordingStatusInfo.ERROR_INSUFFICIENT_FREE_SPACE:
 					return RecordingStatusInfo.ERROR_INSUFFICIENT_FREE_SPACE;
 
-				case VuRecordingStatusInfo.VU_RECORDING_STATUS_INFO_ERROR_DATA_SOURCE:
+				case VuRecordingStatusInfo.ERROR_DATA_SOURCE:
 					return RecordingStatusInfo.ERROR_DATA_SOURCE;
 
 				default:
@@ -741,31 +741,31 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (startError)
 			{
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_NONE:
+				case VuRecordingStartError.NONE:
 					return RecordingStartError.NONE;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_ANOTHER_RECORDING_RUNNING:
+				case VuRecordingStartError.ANOTHER_RECORDING_RUNNING:
 					return RecordingStartError.ANOTHER_RECORDING_RUNNING;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_FILE_CREATION:
+				case VuRecordingStartError.FILE_CREATION:
 					return RecordingStartError.FILE_CREATION;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_UNKNOWN_ORIENTATION:
+				case VuRecordingStartError.UNKNOWN_ORIENTATION:
 					return RecordingStartError.UNKNOWN_ORIENTATION;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_DATA_SOURCE:
+				case VuRecordingStartError.DATA_SOURCE:
 					return RecordingStartError.DATA_SOURCE;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_INSUFFICIENT_FREE_SPACE:
+				case VuRecordingStartError.INSUFFICIENT_FREE_SPACE:
 					return RecordingStartError.INSUFFICIENT_FREE_SPACE;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_ENGINE_NOT_RUNNING:
+				case VuRecordingStartError.ENGINE_NOT_RUNNING:
 					return RecordingStartError.ENGINE_NOT_RUNNING;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_INVALID_STATUS:
+				case VuRecordingStartError.INVALID_STATUS:
 					return RecordingStartError.INVALID_STATUS;
 
-				case VuRecordingStartError.VU_RECORDING_START_ERROR_INTERNAL:
+				case VuRecordingStartError.INTERNAL:
 					return RecordingStartError.INTERNAL;
 
 				default:
@@ -779,22 +779,22 @@ namespace Vuforia.Utility.ExtensionMethods
 			// enums may use different bit values. Native bits with no counterpart here are
 			// dropped. Example: VIDEO | AUDIO on the native side yields RecordingSource.VIDEO |
 			// RecordingSource.AUDIO.
-			return (RecordingSource)((dataFlags.HasFlag(VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_VIDEO) ? (int)RecordingSource.VIDEO : 0) |
-				(dataFlags.HasFlag(VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_CAMERA_METADATA) ? (int)RecordingSource.CAMERA_METADATA : 0) |
-				(dataFlags.HasFlag(VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_SENSORS) ? (int)RecordingSource.SENSORS : 0) |
-				(dataFlags.HasFlag(VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_DEVICE_POSE) ? (int)RecordingSource.DEVICE_POSE : 0) |
-				(dataFlags.HasFlag(VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_AUDIO) ? (int)RecordingSource.AUDIO : 0));
+			return (RecordingSource)((dataFlags.HasFlag(VuRecordingDataFlags.VIDEO) ? (int)RecordingSource.VIDEO : 0) |
+				(dataFlags.HasFlag(VuRecordingDataFlags.CAMERA_METADATA) ? (int)RecordingSource.CAMERA_METADATA : 0) |
+				(dataFlags.HasFlag(VuRecordingDataFlags.SENSORS) ? (int)RecordingSource.SENSORS : 0) |
+				(dataFlags.HasFlag(VuRecordingDataFlags.DEVICE_POSE) ? (int)RecordingSource.DEVICE_POSE : 0) |
+				(dataFlags.HasFlag(VuRecordingDataFlags.AUDIO) ? (int)RecordingSource.AUDIO : 0));
 		}
 
 		public static VuRecordingDataFlags ToVuRecordingDataFlags(this RecordingSource source)
 		{
 			// The mirror of ToRecordingSource. Only the five known flags are carried across, and
 			// an empty source yields zero flags.
-			return (source.HasFlag(RecordingSource.VIDEO) ? VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_VIDEO : 0) |
-				(source.HasFlag(RecordingSource.CAMERA_METADATA) ? VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_CAMERA_METADATA : 0) |
-				(source.HasFlag(RecordingSource.SENSORS) ? VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_SENSORS : 0) |
-				(source.HasFlag(RecordingSource.DEVICE_POSE) ? VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_DEVICE_POSE : 0) |
-				(source.HasFlag(RecordingSource.AUDIO) ? VuRecordingDataFlags.VU_RECORDING_DATA_FLAGS_AUDIO : 0);
+			return (source.HasFlag(RecordingSource.VIDEO) ? VuRecordingDataFlags.VIDEO : 0) |
+				(source.HasFlag(RecordingSource.CAMERA_METADATA) ? VuRecordingDataFlags.CAMERA_METADATA : 0) |
+				(source.HasFlag(RecordingSource.SENSORS) ? VuRecordingDataFlags.SENSORS : 0) |
+				(source.HasFlag(RecordingSource.DEVICE_POSE) ? VuRecordingDataFlags.DEVICE_POSE : 0) |
+				(source.HasFlag(RecordingSource.AUDIO) ? VuRecordingDataFlags.AUDIO : 0);
 		}
 
 		/// <summary>
@@ -816,19 +816,19 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (mode)
 			{
-				case VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_NORMAL:
+				case VuCameraFocusMode.NORMAL:
 					return FocusMode.FOCUS_MODE_NORMAL;
 
-				case VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_TRIGGERAUTO:
+				case VuCameraFocusMode.TRIGGERAUTO:
 					return FocusMode.FOCUS_MODE_TRIGGERAUTO;
 
-				case VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_CONTINUOUSAUTO:
+				case VuCameraFocusMode.CONTINUOUSAUTO:
 					return FocusMode.FOCUS_MODE_CONTINUOUSAUTO;
 
-				case VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_INFINITY:
+				case VuCameraFocusMode.INFINITY:
 					return FocusMode.FOCUS_MODE_INFINITY;
 
-				case VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_MACRO:
+				case VuCameraFocusMode.MACRO:
 					return FocusMode.FOCUS_MODE_MACRO;
 
 				default:
@@ -841,19 +841,19 @@ namespace Vuforia.Utility.ExtensionMethods
 			switch (mode)
 			{
 				case FocusMode.FOCUS_MODE_NORMAL:
-					return VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_NORMAL;
+					return VuCameraFocusMode.NORMAL;
 
 				case FocusMode.FOCUS_MODE_TRIGGERAUTO:
-					return VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_TRIGGERAUTO;
+					return VuCameraFocusMode.TRIGGERAUTO;
 
 				case FocusMode.FOCUS_MODE_CONTINUOUSAUTO:
-					return VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_CONTINUOUSAUTO;
+					return VuCameraFocusMode.CONTINUOUSAUTO;
 
 				case FocusMode.FOCUS_MODE_INFINITY:
-					return VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_INFINITY;
+					return VuCameraFocusMode.INFINITY;
 
 				case FocusMode.FOCUS_MODE_MACRO:
-					return VuCameraFocusMode.VU_CAMERA_FOCUS_MODE_MACRO;
+					return VuCameraFocusMode.MACRO;
 
 				default:
 					throw new ArgumentOutOfRangeException("mode", mode, null);
@@ -955,16 +955,16 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (providerType)
 			{
-				case VuFusionProviderType.VU_FUSION_PROVIDER_TYPE_UNKNOWN:
+				case VuFusionProviderType.UNKNOWN:
 					return FusionProviderType.UNKNOWN;
 
-				case VuFusionProviderType.VU_FUSION_PROVIDER_TYPE_VISION_ONLY:
+				case VuFusionProviderType.VISION_ONLY:
 					return FusionProviderType.VISION_ONLY;
 
-				case VuFusionProviderType.VU_FUSION_PROVIDER_TYPE_SENSOR_FUSION:
+				case VuFusionProviderType.SENSOR_FUSION:
 					return FusionProviderType.SENSOR_FUSION;
 
-				case VuFusionProviderType.VU_FUSION_PROVIDER_TYPE_PLATFORM_SENSOR_FUSION:
+				case VuFusionProviderType.PLATFORM_SENSOR_FUSION:
 					return FusionProviderType.PLATFORM_SENSOR_FUSION;
 
 				default:
@@ -1058,22 +1058,22 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (status)
 			{
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_INITIALIZED:
+				case VuAreaTargetCaptureStatus.INITIALIZED:
 					return AreaTargetCaptureStatus.INITIALIZED;
 
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_PREPARING:
+				case VuAreaTargetCaptureStatus.PREPARING:
 					return AreaTargetCaptureStatus.PREPARING;
 
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_CAPTURING:
+				case VuAreaTargetCaptureStatus.CAPTURING:
 					return AreaTargetCaptureStatus.CAPTURING;
 
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_PAUSED:
+				case VuAreaTargetCaptureStatus.PAUSED:
 					return AreaTargetCaptureStatus.PAUSED;
 
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_STOPPED:
+				case VuAreaTargetCaptureStatus.STOPPED:
 					return AreaTargetCaptureStatus.STOPPED;
 
-				case VuAreaTargetCaptureStatus.VU_AREA_TARGET_CAPTURE_STATUS_GENERATING:
+				case VuAreaTargetCaptureStatus.GENERATING:
 					return AreaTargetCaptureStatus.GENERATING;
 
 				default:
@@ -1088,52 +1088,52 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (status)
 			{
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_NORMAL:
+				case VuAreaTargetCaptureStatusInfo.NORMAL:
 					return AreaTargetCaptureStatusInfo.NORMAL;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_RELOCALIZING:
+				case VuAreaTargetCaptureStatusInfo.RELOCALIZING:
 					return AreaTargetCaptureStatusInfo.RELOCALIZING;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_EXCESSIVE_MOTION:
+				case VuAreaTargetCaptureStatusInfo.EXCESSIVE_MOTION:
 					return AreaTargetCaptureStatusInfo.EXCESSIVE_MOTION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_CAPACITY_WARNING:
+				case VuAreaTargetCaptureStatusInfo.CAPACITY_WARNING:
 					return AreaTargetCaptureStatusInfo.CAPACITY_WARNING;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_INTERRUPTED:
+				case VuAreaTargetCaptureStatusInfo.INTERRUPTED:
 					return AreaTargetCaptureStatusInfo.INTERRUPTED;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_SUSPENDED:
+				case VuAreaTargetCaptureStatusInfo.SUSPENDED:
 					return AreaTargetCaptureStatusInfo.SUSPENDED;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_TRACKING_DATA_GENERATION:
+				case VuAreaTargetCaptureStatusInfo.TRACKING_DATA_GENERATION:
 					return AreaTargetCaptureStatusInfo.TRACKING_DATA_GENERATION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_AUTHORING_DATA_GENERATION:
+				case VuAreaTargetCaptureStatusInfo.AUTHORING_DATA_GENERATION:
 					return AreaTargetCaptureStatusInfo.AUTHORING_DATA_GENERATION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_DEVICE_DATABASE_GENERATION:
+				case VuAreaTargetCaptureStatusInfo.DEVICE_DATABASE_GENERATION:
 					return AreaTargetCaptureStatusInfo.DEVICE_DATABASE_GENERATION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_PACKAGE_GENERATION:
+				case VuAreaTargetCaptureStatusInfo.PACKAGE_GENERATION:
 					return AreaTargetCaptureStatusInfo.PACKAGE_GENERATION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_SUCCESS:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_SUCCESS:
 					return AreaTargetCaptureStatusInfo.GENERATION_SUCCESS;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_CANCELED:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_CANCELED:
 					return AreaTargetCaptureStatusInfo.GENERATION_CANCELED;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_ERROR_INTERNAL:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_ERROR_INTERNAL:
 					return AreaTargetCaptureStatusInfo.GENERATION_ERROR_INTERNAL;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_ERROR_NO_NETWORK_CONNECTION:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_ERROR_NO_NETWORK_CONNECTION:
 					return AreaTargetCaptureStatusInfo.GENERATION_ERROR_NO_NETWORK_CONNECTION;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_ERROR_SERVICE_NOT_AVAILABLE:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_ERROR_SERVICE_NOT_AVAILABLE:
 					return AreaTargetCaptureStatusInfo.GENERATION_ERROR_SERVICE_NOT_AVAILABLE;
 
-				case VuAreaTargetCaptureStatusInfo.VU_AREA_TARGET_CAPTURE_STATUS_INFO_GENERATION_ERROR_AUTHORIZATION_FAILED:
+				case VuAreaTargetCaptureStatusInfo.GENERATION_ERROR_AUTHORIZATION_FAILED:
 					return AreaTargetCaptureStatusInfo.GENERATION_ERROR_AUTHORIZATION_FAILED;
 
 				default:
@@ -1145,22 +1145,22 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (error)
 			{
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_NONE:
+				case VuAreaTargetCaptureCreationError.NONE:
 					return AreaTargetCaptureCreationError.NONE;
 
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_INTERNAL:
+				case VuAreaTargetCaptureCreationError.INTERNAL:
 					return AreaTargetCaptureCreationError.INTERNAL;
 
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_AUTOSTART_FAILED:
+				case VuAreaTargetCaptureCreationError.AUTOSTART_FAILED:
 					return AreaTargetCaptureCreationError.AUTOSTART_FAILED;
 
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_FEATURE_NOT_SUPPORTED:
+				case VuAreaTargetCaptureCreationError.FEATURE_NOT_SUPPORTED:
 					return AreaTargetCaptureCreationError.FEATURE_NOT_SUPPORTED;
 
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_MULTIPLE_INSTANCES_NOT_SUPPORTED:
+				case VuAreaTargetCaptureCreationError.MULTIPLE_INSTANCES_NOT_SUPPORTED:
 					return AreaTargetCaptureCreationError.MULTIPLE_INSTANCES_NOT_SUPPORTED;
 
-				case VuAreaTargetCaptureCreationError.VU_AREA_TARGET_CAPTURE_CREATION_ERROR_INVALID_DEVICE_POSE_OBSERVER:
+				case VuAreaTargetCaptureCreationError.INVALID_DEVICE_POSE_OBSERVER:
 					return AreaTargetCaptureCreationError.INVALID_DEVICE_POSE_OBSERVER;
 
 				default:
@@ -1175,34 +1175,34 @@ namespace Vuforia.Utility.ExtensionMethods
 		{
 			switch (error)
 			{
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_NONE:
+				case VuAreaTargetCaptureGenerationError.NONE:
 					return AreaTargetCaptureGenerationError.NONE;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_INTERNAL:
+				case VuAreaTargetCaptureGenerationError.INTERNAL:
 					return AreaTargetCaptureGenerationError.INTERNAL;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_ENGINE_NOT_RUNNING:
+				case VuAreaTargetCaptureGenerationError.ENGINE_NOT_RUNNING:
 					return AreaTargetCaptureGenerationError.ENGINE_NOT_RUNNING;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_INVALID_STATUS:
+				case VuAreaTargetCaptureGenerationError.INVALID_STATUS:
 					return AreaTargetCaptureGenerationError.INVALID_STATUS;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_INSUFFICIENT_DATA:
+				case VuAreaTargetCaptureGenerationError.INSUFFICIENT_DATA:
 					return AreaTargetCaptureGenerationError.INSUFFICIENT_DATA;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_MISSING_AUTHENTICATION:
+				case VuAreaTargetCaptureGenerationError.MISSING_AUTHENTICATION:
 					return AreaTargetCaptureGenerationError.MISSING_AUTHENTICATION;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_INVALID_OUTPUT_DIRECTORY:
+				case VuAreaTargetCaptureGenerationError.INVALID_OUTPUT_DIRECTORY:
 					return AreaTargetCaptureGenerationError.INVALID_OUTPUT_DIRECTORY;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_INVALID_TARGET_NAME:
+				case VuAreaTargetCaptureGenerationError.INVALID_TARGET_NAME:
 					return AreaTargetCaptureGenerationError.INVALID_TARGET_NAME;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_DATABASE_GENERATION_REQUIRED:
+				case VuAreaTargetCaptureGenerationError.DATABASE_GENERATION_REQUIRED:
 					return AreaTargetCaptureGenerationError.DATABASE_GENERATION_REQUIRED;
 
-				case VuAreaTargetCaptureGenerationError.VU_AREA_TARGET_CAPTURE_TARGET_GENERATION_ERROR_AUTHORING_FILES_GENERATION_REQUIRED:
+				case VuAreaTargetCaptureGenerationError.AUTHORING_FILES_GENERATION_REQUIRED:
 					return AreaTargetCaptureGenerationError.AUTHORING_FILES_GENERATION_REQUIRED;
 
 				default:

@@ -152,7 +152,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result = VuCesiumTiles.csMeshGetVertexCount(
                 mNativePrimitive,
                 out int count);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get vertex count from primitive");
                 return -1;
@@ -166,7 +166,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result = VuCesiumTiles.csMeshGetIndexCount(
                 mNativePrimitive,
                 out int count);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get index count from primitive");
                 return -1;
@@ -180,7 +180,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result = VuCesiumTiles.csMeshGetMaterial(
                 mNativePrimitive,
                 out IntPtr materialPtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Warning("Unable to get the primitive material");
                 return null;
@@ -193,7 +193,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         {
             return
                 VuCesiumTiles.csMeshHasMaterial(mNativePrimitive)
-                    == CsBool.CS_TRUE;
+                    == CsBool.TRUE;
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result = VuCesiumTiles.csMeshGetAttributeList(
                 mNativePrimitive,
                 out IntPtr attributeListPtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get mesh attributes");
                 return false;
@@ -302,7 +302,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 VuCesiumTiles.csAttributeListGetElementByName(attributeListPointer,
                                                               attributeName,
                                                               out IntPtr attributePtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 return new float[0];
             }
@@ -310,7 +310,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             result =
                 VuCesiumTiles.csAttributeGetAttributeData(attributePtr,
                                                           out IntPtr attributeDataPtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get attribute data for existing " +
                           "attribute");
@@ -321,7 +321,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 VuCesiumTiles.csAttributeGetDataType(attributePtr,
                                                      out CsAttributeDataType
                                                          dataType);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get the attribute data type for existing " +
                           "attribute");
@@ -335,7 +335,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                                                                out
                                                                    CsAttributeComponentType
                                                                        componentType);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get attribute component type for " +
                           "existing attribute");
@@ -351,7 +351,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                                      arrayOfUnsignedIntData,
                                      arrayOfUnsignedIntData.Length,
                                      VuCesiumTiles.csAttributeDataCopyData);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to copy attribute data");
                 return new float[0];
@@ -436,7 +436,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 VuCesiumTiles.csMeshGetIndexType(meshSetPointer,
                                                  out CsAttributeComponentType
                                                      vType);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get index type");
                 GenerateDefaultIndices(ref indicesUnsigned, indicesCount);

@@ -27,7 +27,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                                                            out IntPtr namePtr);
             // If the name cannot be read it becomes an empty string, which is cached so the native
             // call is not repeated.
-            mName = result == CsResult.CS_RESULT_SUCCESS
+            mName = result == CsResult.OK
                     ? Marshal.PtrToStringAnsi(namePtr)
                     : "";
 
@@ -42,7 +42,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result =
                 VuCesiumTiles.csSceneGetNodeList(mNativeScene,
                                                  out IntPtr nodeListPtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get nodes from scene");
                 return null;

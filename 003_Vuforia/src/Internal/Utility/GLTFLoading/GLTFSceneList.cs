@@ -52,7 +52,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result = VuCesiumTiles.csSceneListGetSize(
                 mNativeSceneList,
                 out int numScenes);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error(
                     "Unable to get the number of scenes in the scene list");
@@ -68,7 +68,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 VuCesiumTiles.csSceneListGetElement(mNativeSceneList,
                                                     index,
                                                     out IntPtr nativeScene);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get scene with index {0}", index);
                 return null;

@@ -43,7 +43,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             CsResult result =
                 VuCesiumTiles.csTextureGetSampler(mNativeTexture,
                                                   out IntPtr samplerPtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get texture sampler");
                 return null;
@@ -51,7 +51,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
 
             result = VuCesiumTiles.csTextureGetSource(mNativeTexture,
                                                       out IntPtr sourcePtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get texture source");
                 return null;
@@ -61,7 +61,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 VuCesiumTiles.csSamplerGetMinFilter(samplerPtr,
                                                     out CsTextureFilterType
                                                         filterMode);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get sampler min filter");
                 return null;
@@ -70,7 +70,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             result =
                 VuCesiumTiles.csSamplerGetWrapS(samplerPtr,
                                                 out CsTextureWrapType wrapModeU);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get sampler wrapS");
                 return null;
@@ -79,7 +79,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             result =
                 VuCesiumTiles.csSamplerGetWrapT(samplerPtr,
                                                 out CsTextureWrapType wrapModeV);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get sampler wrapT");
                 return null;
@@ -88,7 +88,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             result =
                 VuCesiumTiles.csTextureSourceGetImage(sourcePtr,
                                                       out IntPtr imagePtr);
-            if (result != CsResult.CS_RESULT_SUCCESS)
+            if (result != CsResult.OK)
             {
                 Log.Error("Unable to get VuImage");
                 return null;
@@ -101,7 +101,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             string textureName = "";
             result = VuCesiumTiles.csTextureGetName(mNativeTexture,
                                                     out IntPtr namePtr);
-            if (result == CsResult.CS_RESULT_SUCCESS)
+            if (result == CsResult.OK)
                 textureName = Marshal.PtrToStringAnsi(namePtr);
 
             // The texture is created without a mipmap chain, yet the mipmapped min filters map to
