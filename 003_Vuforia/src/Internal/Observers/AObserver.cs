@@ -174,9 +174,9 @@ namespace Vuforia.Internal.Observers
             var components = new List<T>();
             foreach (var component in Components)
             {
-                if (component is T tmp && component.Enabled)
+                if (component is T typedComponent && component.Enabled)
                 {
-                    components.Add(tmp);
+                    components.Add(typedComponent);
                 }
             }
 

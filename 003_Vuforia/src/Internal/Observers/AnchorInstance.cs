@@ -44,8 +44,8 @@ namespace Vuforia.Internal.Observers
         protected override void OnDispose()
         {
             // Detached before base disposal so no pose update reaches a disposed instance.
-            var posePulisher = GetComponent<PosePublisherComponent>();
-            posePulisher.OnPoseUpdated -= OnPoseUpdatedInternal;
+            var posePublisher = GetComponent<PosePublisherComponent>();
+            posePublisher.OnPoseUpdated -= OnPoseUpdatedInternal;
 
             base.OnDispose();
         }

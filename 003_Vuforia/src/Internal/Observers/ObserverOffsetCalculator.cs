@@ -98,7 +98,7 @@ namespace Vuforia.Internal.Observers
         /// </summary>
         private static Pose GetOffsetForOrigin(IObserver originObserver, IVuObservationWithPose originObservation)
         {
-            var groundPlaneObserverUnityPose = originObserver.GetComponent<IOffsetComponent>().UnityPose;
+            var originObserverUnityPose = originObserver.GetComponent<IOffsetComponent>().UnityPose;
             var originPose = originObservation.PoseInfo.pose;
 
             var unityObservationPose = NativeToUnityConversionUtil.ConvertNativePoseMatrixToObserverPose(
@@ -112,9 +112,9 @@ namespace Vuforia.Internal.Observers
                 unityObservationPose.Scale);
 
             var offset = Matrix4x4.TRS(
-                groundPlaneObserverUnityPose.Position,
-                groundPlaneObserverUnityPose.Rotation,
-                groundPlaneObserverUnityPose.Scale) * unityObservationTRS.inverse;
+                originObserverUnityPose.Position,
+                originObserverUnityPose.Rotation,
+                originObserverUnityPose.Scale) * unityObservationTRS.inverse;
 
             // Only translation (column 3) and rotation are kept; scale is forced to one, so any
             // scale in the observation or the target pose is dropped from the offset.

@@ -154,20 +154,20 @@ namespace Vuforia.Internal.Observers
                 var id = vuMarkObservation.RuntimeId;
                 // NO_POSE marks a target that has been lost. Any other pose status counts as
                 // tracked.
-                var albeitRecentlyTracked = vuMarkObservation.PoseInfo.poseStatus != VuObservationPoseStatus.NO_POSE;
+                var isTracked = vuMarkObservation.PoseInfo.poseStatus != VuObservationPoseStatus.NO_POSE;
 
                 mObserver.mTrackedInstances.TryGetValue(id, out var instance);
 
                 // The non-short-circuit & is used here, but both sides are plain bools, so the
                 // result is the same as with &&.
-                if (instance == null & albeitRecentlyTracked)
+                if (instance == null & isTracked)
                 {
                     instance = mObserver.StartTrackingInstance(vuMarkObservation);
                 }
 
                 // When a known instance reports NO_POSE, it is removed and disposed in the same
                 // frame.
-                if (instance != null && !albeitRecentlyTracked)
+                if (instance != null && !isTracked)
                 {
                     mObserver.StopTrackingInstance(instance);
                 }

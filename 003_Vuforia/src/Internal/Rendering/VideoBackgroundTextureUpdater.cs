@@ -86,8 +86,8 @@ namespace Vuforia.Internal.Rendering
 
             // Assumes an active video mode exists; Value throws if there is none.
             var cameraConfig = mCameraController.GetActiveVideoMode().Value;
-            var smallerWidth = cameraConfig.resolution.x;
-            var smallerHeight = cameraConfig.resolution.y;
+            var width = cameraConfig.resolution.x;
+            var height = cameraConfig.resolution.y;
             var nativePixelFormat = cameraConfig.format.ToPixelFormat();
 
             // Formats the command buffer cannot handle fall back to RGB565.
@@ -98,14 +98,14 @@ namespace Vuforia.Internal.Rendering
 
             // A zero dimension leaves the updater without textures, so Update stays a no-op and
             // VideoBackgroundTexture stays unset.
-            if (smallerWidth == 0 || smallerHeight == 0)
+            if (width == 0 || height == 0)
             {
                 Log.Error("VideoBackgroundTextureUpdater not initialized due to invalid image size: {0}x{1}",
-                          smallerWidth, smallerHeight);
+                          width, height);
                 return;
             }
 
-            SetupTextureUpdating(smallerWidth, smallerHeight, nativePixelFormat, mVideoBackgroundMaterial);
+            SetupTextureUpdating(width, height, nativePixelFormat, mVideoBackgroundMaterial);
         }
 
         public void Deinit()
@@ -294,8 +294,8 @@ namespace Vuforia.Internal.Rendering
         {
             // In linear colour space the last Texture2D argument is true, which Unity reads as
             // linear (non-sRGB) data.
-            var mipmap = QualitySettings.activeColorSpace == ColorSpace.Linear;
-            var texture = new Texture2D(width, height, textureFormat, false, mipmap);
+            var linear = QualitySettings.activeColorSpace == ColorSpace.Linear;
+            var texture = new Texture2D(width, height, textureFormat, false, linear);
             texture.filterMode = FilterMode.Bilinear;
             texture.wrapMode = TextureWrapMode.Clamp;
             texture.anisoLevel = 0;
