@@ -114,7 +114,7 @@ namespace Vuforia.Internal.Simulator
         /// the box.
         /// </summary>
         static GameObject CreateBoundingBoxVisualization(Vector3 targetPosition, 
-            Vector3 mBBoxMin, Vector3 mBBoxMax, string targetName)
+            Vector3 bboxMin, Vector3 bboxMax, string targetName)
         {
             var boundingBoxParent = new GameObject(targetName + " (simulated)");
             boundingBoxParent.transform.position = targetPosition;
@@ -129,10 +129,10 @@ namespace Vuforia.Internal.Simulator
             // Abs makes the size independent of which corner holds the larger value. Example: min
             // (0,0,0), max (2,1,4) gives size (2,1,4) and centre (1,0.5,2).
             var boundingBoxSize = new Vector3(
-                Mathf.Abs(mBBoxMax.x - mBBoxMin.x),
-                Mathf.Abs(mBBoxMax.y - mBBoxMin.y),
-                Mathf.Abs(mBBoxMax.z - mBBoxMin.z));
-            var boundingBoxCenter = (mBBoxMax + mBBoxMin) / 2.0f;
+                Mathf.Abs(bboxMax.x - bboxMin.x),
+                Mathf.Abs(bboxMax.y - bboxMin.y),
+                Mathf.Abs(bboxMax.z - bboxMin.z));
+            var boundingBoxCenter = (bboxMax + bboxMin) / 2.0f;
 
             boundingBox.transform.localScale = boundingBoxSize;
             boundingBox.transform.localPosition = boundingBoxCenter;
@@ -181,7 +181,7 @@ namespace Vuforia.Internal.Simulator
             vuforiaCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("PhysicalWorld"));
 
             // Also removes the occlusion layer from every other camera's culling mask.
-            var cameraDepth = GetMaxCameraDepthAndSetRenderingLayers();
+            var cameraDepth = GetMinCameraDepthAndSetRenderingLayers();
 
             var seeThroughGO = new GameObject(SEE_TRHOUGH_CAM_NAME);
             var seeThroughCamera = seeThroughGO.AddComponent<Camera>();
@@ -209,25 +209,25 @@ namespace Vuforia.Internal.Simulator
         /// <summary>
         /// At least one Camera must exist in the scene, because cameras[0] is read directly.
         /// </summary>
-        static float GetMaxCameraDepthAndSetRenderingLayers()
+        static float GetMinCameraDepthAndSetRenderingLayers()
         {
             Camera[] cameras = Object.FindObjectsOfType<Camera>();
 
-            float maxDepth = cameras[0].depth;
+            float minDepth = cameras[0].depth;
 
             for (int i = 0; i < cameras.Length; i++)
             {
-                // Keeps the smallest depth found, despite the variable name.
-                if (maxDepth > cameras[i].depth)
+                // Keeps the smallest depth found.
+                if (minDepth > cameras[i].depth)
                 {
-                    maxDepth = cameras[i].depth;
+                    minDepth = cameras[i].depth;
                 }
 
                 cameras[i].cullingMask &= ~(1 << LayerMask.NameToLayer("PhysicalWorld"));
             }
 
             // Example: depths -1 and 0 give -2. A smallest depth of -100 is returned unchanged.
-            return Mathf.Approximately(maxDepth, -100f) ? maxDepth : maxDepth - 1;
+            return Mathf.Approximately(minDepth, -100f) ? minDepth : minDepth - 1;
         }
 
         static void SetSimulatedObjectTransform(GameObject simulatedObject, GameObject originalObject)
@@ -257,10 +257,10 @@ namespace Vuforia.Internal.Simulator
             ChangeLayer(rootObject.transform, layerIndex);
         }
 
-        static void ChangeLayer(Transform root, int mask)
+        static void ChangeLayer(Transform root, int layer)
         {
-            root.gameObject.layer = mask;
-            root.ApplyToAllChildrenRecursive(t => t.gameObject.layer = mask);
+            root.gameObject.layer = layer;
+            root.ApplyToAllChildrenRecursive(t => t.gameObject.layer = layer);
         }
     }
 }

@@ -63,8 +63,8 @@ namespace Vuforia.Internal.Utility
             Vector3 yAxis = matrix.GetColumn(1);
             Vector3 zAxis = matrix.GetColumn(2);
 #pragma warning restore 618
-            float zScale = Vector3.Dot(Vector3.Cross(xAxis, yAxis), zAxis) < 0 ? -1 : 1;
-            return new Vector3(xAxis.magnitude * zScale, yAxis.magnitude, zAxis.magnitude);
+            float sign = Vector3.Dot(Vector3.Cross(xAxis, yAxis), zAxis) < 0 ? -1 : 1;
+            return new Vector3(xAxis.magnitude * sign, yAxis.magnitude, zAxis.magnitude);
         }
     }
 }

@@ -8,21 +8,21 @@ namespace Vuforia.Internal.Utility.ExtensionMethods
         /// <summary>
         /// Components on the object itself are left out; only those on descendants are returned.
         /// </summary>
-        public static T[] GetComponentsOnlyInChildren<T>(this Component obj)
+        public static T[] GetComponentsOnlyInChildren<T>(this Component component)
             where T : Component
         {
-            return GetComponentsOnlyInChildren<T>(obj, false);
+            return GetComponentsOnlyInChildren<T>(component, false);
         }
 
-        public static T[] GetComponentsOnlyInChildren<T>(this Component obj,
+        public static T[] GetComponentsOnlyInChildren<T>(this Component component,
                                                          bool includeInactive)
             where T : Component
         {
             List<T> results = new List<T>();
-            T[] componentsInChildren = obj.GetComponentsInChildren<T>(includeInactive);
+            T[] componentsInChildren = component.GetComponentsInChildren<T>(includeInactive);
             foreach (var t in componentsInChildren)
             {
-                if (t.gameObject != obj.gameObject)
+                if (t.gameObject != component.gameObject)
                 {
                     results.Add(t);
                 }

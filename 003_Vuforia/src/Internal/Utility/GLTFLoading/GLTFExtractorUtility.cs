@@ -68,18 +68,18 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         // Iterate through all child renderers to get the max extents of the bounds
         // This is useful for properly defining outline thickness when extracting datasets without materials
         // in visualization for the user.
-        private Bounds GetMaxBounds(GameObject g)
+        private Bounds GetMaxBounds(GameObject gameObject)
         {
             // Starting from the object's position with zero size means that point is always inside
             // the result, even when it lies outside every renderer; with no renderers the bounds
             // stay empty and the threshold becomes 0.
-            var b = new Bounds(g.transform.position, Vector3.zero);
-            foreach (Renderer r in g.GetComponentsInChildren<Renderer>())
+            var bounds = new Bounds(gameObject.transform.position, Vector3.zero);
+            foreach (Renderer r in gameObject.GetComponentsInChildren<Renderer>())
             {
-                b.Encapsulate(r.bounds);
+                bounds.Encapsulate(r.bounds);
             }
 
-            return b;
+            return bounds;
         }
 
         /// <summary>

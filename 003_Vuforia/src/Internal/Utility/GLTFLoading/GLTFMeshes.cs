@@ -30,8 +30,8 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         private IEnumerable<GLTFPrimitive> GetMeshes()
         {
             List<GLTFPrimitive> meshes = new List<GLTFPrimitive>();
-            int numNodes = GetNumMeshes();
-            for (int i = 0; i < numNodes; i++)
+            int numMeshes = GetNumMeshes();
+            for (int i = 0; i < numMeshes; i++)
             {
                 GLTFPrimitive mesh = GetMesh(i);
                 meshes.Add(mesh);
@@ -45,13 +45,13 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         /// </summary>
         private int GetNumMeshes()
         {
-            int singleMeshCount;
-            if (VuCesiumTiles.csMeshListGetSize(mNativeMeshes, out singleMeshCount) != CsResult.OK)
+            int meshCount;
+            if (VuCesiumTiles.csMeshListGetSize(mNativeMeshes, out meshCount) != CsResult.OK)
             {
                 Log.Error("Unable to get the number of meshes in the mesh list");
                 return 0;
             }
-            return singleMeshCount;
+            return meshCount;
         }
 
         private GLTFPrimitive GetMesh(int index)

@@ -38,15 +38,15 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         {
             // Reads four floats as RGBA. On failure BaseColorFactor stays default(Color), which is
             // fully transparent black.
-            var mVal = new float[4];
+            var colorValues = new float[4];
             IntPtr values;
             if (VuCesiumTiles.csMaterialGetBaseColorFactor(mNativePbrMaterial, out values) != CsResult.OK)
             {
                 Log.Error("Unable to get meshes from material");
                 return;
             }
-            Marshal.Copy(values, mVal, 0, 4);
-            BaseColorFactor = new Color(mVal[0], mVal[1], mVal[2], mVal[3]);
+            Marshal.Copy(values, colorValues, 0, 4);
+            BaseColorFactor = new Color(colorValues[0], colorValues[1], colorValues[2], colorValues[3]);
         }
 
         // Get the name of the material sanitized to for filesystem name safety

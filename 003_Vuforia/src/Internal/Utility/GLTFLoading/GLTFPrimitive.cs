@@ -32,7 +32,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         /// Values are bits per component, not bytes, so buffers sized with them are eight times
         /// larger than the data copied into them.
         /// </summary>
-        private static readonly Dictionary<CsAttributeComponentType, int> BYTES_PER_TYPE =
+        private static readonly Dictionary<CsAttributeComponentType, int> BITS_PER_TYPE =
             new Dictionary<CsAttributeComponentType, int>
             {
                 { CsAttributeComponentType.BYTE, 8 },
@@ -345,7 +345,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             byte[] arrayOfUnsignedIntData =
                 new byte[vertexCount
                          * dataTypeSize
-                         * BYTES_PER_TYPE[componentType]];
+                         * BITS_PER_TYPE[componentType]];
             result =
                 CesiumTiles.CopyData(attributeDataPtr,
                                      arrayOfUnsignedIntData,
@@ -444,7 +444,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             }
 
             // Component types missing from the table, such as FLOAT, count as having no indices.
-            if (!BYTES_PER_TYPE.TryGetValue(vType, out int bytesPerType))
+            if (!BITS_PER_TYPE.TryGetValue(vType, out int bitsPerType))
             {
                 Log.Debug("No indices for mesh");
                 GenerateDefaultIndices(ref indicesUnsigned, indicesCount);
@@ -452,7 +452,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
             }
              
             byte[] arrayOfUnsignedIntData =
-                new byte[indicesCount * bytesPerType];
+                new byte[indicesCount * bitsPerType];
             // The result of the copy is not checked, so on failure the indices come from whatever
             // the buffer holds, which starts out zeroed.
             CesiumTiles.CopyData(meshSetPointer,

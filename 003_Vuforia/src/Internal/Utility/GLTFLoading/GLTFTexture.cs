@@ -123,9 +123,9 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         }
 
         private static TextureWrapMode
-            GetGLTFWrapMode(CsTextureWrapType wrapModeInInteger)
+            GetGLTFWrapMode(CsTextureWrapType wrapType)
         {
-            switch (wrapModeInInteger)
+            switch (wrapType)
             {
                 case CsTextureWrapType.REPEAT: // 10497
                     return TextureWrapMode.Repeat;
@@ -143,10 +143,10 @@ namespace Vuforia.Internal.Utility.GLTFLoading
         }
 
         private static FilterMode
-            GetGLTFFilterMode(CsTextureFilterType filterModeInInteger)
+            GetGLTFFilterMode(CsTextureFilterType filterType)
         {
             // Only the min filter is mapped; mag filter settings are ignored.
-            switch (filterModeInInteger)
+            switch (filterType)
             {
                 case CsTextureFilterType.NEAREST: // 9728
                     return FilterMode.Point;
