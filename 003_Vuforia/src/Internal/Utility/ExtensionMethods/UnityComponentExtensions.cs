@@ -28,8 +28,7 @@ namespace Vuforia.Internal.Utility.ExtensionMethods
                 }
             }
 
-            var ret = results.ToArray();
-            return ret;
+            return results.ToArray();
         }
     }
 }

@@ -436,8 +436,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
 
             // The same mirror matrix is applied on both sides (S * M * S), which converts the full
             // transform without leaving a reflection in it.
-            Matrix4x4 convertedMatrix = handnessConversionMatrix * sourceMatrix * handnessConversionMatrix;
-            return convertedMatrix;
+            return handnessConversionMatrix * sourceMatrix * handnessConversionMatrix;
         }
 
         private void ExtractUnityTRS(Matrix4x4 mat44, out Vector3 position, out Quaternion rotation, out Vector3 scale)

@@ -63,8 +63,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 return null;
             }
 
-            GLTFPrimitive glTFMesh = new GLTFPrimitive(nativeMesh);
-            return glTFMesh;
+            return new GLTFPrimitive(nativeMesh);
         }
 
         public IEnumerator<GLTFPrimitive> GetEnumerator()

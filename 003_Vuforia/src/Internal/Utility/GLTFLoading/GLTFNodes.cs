@@ -63,9 +63,7 @@ namespace Vuforia.Internal.Utility.GLTFLoading
                 return null;
             }
 
-            GLTFNode glTFNode = new GLTFNode(nativeNode);
-
-            return glTFNode;
+            return new GLTFNode(nativeNode);
         }
 
         public IEnumerator<GLTFNode> GetEnumerator()
