@@ -21,10 +21,10 @@ namespace Vuforia
         }
 
         /// <summary>
-        /// Returns null when ARFoundation reports no hit. Only the first hit is used; frameFrame,
+        /// Returns null when ARFoundation reports no hit. Only the first hit is used; cameraFrame,
         /// hint and defaultHeight are ignored.
         /// </summary>
-        public HitTestResult HitTest(IVuCameraFrame frameFrame, Vector2 imageSpacePos, VuHitTestHint hint, float defaultHeight)
+        public HitTestResult HitTest(IVuCameraFrame cameraFrame, Vector2 imageSpacePos, VuHitTestHint hint, float defaultHeight)
         {
             // ARFoundation raycast happens in screenspace but VuforiaHitTest is called with imageSpacePos.
             Vector2 screenSpacePos = ConvertImageSpaceToScreenSpace(imageSpacePos);

@@ -900,14 +900,14 @@ namespace Vuforia.Utility.ExtensionMethods
 		/// The format is stored as the int value of the public PixelFormat, not the native value,
 		/// so readers must cast it back to PixelFormat.
 		/// </summary>
-		public static VideoModeData ToVideoModeData(this VuCameraVideoMode preset)
+		public static VideoModeData ToVideoModeData(this VuCameraVideoMode videoMode)
 		{
 			return new VideoModeData
 			{
-				width = preset.resolution.x,
-				height = preset.resolution.y,
-				frameRate = preset.frameRate,
-				format = (int)preset.format.ToPixelFormat()
+				width = videoMode.resolution.x,
+				height = videoMode.resolution.y,
+				frameRate = videoMode.frameRate,
+				format = (int)videoMode.format.ToPixelFormat()
 			};
 		}
 
