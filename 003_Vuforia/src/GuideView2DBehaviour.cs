@@ -109,15 +109,15 @@ namespace Vuforia
             // tan(30) ≈ 0.117.
             var height = 2 * distance * Mathf.Tan(fovYRadians / 2);
 
-            // Frustum width, despite the name; a 16:9 camera turns 0.117 into about 0.207.
-            var heightWidth = height * cameraAspectRatio;
+            // Frustum width; a 16:9 camera turns 0.117 into about 0.207.
+            var width = height * cameraAspectRatio;
 
             float scaleX, scaleY;
             // When texture and camera share orientation, the image spans the frustum's long side;
             // otherwise its long side is matched to the frustum height.
             if (textureAspectRatio >= 1 && cameraAspectRatio >= 1)
             {
-                scaleX = heightWidth;
+                scaleX = width;
                 scaleY = scaleX / textureAspectRatio;
             }
             else if (textureAspectRatio < 1 && cameraAspectRatio < 1)
@@ -132,7 +132,7 @@ namespace Vuforia
             }
             else
             {
-                scaleY = heightWidth;
+                scaleY = width;
                 scaleX = scaleY * textureAspectRatio;
             }
 

@@ -13,11 +13,11 @@ namespace Vuforia
         internal MaskOutBehaviour mLegacyTurnOffBehaviour;
 
         internal LegacyCylinderTargetPreview(MeshRenderer renderer, MeshFilter filter,
-            MaskOutBehaviour mLegacyTurnOff)
+            MaskOutBehaviour turnOff)
         {
             LegacyMeshRenderer = renderer;
             LegacyMeshFilter = filter;
-            mLegacyTurnOffBehaviour = mLegacyTurnOff;
+            mLegacyTurnOffBehaviour = turnOff;
         }
 
         /// <summary>
@@ -75,11 +75,11 @@ namespace Vuforia
         TurnOffBehaviour mLegacyTurnOffBehaviour;
 
         internal LegacyImageTargetPreview(MeshRenderer renderer, MeshFilter filter,
-            TurnOffBehaviour mLegacyTurnOff)
+            TurnOffBehaviour turnOff)
         {
             LegacyMeshRenderer = renderer;
             LegacyMeshFilter = filter;
-            mLegacyTurnOffBehaviour = mLegacyTurnOff;
+            mLegacyTurnOffBehaviour = turnOff;
         }
 
         /// <summary>
@@ -229,11 +229,11 @@ namespace Vuforia
         TurnOffBehaviour mLegacyTurnOffBehaviour;
 
         internal LegacyVuMarkTargetPreview(MeshRenderer renderer, MeshFilter filter,
-            TurnOffBehaviour mLegacyTurnOff)
+            TurnOffBehaviour turnOff)
         {
             mLegacyMeshRenderer = renderer;
             LegacyMeshFilter = filter;
-            mLegacyTurnOffBehaviour = mLegacyTurnOff;
+            mLegacyTurnOffBehaviour = turnOff;
         }
 
         internal static bool HasPreview(GameObject gameObject, string targetName,

@@ -15,7 +15,7 @@ namespace Vuforia
 
         private static readonly int POINT_SIZE_PROPERTY_ID = Shader.PropertyToID("_PointSize");
 
-        private static readonly int USER_NORMALS_PROPERTY_ID = Shader.PropertyToID("_UseNormals");
+        private static readonly int USE_NORMALS_PROPERTY_ID = Shader.PropertyToID("_UseNormals");
 
         private static readonly int CENTER_PROPERTY_ID = Shader.PropertyToID("_Center");
 
@@ -117,15 +117,15 @@ namespace Vuforia
             pointCloudMaterial.Level = level;
             if (ContentMaterial && ContentMaterial.HasProperty(POINT_SIZE_PROPERTY_ID))
             {
-                float num = mPointSize * Mathf.Pow(2f, mMaxDepth - level);
-                pointCloudMaterial.OriginalPointSize = num;
-                SetMaterialProperty(pointCloudMaterial.CloudMaterial, POINT_SIZE_PROPERTY_ID, num * mVirtualScaleFactor);
+                float pointSize = mPointSize * Mathf.Pow(2f, mMaxDepth - level);
+                pointCloudMaterial.OriginalPointSize = pointSize;
+                SetMaterialProperty(pointCloudMaterial.CloudMaterial, POINT_SIZE_PROPERTY_ID, pointSize * mVirtualScaleFactor);
             }
 
             // Only the deepest level turns normals on.
             if (mMaxDepth == level)
             {
-                SetMaterialProperty(pointCloudMaterial.CloudMaterial, USER_NORMALS_PROPERTY_ID, 1f);
+                SetMaterialProperty(pointCloudMaterial.CloudMaterial, USE_NORMALS_PROPERTY_ID, 1f);
             }
 
             mLevelMaterials.Add(pointCloudMaterial);

@@ -118,12 +118,12 @@ namespace Vuforia
                 // Four corners per point share its position, color and normal, and the UV tells
                 // the shader which corner to push outward. For 1000 points that gives 4000
                 // vertices and 6000 indices.
-                var indexCount = 4 * pointCount;
+                var vertexCount = 4 * pointCount;
 
-                var quadVertices = new Vector3[indexCount];
-                var quadNormals = new Vector3[indexCount];
-                var quadColors = new Color[indexCount];
-                var quadUVs = new Vector2[indexCount];
+                var quadVertices = new Vector3[vertexCount];
+                var quadNormals = new Vector3[vertexCount];
+                var quadColors = new Color[vertexCount];
+                var quadUVs = new Vector2[vertexCount];
 
                 indices = new int[6 * pointCount];
 
