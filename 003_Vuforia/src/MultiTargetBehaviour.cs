@@ -67,8 +67,7 @@ namespace Vuforia
             // and size from the observer.
             var fullDataSetPath = VuforiaRuntimeUtilities.GetFullDataSetPath(mDataSetPath);
             Log.Info("Creating dataset: {0}/{1}", fullDataSetPath, mTrackableName);
-            var observer = factory.CreateMultiTargetObserver(fullDataSetPath, mTrackableName, mTrackingOptimization);
-            RegisterObserver(observer);
+            RegisterObserver(factory.CreateMultiTargetObserver(fullDataSetPath, mTrackableName, mTrackingOptimization));
         }
 
         public Vector3 GetSize()

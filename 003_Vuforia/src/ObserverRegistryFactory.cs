@@ -16,8 +16,7 @@ namespace Vuforia
             {
                 if (observationProvider is SimulatedObservationProvider simulatedObservationProvider)
                 {
-                    var simulatedObjectFactory = new SimulatedObjectFactory();
-                    return new SimulatedObserverRegistry(simulatedObjectFactory, simulatedObservationProvider);
+                    return new SimulatedObserverRegistry(new SimulatedObjectFactory(), simulatedObservationProvider);
                 }
             }
 

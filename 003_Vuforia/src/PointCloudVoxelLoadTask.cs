@@ -116,7 +116,7 @@ namespace Vuforia
             for (var i = 0; i < byteArray.Length; i += 3)
             {
                 // The tile holds no alpha, so the points are opaque.
-                pointCol[i / 3] = new Color32(byteArray[i], byteArray[i + 1], byteArray[i + 2], (byte)255);
+                pointCol[i / 3] = new Color32(byteArray[i], byteArray[i + 1], byteArray[i + 2], 255);
             }
             return pointCol;
         }
