@@ -25,7 +25,7 @@ namespace Vuforia
         /// </summary>
         protected override float GetDistanceSizeRatio()
         {
-            return 4f;
+            return DISTANCE_SIZE_RATIO;
         }
 
         protected override Voxel CreateVoxel(GameObject body)

@@ -96,7 +96,7 @@ namespace Vuforia
                 return null;
             }
             
-            var fileInDir = Path.Combine(occlusionDirectory, datasetName + "_occlusion" + EXTENSION_3DT);
+            var fileInDir = Path.Combine(occlusionDirectory, datasetName + OCCLUSION_IDENTIFIER + EXTENSION_3DT);
 
             if (!File.Exists(fileInDir))
             {
