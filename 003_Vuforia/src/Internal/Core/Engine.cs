@@ -826,7 +826,7 @@ namespace Vuforia.Internal.Core
                     AreaTargetCapture.Destroy();
                 }
 
-                ((IDisposable)mEngine).Dispose();
+                mEngine.Dispose();
             }
             finally
             {
@@ -993,7 +993,7 @@ namespace Vuforia.Internal.Core
 
         private void ResetCurrentState()
         {
-            ((IDisposable)CurrentState)?.Dispose();
+            CurrentState?.Dispose();
             CurrentState = null;
         }
 
