@@ -27,8 +27,7 @@ namespace Vuforia.Internal.Core
         {
             if (obj is ComparableCameraIntrinsics)
             {
-                var other = (ComparableCameraIntrinsics)obj;
-                return Equals(other);
+                return Equals((ComparableCameraIntrinsics)obj);
             }
 
             return false;

@@ -41,9 +41,8 @@ namespace Vuforia.Internal.Core
 
         void RequestPermissions()
         {
-            System.Action<bool> onPermissionRequestFinished = OnPermissionRequestFinished;
             IPermissionRequester permissionRequester =
-                mRequesterFactory.CreateRequester(onPermissionRequestFinished, mEvaluator);
+                mRequesterFactory.CreateRequester(OnPermissionRequestFinished, mEvaluator);
 
             // Camera capture is the only permission requested, so a false result means it was
             // denied.

@@ -74,8 +74,7 @@ namespace Vuforia.Internal.Core
                 // a pose from an earlier frame.
                 if (!deviceObserver.Activated)
                 {
-                    NullDevicePoseObservation nullDevicePoseObservation = new NullDevicePoseObservation(deviceObserver.DevicePoseObserver);
-                    deviceObserver.ProcessObservation(nullDevicePoseObservation);
+                    deviceObserver.ProcessObservation(new NullDevicePoseObservation(deviceObserver.DevicePoseObserver));
                 }
             }
             finally

@@ -45,8 +45,7 @@ namespace Vuforia.Internal.Permissions
 
         internal void OnPermissionDeniedAndDontAskAgain(string permissionName)
         {
-            var message = $"{permissionName} was denied and dont ask again";
-            Log.Debug(message);
+            Log.Debug($"{permissionName} was denied and dont ask again");
             // Dictionary.Add throws if the same permission reports twice within one request.
             mReceivedPermissions.Add(permissionName, false);
 
@@ -55,8 +54,7 @@ namespace Vuforia.Internal.Permissions
 
         internal void OnPermissionGranted(string permissionName)
         {
-            var message = $"{permissionName} was granted";
-            Log.Debug(message);
+            Log.Debug($"{permissionName} was granted");
             mReceivedPermissions.Add(permissionName, true);
 
             TryInvokeCallback();
@@ -64,8 +62,7 @@ namespace Vuforia.Internal.Permissions
 
         internal void OnPermissionDenied(string permissionName)
         {
-            var message = $"{permissionName} was denied";
-            Log.Debug(message);
+            Log.Debug($"{permissionName} was denied");
             mReceivedPermissions.Add(permissionName, false);
 
             TryInvokeCallback();
