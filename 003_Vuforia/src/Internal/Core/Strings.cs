@@ -8,8 +8,7 @@ namespace Vuforia.Internal.Core
         public const string VU_ERROR_CODE_UNKNOWN = "Unknown Vuforia Engine initialization error";
         public const string VU_ERROR_CODE_DEVICE_NOT_SUPPORTED = "Device not supported";
         /// <summary>
-        /// The permission and license texts below appear swapped relative to their names; the
-        /// strings are kept as they stand.
+        /// The permission and license texts below appear swapped relative to their names.
         /// </summary>
         public const string VU_ERROR_CODE_PERMISSION_ERROR = "No camera access";
         public const string VU_ERROR_CODE_LICENSE_ERROR = "One or more permissions required by Vuforia Engine are missing or not granted by user (e.g. user may have denied camera access)";

@@ -4,7 +4,7 @@ using Vuforia.Internal.NativeBridge;
 namespace Vuforia.Internal.Observations
 {
     /// <summary>
-    /// Stands in for a device pose result with an identity pose and UNKNOWN status, tied to the
+    /// Stands in for a device pose result with an identity pose and NO_POSE status, tied to the
     /// given observer's id.
     /// </summary>
     internal class NullDevicePoseObservation : IVuDevicePoseObservation
