@@ -17,12 +17,12 @@ namespace Vuforia
 
         public static string GetStringValue(IntPtr nativeHandle, GetStringValueDelegate callback)
         {
-            IntPtr textureHandle;
-            if (callback(nativeHandle, out textureHandle) == VuResult.FAILED)
+            IntPtr stringHandle;
+            if (callback(nativeHandle, out stringHandle) == VuResult.FAILED)
                 throw new Exception("Failed to retrieve value");
             // The text is copied into a managed string, and the native pointer is not released
             // here. A zero pointer gives null.
-            return Marshal.PtrToStringAnsi(textureHandle);
+            return Marshal.PtrToStringAnsi(stringHandle);
         }
 
         public static T GetPrimitiveValue<T>(IntPtr nativeHandle, GetPrimitiveValueDelegate<T> callback) where T : struct

@@ -84,17 +84,17 @@ namespace Vuforia
         private static void HandleObservations(IntPtr observationsHandle, IntPtr clientData)
         {
             var clientDataHandle = GCHandle.FromIntPtr(clientData);
-            var targetFinder = (VuCloudImageTargetObserver)clientDataHandle.Target;
-            var observationsHandler = targetFinder.mObservationsHandler;
+            var observer = (VuCloudImageTargetObserver)clientDataHandle.Target;
+            var observationsHandler = observer.mObservationsHandler;
             if (observationsHandler != null)
             {
                 // Both wrappers are disposed as soon as the handler returns.
                 using (var observationList = new VuObservationList(observationsHandle))
                 {
                     using (var observations = new ObservationList<IVuCloudImageTargetObservation>(
-                               targetFinder.mObservationManager, observationList))
+                               observer.mObservationManager, observationList))
                     {
-                        observationsHandler(observations.Observations, targetFinder.mCallbacksClientData);
+                        observationsHandler(observations.Observations, observer.mCallbacksClientData);
                     }
                 }
             }
@@ -104,8 +104,8 @@ namespace Vuforia
         private static void HandleQueryError(VuCloudImageTargetQueryError error, IntPtr clientData)
         {
             var clientDataHandle = GCHandle.FromIntPtr(clientData);
-            var targetFinder = (VuCloudImageTargetObserver)clientDataHandle.Target;
-            targetFinder.mErrorHandler?.Invoke(error, targetFinder.mCallbacksClientData);
+            var observer = (VuCloudImageTargetObserver)clientDataHandle.Target;
+            observer.mErrorHandler?.Invoke(error, observer.mCallbacksClientData);
         }
 
         protected override void Dispose(bool disposing)

@@ -202,7 +202,7 @@ namespace Vuforia
         /// Takes no engine handle, which is why GetBuildPreset can be static.
         /// </summary>
         [DllImport(VuforiaEngineLibrary, CallingConvention = CallingConvention.Cdecl)]
-        private static extern VuResult vuEngineGetBuildPreset(out VuEngineBuildPreset engineHandle);
+        private static extern VuResult vuEngineGetBuildPreset(out VuEngineBuildPreset buildPreset);
 
         [DllImport(VuforiaEngineLibrary, CallingConvention = CallingConvention.Cdecl)]
         private static extern VuResult vuEngineGetData(IntPtr engineHandle, int key, out IntPtr data);

@@ -195,7 +195,7 @@ namespace Vuforia
         #region NATIVE_FUNCTIONS
 
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
-        private static extern VuResult vuValidationAreaLabelGetName(IntPtr stateHandle, out IntPtr name);
+        private static extern VuResult vuValidationAreaLabelGetName(IntPtr labelHandle, out IntPtr name);
 
         #endregion
 
@@ -241,7 +241,7 @@ namespace Vuforia
         private static extern VuResult vuValidationAreaLabelListGetElement(
             IntPtr listHandle,
             int element,
-            out IntPtr observationHandle);
+            out IntPtr labelHandle);
 
         [DllImport("VuforiaEngine", CallingConvention = CallingConvention.Cdecl)]
         private static extern VuResult vuValidationAreaLabelListDestroy(
