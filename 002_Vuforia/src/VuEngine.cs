@@ -717,7 +717,7 @@ namespace Vuforia
             using (VuDatabaseTargetInfoList list = new VuDatabaseTargetInfoList())
             {
                 // A zero result returns null, leaving error as the native call wrote it.
-                if (vuEngineGetDatabaseTargetInfo(mNativeHandle, databasePath, list.NativeHandle, out error) == 0)
+                if (vuEngineGetDatabaseTargetInfo(mNativeHandle, databasePath, list.NativeHandle, out error) == VuResult.FAILED)
                     return null;
 
                 // An empty database yields an empty list, not null, so callers can tell an empty
@@ -780,7 +780,7 @@ namespace Vuforia
         {
             // Success here means any non-zero native result. data is whatever the native call
             // wrote, whatever the result.
-            return vuEngineGetData(mNativeHandle, key, out data) != 0;
+            return vuEngineGetData(mNativeHandle, key, out data) != VuResult.FAILED;
         }
 
         /// <summary>
@@ -791,7 +791,7 @@ namespace Vuforia
         {
             // A zero native result throws rather than returning a default preset, so callers
             // always get either a value from the native call or an exception.
-            return ((vuEngineGetBuildPreset(out VuEngineBuildPreset preset) != 0)) ? preset
+            return (vuEngineGetBuildPreset(out VuEngineBuildPreset preset) != VuResult.FAILED) ? preset
                 : throw new Exception("Failed to get build preset");
         }
 
