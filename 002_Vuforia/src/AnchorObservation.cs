@@ -14,8 +14,7 @@ namespace Vuforia
         /// </summary>
         public static VuAnchorObservationInfo Create(IntPtr nativeHandle)
         {
-            var result = vuAnchorObservationGetInfo(nativeHandle, out var info);
-            if (result == VuResult.FAILED)
+            if (vuAnchorObservationGetInfo(nativeHandle, out var info) == VuResult.FAILED)
             {
                 throw new Exception("Failed to retrieve Anchor observation info");
             }

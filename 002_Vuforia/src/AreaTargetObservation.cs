@@ -107,15 +107,14 @@ namespace Vuforia
         internal static VuAreaTargetObservationTargetInfo Create(IntPtr observationHandle)
         {
             // Throws only on FAILED; other results still convert the returned fields.
-            var result = vuAreaTargetObservationGetTargetInfo(observationHandle, out var internalTargetInfo);
-            if (result == VuResult.FAILED)
+            if (vuAreaTargetObservationGetTargetInfo(observationHandle, out var internalTargetInfo) == VuResult.FAILED)
             {
                 throw new Exception("Failed to retrieve target info");
             }
 
             // Strings are copied out of native memory here, so the struct stays valid after the
             // native data changes; a zero pointer gives null.
-            var retInfo = new VuAreaTargetObservationTargetInfo
+            return new VuAreaTargetObservationTargetInfo
             {
                 uniqueId = Marshal.PtrToStringAnsi(internalTargetInfo.uniqueId),
                 name = Marshal.PtrToStringAnsi(internalTargetInfo.name),
@@ -124,8 +123,6 @@ namespace Vuforia
                 requiresExternalPositions = internalTargetInfo.requiresExternalPositions.ToBool(),
                 poseOffset = internalTargetInfo.poseOffset
             };
-
-            return retInfo;
         }
     }
 

@@ -33,8 +33,7 @@ namespace Vuforia
             int size = list.Size;
             for (int i = 0; i < size; ++i)
             {
-                IntPtr charPtr = list[i];
-                string str = CharPtrUtils.GetString(charPtr);
+                string str = CharPtrUtils.GetString(list[i]);
                 // string.Equals here is ordinal and case-sensitive; a null stringToFind never
                 // matches.
                 if (str.Equals(stringToFind)) { return true; }
