@@ -74,10 +74,10 @@ namespace Vuforia
             // empty so that later reads query the engine again instead of returning this result's
             // values.
             mInstanceImage?.Dispose();
-            mStatusInfo = new VuVuMarkObservationStatusInfo?();
-            mTemplateInfo = new VuVuMarkObservationTemplateInfo?();
-            mInstanceInfo = new VuVuMarkObservationInstanceInfo?();
-            mInfo = new VuVuMarkObservationInfo?();
+            mStatusInfo = null;
+            mTemplateInfo = null;
+            mInstanceInfo = null;
+            mInfo = null;
             mInstanceImage = null;
 
             base.UnregisterObservation();
