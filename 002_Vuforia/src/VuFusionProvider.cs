@@ -31,7 +31,6 @@ namespace Vuforia
 
         PLATFORM_SENSOR_FUSION,
 
-
         OPEN_GL = 5
     }
 }

@@ -32,7 +32,6 @@ namespace Vuforia
 
         BARCODE,
 
-
         VIRTUAL_BUTTON = 13
     }
 }
