@@ -1,0 +1,9 @@
+namespace Vuforia.Internal
+{
+    internal enum ModelTargetTrackingMode
+    {
+        DEFAULT,
+        CAR,
+        SCAN
+    }
+} // namespace Vuforia.Internal
