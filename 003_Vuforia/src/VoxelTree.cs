@@ -158,7 +158,7 @@ namespace Vuforia
                 // count.
                 CalculateFrustumPlanes(frustumPlanes);
                 RemoveNonVisibleVoxels();
-                if (mContentTiles.Count >= 5000)
+                if (mContentTiles.Count >= MAX_VOXELS)
                 {
                     yield return null;
                     continue;
@@ -215,7 +215,7 @@ namespace Vuforia
             List<PCTile> list = new List<PCTile>();
             list.Capacity = 500;
             List<PCTile> tiles = list;
-            GetVisibleTiles(tile, frustumPlanes, 1f, tiles);
+            GetVisibleTiles(tile, frustumPlanes, VISIBILITY_RANGE, tiles);
             foreach (PCTile item in tiles)
             {
                 AddTileVoxel(item);
@@ -241,7 +241,7 @@ namespace Vuforia
             // iterated.
             foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
             {
-                if (!mContentTiles.ContainsKey(mContentTile.Key) || mContentTile.Value.voxel.Depth < 2 || IsTileInDistanceRange(mContentTile.Value.tile, 1.5f * mCurrentVirtualScale) || mContentTile.Value.tile.children == null)
+                if (!mContentTiles.ContainsKey(mContentTile.Key) || mContentTile.Value.voxel.Depth < 2 || IsTileInDistanceRange(mContentTile.Value.tile, VISIBILITY_RANGE_LONG * mCurrentVirtualScale) || mContentTile.Value.tile.children == null)
                 {
                     continue;
                 }
@@ -363,7 +363,7 @@ namespace Vuforia
         internal bool TryRequestLoading(out MeshConstructionRequest request)
         {
             request = null;
-            if (mMeshBuildingRequests.Count >= 600)
+            if (mMeshBuildingRequests.Count >= MAXIMUM_REQUEST_COUNT)
             {
                 return false;
             }
@@ -389,7 +389,7 @@ namespace Vuforia
 
         protected virtual float GetDistanceSizeRatio()
         {
-            return 1.5f;
+            return DISTANCE_SIZE_RATIO;
         }
 
         internal virtual Material GetMaterial(int level)
