@@ -249,9 +249,9 @@ namespace Vuforia
         /// <summary>
         /// Runs on a thread-pool thread; it must only touch data that is safe off the main thread.
         /// </summary>
-        private void ProcessLoadingTask(object obj)
+        private void ProcessLoadingTask(object state)
         {
-            (obj as FileIOTask)?.Execute(mTreeBehaviour.zipHandle);
+            (state as FileIOTask)?.Execute(mTreeBehaviour.zipHandle);
         }
 
         /// <summary>
@@ -271,11 +271,11 @@ namespace Vuforia
         /// </summary>
         protected virtual IEnumerator BuildContentMesh(MeshBuildCallback meshBuildCallback)
         {
-            Mesh obj = new Mesh
+            Mesh mesh = new Mesh
             {
                 bounds = mVoxelBounds
             };
-            meshBuildCallback?.Invoke(obj);
+            meshBuildCallback?.Invoke(mesh);
             yield break;
         }
 

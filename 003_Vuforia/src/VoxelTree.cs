@@ -117,25 +117,21 @@ namespace Vuforia
                 return;
             }
 
-            PCTile pCTile = tile;
-            int num = id;
-            id = num + 1;
-            pCTile.id = num;
+            tile.id = id++;
             tile.depth = depth;
             Vector3 localCenter = TileSetUtil.GetLocalCenter(tile);
-            Vector3 vector = parentCenter + localCenter;
-            tile.relativeToRootPosition = vector;
+            Vector3 center = parentCenter + localCenter;
+            tile.relativeToRootPosition = center;
             Bounds bounds = TileSetUtil.GetBounds(tile);
-            tile.visibilityBounds = new Bounds(vector + bounds.center, bounds.size);
+            tile.visibilityBounds = new Bounds(center + bounds.center, bounds.size);
             if (tile.children == null)
             {
                 return;
             }
 
-            PCTile[] children = tile.children;
-            foreach (PCTile tile2 in children)
+            foreach (PCTile child in tile.children)
             {
-                InitTiles(tile2, depth + 1, vector, ref id);
+                InitTiles(child, depth + 1, center, ref id);
             }
         }
 
@@ -183,21 +179,21 @@ namespace Vuforia
 
         private void UpdateMeshConstructions()
         {
-            foreach (ContentTile value in mContentTiles.Values)
+            foreach (ContentTile contentTile in mContentTiles.Values)
             {
                 // A load call counts as running until its callback fires; beyond the limit, tiles
                 // only update their visibility.
-                if (!value.voxel.IsLoaded && RunningCoroutines < CoroutineLimit)
+                if (!contentTile.voxel.IsLoaded && RunningCoroutines < CoroutineLimit)
                 {
                     Interlocked.Increment(ref RunningCoroutines);
-                    value.voxel.LoadVoxelMeshes(OnVoxelMeshesLoaded);
+                    contentTile.voxel.LoadVoxelMeshes(OnVoxelMeshesLoaded);
                 }
                 else
                 {
                     // A parent hides once every child is loaded, so children replace it without a
                     // gap.
-                    bool show = !AllChildrenReady(value);
-                    value.voxel.ShowMesh(show);
+                    bool show = !AllChildrenReady(contentTile);
+                    contentTile.voxel.ShowMesh(show);
                 }
             }
         }
@@ -212,19 +208,17 @@ namespace Vuforia
 
         private void SearchForVisibleVoxelsAndCreateContentTiles(PCTile tile, Plane[] frustumPlanes)
         {
-            List<PCTile> list = new List<PCTile>();
-            list.Capacity = 500;
-            List<PCTile> tiles = list;
+            List<PCTile> tiles = new List<PCTile>();
+            tiles.Capacity = 500;
             GetVisibleTiles(tile, frustumPlanes, VISIBILITY_RANGE, tiles);
-            foreach (PCTile item in tiles)
+            foreach (PCTile visibleTile in tiles)
             {
-                AddTileVoxel(item);
-                if (item.children != null)
+                AddTileVoxel(visibleTile);
+                if (visibleTile.children != null)
                 {
-                    PCTile[] children = item.children;
-                    foreach (PCTile tile2 in children)
+                    foreach (PCTile child in visibleTile.children)
                     {
-                        AddTileVoxel(tile2);
+                        AddTileVoxel(child);
                     }
                 }
             }
@@ -236,26 +230,25 @@ namespace Vuforia
         /// </summary>
         private void RemoveNonVisibleVoxels()
         {
-            List<int> list = new List<int>();
+            List<int> removedIds = new List<int>();
             // Ids are gathered first because the dictionary cannot change while it is being
             // iterated.
-            foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+            foreach (KeyValuePair<int, ContentTile> entry in mContentTiles)
             {
-                if (!mContentTiles.ContainsKey(mContentTile.Key) || mContentTile.Value.voxel.Depth < 2 || IsTileInDistanceRange(mContentTile.Value.tile, VISIBILITY_RANGE_LONG * mCurrentVirtualScale) || mContentTile.Value.tile.children == null)
+                if (!mContentTiles.ContainsKey(entry.Key) || entry.Value.voxel.Depth < 2 || IsTileInDistanceRange(entry.Value.tile, VISIBILITY_RANGE_LONG * mCurrentVirtualScale) || entry.Value.tile.children == null)
                 {
                     continue;
                 }
 
-                PCTile[] children = mContentTile.Value.tile.children;
-                foreach (PCTile pCTile in children)
+                foreach (PCTile child in entry.Value.tile.children)
                 {
-                    list.Add(pCTile.id);
+                    removedIds.Add(child.id);
                 }
             }
 
-            foreach (int item in list)
+            foreach (int id in removedIds)
             {
-                RemoveTileVoxel(item);
+                RemoveTileVoxel(id);
             }
         }
 
@@ -271,10 +264,10 @@ namespace Vuforia
 
         private void RemoveTileVoxel(int tileID)
         {
-            if (mContentTiles.TryGetValue(tileID, out var value))
+            if (mContentTiles.TryGetValue(tileID, out var contentTile))
             {
                 mContentTiles.Remove(tileID);
-                mVoxelPool.Return(value);
+                mVoxelPool.Return(contentTile);
             }
         }
 
@@ -310,17 +303,16 @@ namespace Vuforia
                 return false;
             }
 
-            int num = 0;
-            PCTile[] children = contentTile.tile.children;
-            foreach (PCTile pCTile in children)
+            int readyChildren = 0;
+            foreach (PCTile child in contentTile.tile.children)
             {
-                if (mContentTiles.TryGetValue(pCTile.id, out var value) && value.voxel.IsLoaded)
+                if (mContentTiles.TryGetValue(child.id, out var childTile) && childTile.voxel.IsLoaded)
                 {
-                    num++;
+                    readyChildren++;
                 }
             }
 
-            return num == contentTile.tile.children.Length;
+            return readyChildren == contentTile.tile.children.Length;
         }
 
         /// <summary>
@@ -334,11 +326,10 @@ namespace Vuforia
                 return false;
             }
 
-            float distanceSizeRatio = GetDistanceSizeRatio();
-            float num = distanceSizeRatio * tile.visibilityBounds.size.magnitude;
+            float range = GetDistanceSizeRatio() * tile.visibilityBounds.size.magnitude;
             // The centre is scaled by the virtual scene scale before it becomes world space.
             Vector3 position = base.transform.TransformPoint(tile.visibilityBounds.center * mCurrentVirtualScale);
-            return Vector3.Distance(mActiveCamera.transform.position, position) < num * scaleFactor;
+            return Vector3.Distance(mActiveCamera.transform.position, position) < range * scaleFactor;
         }
 
         private void GetVisibleTiles(PCTile tile, Plane[] frustumPlanes, float scaleFactor, List<PCTile> tiles)
@@ -348,10 +339,9 @@ namespace Vuforia
                 tiles.Add(tile);
                 if (tile.children != null)
                 {
-                    PCTile[] children = tile.children;
-                    foreach (PCTile pCTile in children)
+                    foreach (PCTile child in tile.children)
                     {
-                        GetVisibleTiles(pCTile, frustumPlanes, scaleFactor, tiles);
+                        GetVisibleTiles(child, frustumPlanes, scaleFactor, tiles);
                     }
                 }
             }
@@ -446,12 +436,12 @@ namespace Vuforia
         {
             if (mRenderingCoroutine == null)
             {
-                foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+                foreach (KeyValuePair<int, ContentTile> entry in mContentTiles)
                 {
-                    ContentTile value = mContentTile.Value;
-                    if (value != null && value.voxelGameObject != null)
+                    ContentTile contentTile = entry.Value;
+                    if (contentTile != null && contentTile.voxelGameObject != null)
                     {
-                        value.voxelGameObject.gameObject.SetActive(true);
+                        contentTile.voxelGameObject.gameObject.SetActive(true);
                     }
                 }
 
@@ -465,12 +455,12 @@ namespace Vuforia
             {
                 StopCoroutine(mRenderingCoroutine);
                 mRenderingCoroutine = null;
-                foreach (KeyValuePair<int, ContentTile> mContentTile in mContentTiles)
+                foreach (KeyValuePair<int, ContentTile> entry in mContentTiles)
                 {
-                    ContentTile value = mContentTile.Value;
-                    if (value != null && value.voxelGameObject != null)
+                    ContentTile contentTile = entry.Value;
+                    if (contentTile != null && contentTile.voxelGameObject != null)
                     {
-                        value.voxelGameObject.gameObject.SetActive(false);
+                        contentTile.voxelGameObject.gameObject.SetActive(false);
                     }
                 }
             }
