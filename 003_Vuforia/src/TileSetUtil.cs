@@ -40,8 +40,8 @@ namespace Vuforia
 
                 // Substring throws if the folder name contains neither suffix, because length
                 // stays -1.
-                var path1 = folder.Substring(0, length);
-                var fullPath = PosixPath.Join(Application.dataPath, "Editor", "Vuforia", dataSetName, path1, folder);
+                var prefix = folder.Substring(0, length);
+                var fullPath = PosixPath.Join(Application.dataPath, "Editor", "Vuforia", dataSetName, prefix, folder);
                 success = CesiumTiles.Create3DTiles(out zipHandle, fullPath, StorageType.ABSOLUTE, out errorCode);
             }
             else
@@ -173,8 +173,8 @@ namespace Vuforia
             {
                 var center = new Vector3(-sphere[0], sphere[2], -sphere[1]);
                 // sphere[3] is used as given, and the size set here is twice that value.
-                var diameter = sphere[3];
-                var s = 2f * diameter;
+                var radius = sphere[3];
+                var s = 2f * radius;
                 return new Bounds(center, new Vector3(s, s, s));
             }
 

@@ -89,9 +89,9 @@ namespace Vuforia
             meshRenderer.lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
 
             var vuMarkId = mCastedBehaviour.gameObject.GetInstanceID().ToString();
-            var bounds = mCastedBehaviour.GetSize();
-            var halfWidth = 0.5f * bounds.x;
-            var halfHeight = 0.5f * bounds.y;
+            var size = mCastedBehaviour.GetSize();
+            var halfWidth = 0.5f * size.x;
+            var halfHeight = 0.5f * size.y;
             // We rotate the mesh to align with the editor ground plane
             var v1 = new Vector3(-halfWidth, 0f, -halfHeight);
             var v2 = new Vector3(-halfWidth, 0f, halfHeight);

@@ -261,7 +261,7 @@ namespace Vuforia
     /// </summary>
     internal interface IHitTestProvider : System.IDisposable
     {
-        HitTestResult HitTest(IVuCameraFrame frameFrame, UnityEngine.Vector2 imageSpacePos, VuHitTestHint hint, float defaultHeight);
+        HitTestResult HitTest(IVuCameraFrame cameraFrame, UnityEngine.Vector2 imageSpacePos, VuHitTestHint hint, float defaultHeight);
     }
 
     internal interface IObserverRegistry : System.IDisposable
