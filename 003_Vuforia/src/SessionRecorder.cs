@@ -189,14 +189,12 @@ namespace Vuforia
 
             // Camera is reported as available only when both video and camera metadata are default
             // sources.
-            var recordingSources = new RecordingSources
+            return new RecordingSources
             {
                 Camera = defaultSources.HasFlag(RecordingSource.VIDEO) && defaultSources.HasFlag(RecordingSource.CAMERA_METADATA),
                 Sensors = defaultSources.HasFlag(RecordingSource.SENSORS),
                 Audio = defaultSources.HasFlag(RecordingSource.AUDIO)
             };
-
-            return recordingSources;
         }
 
         /// <inheritdoc/>

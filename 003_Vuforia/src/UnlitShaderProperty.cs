@@ -26,8 +26,7 @@ namespace Vuforia {
 
             // If the shader cannot be found, this stores null and validation fails again on the
             // next run.
-            Shader shader = ConfigDefaultProvider.GetDefaultUnlitShader();
-            Config.VideoBackground.unlitShader = shader;
+            Config.VideoBackground.unlitShader = ConfigDefaultProvider.GetDefaultUnlitShader();
 
             return false;
         }

@@ -25,8 +25,7 @@ namespace Vuforia.Internal.Rendering
             mTexture.Apply();
             material.mainTexture = mTexture;
 
-            Vector2 offset = CalculateTextureOffset(projectionMatrix, fovRads);
-            material.mainTextureOffset = offset;
+            material.mainTextureOffset = CalculateTextureOffset(projectionMatrix, fovRads);
         }
 
         public void Dispose()

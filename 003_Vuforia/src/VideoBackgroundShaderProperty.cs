@@ -26,8 +26,7 @@ namespace Vuforia {
 
             // If the shader cannot be found, this stores null and validation fails again on the
             // next run.
-            var shader = DefaultProvider.GetDefaultVideoBackgroundShader();
-            Config.VideoBackground.VideoBackgroundShader = shader;
+            Config.VideoBackground.VideoBackgroundShader = DefaultProvider.GetDefaultVideoBackgroundShader();
 
             return false;
         }
