@@ -93,7 +93,7 @@ namespace Vuforia
             if (DataSetName != string.Empty
                 && DataSetName != "--- EMPTY ---")
             {
-                var fullDataSetPath = VuforiaRuntimeUtilities.GetFullDataSetPath(mDataSetPath);
+                var fullDataSetPath = VuforiaRuntimeUtilities.GetStoragePath(mDataSetPath);
                 Log.Info("Creating dataset: {0}/{1}", fullDataSetPath, mTrackableName);
                 RegisterObserver(factory.CreateAreaTargetObserver(CoreDependencies.Instance.Engine.DeviceObserver,
                     fullDataSetPath, mTrackableName, mRequiresExternalPositions));

@@ -86,7 +86,7 @@ namespace Vuforia
                 && DataSetName != string.Empty
                 && DataSetName != "--- EMPTY ---")
             {
-                var fullDataSetPath = VuforiaRuntimeUtilities.GetFullDataSetPath(mDataSetPath);
+                var fullDataSetPath = VuforiaRuntimeUtilities.GetStoragePath(mDataSetPath);
                 Log.Info("Creating dataset: {0}/{1}", fullDataSetPath, mTrackableName);
                 RegisterObserver(factory.CreateImageTargetObserver(fullDataSetPath, mTrackableName, mTrackingOptimization));
             }

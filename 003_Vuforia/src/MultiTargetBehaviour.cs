@@ -65,7 +65,7 @@ namespace Vuforia
         {
             // The dataset path is resolved to a full path first. Registration then fills the name
             // and size from the observer.
-            var fullDataSetPath = VuforiaRuntimeUtilities.GetFullDataSetPath(mDataSetPath);
+            var fullDataSetPath = VuforiaRuntimeUtilities.GetStoragePath(mDataSetPath);
             Log.Info("Creating dataset: {0}/{1}", fullDataSetPath, mTrackableName);
             var observer = factory.CreateMultiTargetObserver(fullDataSetPath, mTrackableName, mTrackingOptimization);
             RegisterObserver(observer);

@@ -92,14 +92,6 @@ namespace Vuforia
             return RuntimeEnvironment.IsARFoundation();
         }
 
-        /// <summary>
-        /// True when the engine runs on AR Foundation and takes its driver.
-        /// </summary>
-        internal static bool IsPlatformARFoundation()
-        {
-            return IsARFoundationScene();
-        }
-
         internal static bool IsWSARuntime()
         {
             return Application.platform == RuntimePlatform.WSAPlayerX86 ||
@@ -195,14 +187,6 @@ namespace Vuforia
         internal static string GetStoragePath(string path)
         {
             return Path.IsPathRooted(path) ? path : Path.Combine(Application.streamingAssetsPath, path);
-        }
-
-        /// <summary>
-        /// The full path of a database set on a behaviour.
-        /// </summary>
-        internal static string GetFullDataSetPath(string dataSetPath)
-        {
-            return GetStoragePath(dataSetPath);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Vuforia.Internal.NativeBridge
                 mDriverUserData = UnityDriver.Instance.CreateDriverData();
                 darUserData = mDriverUserData.UserDataPtr;
             }
-            else if (VuforiaRuntimeUtilities.IsPlatformARFoundation())
+            else if (VuforiaRuntimeUtilities.IsARFoundationScene())
             {
                 UnityDriver.Instance = new NativeUnityDriver();
                 driverName = UnityDriver.Instance.GetDriverNameForARFoundation();
